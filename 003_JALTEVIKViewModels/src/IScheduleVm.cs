@@ -1,0 +1,10 @@
+namespace JALTEVIK.ViewModels
+{
+    /// <summary>
+    /// A schedule shown by name.
+    /// </summary>
+    public interface IScheduleVm : IViewModelBase
+    {
+        string Name { get; }
+    }
+}
