@@ -12,7 +12,7 @@ using JALTEVIK.BusinessLogic.Security.Interfaces;
 using JALTEVIK.BusinessLogic.Archive.Interfaces;
 using JALTEVIK.BusinessLogic.Repository.Interfaces;
 using JALTEVIK.BusinessLogic.SystemMaintenance.Interfaces;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using JALTEVIK.BusinessLogic.Archive.ManualRecordController;
 using JALTEVIK.BusinessLogic.RuleService;
 

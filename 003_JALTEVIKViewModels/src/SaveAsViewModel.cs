@@ -1,3 +1,5 @@
+using GalaSoft.MvvmLight;
+
 namespace JALTEVIK.ViewModels
 {
 	/// <summary>

@@ -4,7 +4,7 @@ using JALTEVIK.BusinessLogic.Archive.ManualRecordController;
 using JALTEVIK.BusinessLogic.Repository.Interfaces;
 using JALTEVIK.BusinessLogic.RuleService;
 using JALTEVIK.ViewModels.Surveillance;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace JALTEVIK.ViewModels
 {

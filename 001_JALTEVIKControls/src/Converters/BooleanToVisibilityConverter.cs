@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Data;
-using JALTEVIK.ExcelExporter.Style;
 
 namespace JALTEVIK.Controls.Converters
 {

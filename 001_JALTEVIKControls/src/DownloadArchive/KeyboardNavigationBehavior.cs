@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
-using DevExpress.Data;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Mvvm.UI.Interactivity;
 using JALTEVIK.Controls.Filter;

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Windows;
 using DevExpress.Xpf.Mvvm;
 using Entities.DeviceOriented;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using JALTEVIK.BusinessLogic.Archive.Interfaces;
 using JALTEVIK.BusinessLogic.RuleService;
 using JALTEVIK.BusinessLogic.Security;
