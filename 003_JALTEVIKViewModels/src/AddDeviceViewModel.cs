@@ -561,7 +561,7 @@ namespace JALTEVIK.ViewModels
             get
             {
                 return _startSearchCommand
-                    ?? (_startSearchCommand = new DelegateCommand(StartSearch, !IsSearchStarted));
+                    ?? (_startSearchCommand = new DelegateCommand(StartSearch, () => !IsSearchStarted));
             }
         }
 
@@ -571,7 +571,7 @@ namespace JALTEVIK.ViewModels
             get
             {
                 return _stopSearchCommand
-                    ?? (_stopSearchCommand = new DelegateCommand(StopSearch, IsSearchStarted));
+                    ?? (_stopSearchCommand = new DelegateCommand(StopSearch, () => IsSearchStarted));
             }
         }
 
@@ -620,9 +620,8 @@ namespace JALTEVIK.ViewModels
 
         private bool AddSelectedDeviceCommandCanExecute()
         {
-            // SelectedAutoSearchItems is cast to DeviceInfoViewModel items. The view must bind a
-            // list holding only that type, or this cast fails.
-            var selectedNotExistItems = ((IEnumerable<DeviceInfoViewModel>)SelectedAutoSearchItems).Where(d => !d.AlreadyInPerimeter);
+            // Only the DeviceInfoViewModel rows of the view's selection list count.
+            var selectedNotExistItems = SelectedAutoSearchItems.OfType<DeviceInfoViewModel>().Where(d => !d.AlreadyInPerimeter);
             var deviceInfoViewModels = selectedNotExistItems as DeviceInfoViewModel[] ?? selectedNotExistItems.ToArray();
             // The command is enabled only when nothing is being added and at least one selected
             // row is not yet in the perimeter.
@@ -631,7 +630,7 @@ namespace JALTEVIK.ViewModels
 
         private void AddSelectedDevices()
         {
-            var selectedNotExistItems = ((IEnumerable<DeviceInfoViewModel>)SelectedAutoSearchItems).Where(d => !d.AlreadyInPerimeter);
+            var selectedNotExistItems = SelectedAutoSearchItems.OfType<DeviceInfoViewModel>().Where(d => !d.AlreadyInPerimeter);
             var deviceInfoViewModels = selectedNotExistItems as DeviceInfoViewModel[] ?? selectedNotExistItems.ToArray();
 
             // A new token source replaces the shared one. InterruptSelectedAddDeviceCommand

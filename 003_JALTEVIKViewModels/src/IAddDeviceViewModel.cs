@@ -5,9 +5,7 @@ using System.Collections.ObjectModel;
 using System.Threading;
 using DevExpress.Xpf.Mvvm;
 using GalaSoft.MvvmLight.Command;
-using JALTEVIK.BusinessLogic.Entities;
 using JALTEVIK.ViewModels.Surveillance;
-using API.Service;
 
 namespace JALTEVIK.ViewModels
 {

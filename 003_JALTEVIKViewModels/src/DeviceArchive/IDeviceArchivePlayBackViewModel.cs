@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using JALTEVIK.BusinessLogic.Archive.Interfaces;
-using JALTEVIK.Entities.DeviceOriented;
+using Entities.DeviceOriented;
 using JALTEVIK.ViewModels.Controls.Utils;
 using JALTEVIK.ViewModels.Surveillance;
 using DevExpress.Xpf.Mvvm;

@@ -1,4 +1,4 @@
-using JALTEVIK.Entities.DeviceOriented;
+using Entities.DeviceOriented;
 using MediaSourcePlayer.MediaSource;
 
 namespace JALTEVIK.ViewModels.Surveillance

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using JALTEVIK.BusinessLogic;
 using JALTEVIK.BusinessLogic.Archive.Interfaces;
-using JALTEVIK.Entities.DeviceOriented;
+using Entities.DeviceOriented;
 using DevExpress.Xpf.Mvvm;
 using MediaSourcePlayer.MediaSource;
 using JALTEVIK.ViewModels.AlarmWindow;

@@ -37,6 +37,7 @@ namespace JALTEVIK.ViewModels.SystemLog
             if (_settings != null) {
                 KeepingDay = _settings.KeepingDay;
                 _initKeepingDay = KeepingDay;
+                NumberRecords = _settings.NumberRecords;
             }
         }
 

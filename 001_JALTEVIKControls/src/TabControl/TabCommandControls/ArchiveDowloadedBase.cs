@@ -4,7 +4,7 @@ using JALTEVIK.BusinessLogic.Archive;
 using JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder;
 using JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder.BuilderEventArgs;
 using JALTEVIK.Controls.Resources;
-using JALTEVIK.Entities.DeviceOriented;
+using Entities.DeviceOriented;
 using JALTEVIK.EntitiesInterfaces.Battery.BatteryPackArchive;
 using JALTEVIK.EntitiesInterfaces.DeviceOriented.FragementFilter;
 using JALTEVIK.EntitiesInterfaces.DeviceOriented.Stop;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using JALTEVIK.BusinessLogic.Archive.Interfaces;
-using JALTEVIK.Entities.DeviceOriented;
+using Entities.DeviceOriented;
 using JALTEVIK.ViewModels.Surveillance;
 
 namespace JALTEVIK.ViewModels.Archive.Interface

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using JALTEVIK.Entities.DeviceOriented;
+using Entities.DeviceOriented;
 using DevExpress.Xpf.Mvvm;
 
 namespace JALTEVIK.ViewModels.Archive.Interface

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using JALTEVIK.BusinessLogic.Archive;
-using JALTEVIK.Entities.DeviceOriented;
+using Entities.DeviceOriented;
 using DevExpress.Xpf.Mvvm;
 
 namespace JALTEVIK.ViewModels.Controls.DownloadArchive

@@ -1,4 +1,4 @@
-using JALTEVIK.Entities.DeviceOriented;
+using Entities.DeviceOriented;
 
 namespace JALTEVIK.ViewModels.AlarmWindow.AlarmWindowStrategy.ProcessingEventStrategy
 {

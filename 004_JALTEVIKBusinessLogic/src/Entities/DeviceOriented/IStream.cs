@@ -1,0 +1,10 @@
+namespace Entities.DeviceOriented
+{
+    /// <summary>
+    /// One video stream a channel offers.
+    /// </summary>
+    public interface IStream
+    {
+        StreamTypes StreamType { get; }
+    }
+}

@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+using Entities.DeviceOriented;
+using JALTEVIK.BusinessLogic.Security.Interfaces;
+using JALTEVIK.BusinessLogic.SystemLog;
+
+namespace JALTEVIK.BusinessLogic.Repository.Interfaces
+{
+    public interface ISystemLogSettingRepository
+    {
+        /// <summary>The stored settings, or defaults with IsCreated set when none are stored.</summary>
+        ISystemLogSetting Load();
+        void Save(ISystemLogSetting setting);
+    }
+
+    public interface ISessionLogSettingRepository
+    {
+        /// <summary>The stored settings, or defaults with IsCreated set when none are stored.</summary>
+        ISessionLogSetting Load();
+        void Save(ISessionLogSetting setting);
+    }
+
+    /// <summary>
+    /// The default logins the perimeter tries on devices found by a search, in the order stored.
+    /// </summary>
+    public interface IPasswordsForAuthenticationRepository
+    {
+        IEnumerable<IPasswordsRecord> GetEntities();
+        /// <summary>Stores a new record or writes back a stored one.</summary>
+        void Update(IPasswordsRecord record);
+    }
+
+    public interface IDeviceRepository
+    {
+        /// <summary>Writes back the device's name, address and login.</summary>
+        void Update(IDevice device);
+    }
+
+    public interface IChannelRepository
+    {
+        /// <summary>Writes back the channel's name and record stream type.</summary>
+        void Update(IChannel channel);
+    }
+
+    /// <summary>
+    /// The repositories the screens read and write through.
+    /// </summary>
+    public interface IRepositoryManager
+    {
+        ISystemLogSettingRepository SystemLogSettingRepository { get; }
+        ISessionLogSettingRepository SessionLogSettingRepository { get; }
+        IDeviceRepository DeviceRepository { get; }
+        IChannelRepository ChannelRepository { get; }
+    }
+}

@@ -1,0 +1,123 @@
+// Stand-in for a camera or recorder (a device, not rebuilt): it listens on a loopback address of
+// this machine and speaks the program's device protocol (Entities.DeviceOriented.DeviceConnection):
+// it checks the login, reports its type, alarm inputs, channels with their status and streams,
+// and sends alarm-input and motion events to every logged-in session.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+
+namespace Devices
+{
+    public sealed class StandInDevice : IDisposable
+    {
+        private readonly string _login;
+        private readonly string _password;
+        private readonly int _channels;
+        private readonly int _alarmInputs;
+        private readonly TcpListener _listener;
+        private readonly List<StreamWriter> _sessions = new List<StreamWriter>();
+
+        /// <summary>
+        /// A device at address (127.x.x.x) on a free port: a camera when it has one channel, a
+        /// recorder when it has more.
+        /// </summary>
+        public StandInDevice(string address, string login, string password, int channels, int alarmInputs)
+        {
+            Address = address;
+            _login = login;
+            _password = password;
+            _channels = channels;
+            _alarmInputs = alarmInputs;
+            _listener = new TcpListener(IPAddress.Parse(address), 0);
+            _listener.Start();
+            Port = ((IPEndPoint)_listener.LocalEndpoint).Port;
+            new Thread(Accept) { IsBackground = true }.Start();
+        }
+
+        public string Address { get; private set; }
+        public int Port { get; private set; }
+
+        public void RaiseAlarmInput(int input, bool active)
+        {
+            Send("ALARM", input, active);
+        }
+
+        public void RaiseMotion(int channel, bool active)
+        {
+            Send("MOTION", channel, active);
+        }
+
+        public void Dispose()
+        {
+            _listener.Stop();
+            lock (_sessions)
+                foreach (var session in _sessions)
+                    session.BaseStream.Close();
+        }
+
+        private void Send(string kind, int number, bool active)
+        {
+            lock (_sessions)
+                foreach (var session in _sessions)
+                    session.WriteLine(kind + "\t" + number + "\t" + (active ? "1" : "0"));
+        }
+
+        private void Accept()
+        {
+            try
+            {
+                while (true)
+                {
+                    var client = _listener.AcceptTcpClient();
+                    new Thread(() => Serve(client)) { IsBackground = true }.Start();
+                }
+            }
+            catch (SocketException)
+            {
+                // Stopped.
+            }
+        }
+
+        private void Serve(TcpClient client)
+        {
+            var stream = client.GetStream();
+            var reader = new StreamReader(stream, new UTF8Encoding(false));
+            var writer = new StreamWriter(stream, new UTF8Encoding(false)) { AutoFlush = true, NewLine = "\n" };
+            try
+            {
+                var request = (reader.ReadLine() ?? string.Empty).Split('\t');
+                if (request.Length != 3 || request[0] != "LOGIN" || request[1] != _login || request[2] != _password)
+                {
+                    writer.WriteLine("DENIED");
+                    return;
+                }
+                lock (_sessions)
+                {
+                    writer.WriteLine("OK\t" + (_channels == 1 ? "Camera" : "VideoRecorder") + "\t" + _alarmInputs);
+                    foreach (var number in Enumerable.Range(1, _channels))
+                        writer.WriteLine("CHANNEL\t" + number + "\tКанал " + number + "\tConnected\tPrimary,Secondary");
+                    writer.WriteLine("END");
+                    _sessions.Add(writer);
+                }
+                while (reader.ReadLine() != null)
+                {
+                }
+            }
+            catch (Exception e) when (e is IOException || e is ObjectDisposedException)
+            {
+                // The program or Dispose closed the session.
+            }
+            finally
+            {
+                lock (_sessions)
+                    _sessions.Remove(writer);
+                client.Close();
+            }
+        }
+    }
+}

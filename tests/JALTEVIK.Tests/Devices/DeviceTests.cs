@@ -1,0 +1,269 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Data.Entity;
+using System.Linq;
+using System.Threading;
+using System.Windows.Threading;
+using Devices;
+using Entities.DeviceOriented;
+using GalaSoft.MvvmLight.Threading;
+using JALTEVIK.BusinessLogic;
+using JALTEVIK.BusinessLogic.Repository;
+using JALTEVIK.BusinessLogic.Security;
+using JALTEVIK.BusinessLogic.SystemLog;
+using JALTEVIK.Data;
+using JALTEVIK.Tests.Data;
+using JALTEVIK.ViewModels;
+using JALTEVIK.ViewModels.Surveillance;
+using Xunit;
+
+namespace JALTEVIK.Tests.Devices
+{
+    [Collection("Database")]
+    public class DeviceTests
+    {
+        // Mono's WindowsBase has no DispatcherSynchronizationContext: this one, like WPF's, hands
+        // what is posted to it to the test thread's dispatcher.
+        private sealed class UiContext : SynchronizationContext
+        {
+            private readonly Dispatcher _dispatcher = Dispatcher.CurrentDispatcher;
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                _dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => d(state)));
+            }
+        }
+
+        // The device screens as the start joins them on the UI thread, over a new database, with a
+        // stand-in camera (one channel) and recorder (four channels, two alarm inputs) on loopback.
+        private sealed class Site : IDisposable
+        {
+            private readonly SynchronizationContext _previousContext = SynchronizationContext.Current;
+            private readonly TestDatabase _database = new TestDatabase();
+            private readonly StandInNetwork _network = new StandInNetwork(0);
+            public readonly StandInDevice Camera, Recorder;
+            public readonly SystemLogService Log = new SystemLogService();
+            public readonly SystemPerimeter Perimeter;
+            public readonly DeviceTreeViewModel Tree;
+            public readonly AddDeviceViewModel Vm;
+            public readonly List<MessageBoxEventArgs> Messages = new List<MessageBoxEventArgs>();
+
+            public Site(params PasswordsRecord[] defaultLogins)
+            {
+                DispatcherHelper.Reset();
+                DispatcherHelper.Initialize();
+                SynchronizationContext.SetSynchronizationContext(new UiContext());
+                ApplicationSettings.DeviceSearchPort = _network.SearchPort;
+                Camera = _network.Add(new StandInDevice("127.0.0.2", "admin", "12345", 1, 0));
+                Recorder = _network.Add(new StandInDevice("127.0.0.3", "admin", "54321", 4, 2));
+                using (var db = new JalteVikEntities()) { if (db.vendors.Find(1L) == null) db.vendors.Add(new vendor { id = 1, name = "g" }); if (db.device_type.Find(1L) == null) { db.device_type.Add(new device_type { id = 1, name = "c" }); db.device_type.Add(new device_type { id = 2, name = "r" }); } db.SaveChanges(); } // TEMP
+                var passwords = new PasswordsForAuthenticationRepository();
+                foreach (var record in defaultLogins)
+                    passwords.Update(record);
+                Perimeter = new SystemPerimeter(Log);
+                Tree = new DeviceTreeViewModel(Perimeter, new RepositoryManager(), Log);
+                Vm = new AddDeviceViewModel(Tree, Perimeter, Log, passwords) { IsSelectedHandleTab = true };
+                Vm.OnMessageBoxShow += (sender, e) => { lock (Messages) Messages.Add(e); };
+            }
+
+            public IDevice AddByHand(StandInDevice device, string password)
+            {
+                var shown = Messages.Count;
+                Vm.IpAdress = device.Address;
+                Vm.Port = device.Port;
+                Vm.UserName = "admin";
+                Vm.Password = password;
+                Vm.ManualAddDeviceCommand.Execute(null);
+                WaitFor(() => Messages.Count > shown && !Vm.IsAddCommandStarted);
+                return Perimeter.DeviceCollection.SingleOrDefault(d => d.IP == device.Address);
+            }
+
+            public void Search()
+            {
+                Vm.StartSearchCommand.Execute(null);
+                Assert.False(Vm.StartSearchCommand.CanExecute(null));
+                WaitFor(() => Vm.DeviceSearchResult.Count == 2);
+                Vm.StopSearchCommand.Execute(null);
+            }
+
+            // Runs what the other threads hand to the UI thread until the condition holds.
+            public static void WaitFor(Func<bool> condition)
+            {
+                for (var tries = 0; tries < 500 && !condition(); tries++)
+                {
+                    var frame = new DispatcherFrame();
+                    Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => frame.Continue = false));
+                    Dispatcher.PushFrame(frame);
+                    Thread.Sleep(20);
+                }
+                Assert.True(condition());
+            }
+
+            public void Dispose()
+            {
+                Perimeter.CloseAllConnections();
+                _network.Dispose();
+                _database.Dispose();
+                SynchronizationContext.SetSynchronizationContext(_previousContext);
+            }
+        }
+
+        [SqliteFact]
+        public void TheSearchFindsTheStandInDevicesAndMarksTheOneAlreadyAdded()
+        {
+            using (var site = new Site())
+            {
+                site.AddByHand(site.Camera, "12345");
+
+                site.Search();
+
+                Assert.Equal(new[] { true, false }, site.Vm.DeviceSearchResult.OrderBy(r => r.IpAddress).Select(r => r.AlreadyInPerimeter));
+                Assert.Equal(1, site.Vm.DeviceInPerimeterSearchResult);
+            }
+        }
+
+        [SqliteFact]
+        public void ABulkAddTriesTheDefaultLoginsAndStoresTheRecorderWithItsChannels()
+        {
+            using (var site = new Site(new PasswordsRecord { Login = "admin", Password = "12345" },
+                                       new PasswordsRecord { Login = "admin", Password = "54321" }))
+            {
+                site.Search();
+                var row = site.Vm.DeviceSearchResult.Single(r => r.IpAddress == site.Recorder.Address);
+                site.Vm.SelectedAutoSearchItems = new List<object> { row };
+
+                site.Vm.AddSelectedDeviceCommand.Execute(null);
+
+                Site.WaitFor(() => site.Messages.Count == 1 && !site.Vm.IsAddCommandStarted);
+                Assert.Equal(Resources.MessageBox_AddDeviceSuccess, site.Messages[0].Message);
+                Assert.True(row.AlreadyInPerimeter);
+                var recorder = site.Perimeter.DeviceCollection.Single();
+                Assert.Equal(new[] { 0, 1 }, new[] { site.Vm.CamerasCount, site.Vm.VrCount });
+                Assert.Equal(4, site.Tree.DeviceCollection.Single().ChannelCollection.Count());
+                using (var db = new JalteVikEntities())
+                {
+                    var stored = db.devices.Include(d => d.channels).Single();
+                    Assert.Equal(new object[] { recorder.Id, "54321", 0 }, new object[] { stored.id, stored.password, stored.is_removed });
+                    Assert.Equal(recorder.Channels.Select(c => c.Id), stored.channels.OrderBy(c => c.channel_number).Select(c => c.id));
+                }
+            }
+        }
+
+        [SqliteFact]
+        public void AManualAddWithARefusedLoginEndsInTheErrorMessageAndALogRecord()
+        {
+            using (var site = new Site())
+            {
+                site.AddByHand(site.Recorder, "12345");
+
+                Assert.Equal(Resources.MessageBox_AddDeviceError, site.Messages.Single().Message);
+                Assert.Empty(site.Perimeter.DeviceCollection);
+                using (var db = new JalteVikEntities())
+                    Assert.Equal("Не удалось добавить устройство 127.0.0.3:" + site.Recorder.Port, db.system_log.Single().message);
+            }
+        }
+
+        [SqliteFact]
+        public void RemovingADeviceTakesItOutOfThePerimeterAndTheTreeAndMarksItRemoved()
+        {
+            using (var site = new Site())
+            {
+                var camera = site.AddByHand(site.Camera, "12345");
+                site.AddByHand(site.Recorder, "54321");
+                Assert.Equal(new[] { 1, 1 }, new[] { site.Vm.CamerasCount, site.Vm.VrCount });
+
+                site.Perimeter.RemoveDevice(camera);
+
+                Site.WaitFor(() => site.Tree.DeviceCollection.Count() == 1);
+                Assert.Equal(new[] { 0, 1 }, new[] { site.Vm.CamerasCount, site.Vm.VrCount });
+                Assert.True(site.Perimeter.IsDeletedChannel(camera.Channels.Single().Id));
+                var restarted = new SystemPerimeter(site.Log);
+                restarted.CloseAllConnections();
+                Assert.Equal(camera.Id, restarted.RemovedDeviceCollection.Single().Id);
+                using (var db = new JalteVikEntities())
+                    Assert.Equal(1, db.devices.Include(d => d.channels).Single(d => d.id == camera.Id).channels.Count);
+            }
+        }
+
+        [SqliteFact]
+        public void TheDefaultLoginTableIsSavedAndReadBack()
+        {
+            using (var site = new Site(new PasswordsRecord { Login = "admin", Password = "12345" }))
+            {
+                site.Vm.DefaultPasswordCollection[0].Password = "00000";
+                site.Vm.DefaultPasswordCollection.Add(new PasswordsRecord { Login = "root", Password = "pass" });
+                site.Vm.IsPasswordGridModified = true;
+
+                site.Vm.SavePasswordsCommand.Execute(null);
+
+                Assert.False(site.Vm.IsPasswordGridModified);
+                Assert.Equal(new[] { "admin:00000", "root:pass" },
+                             new PasswordsForAuthenticationRepository().GetEntities().Select(r => r.Login + ":" + r.Password));
+            }
+        }
+
+        [SqliteFact]
+        public void AChannelPutIntoANewGroupIsFoundThereAfterAReload()
+        {
+            using (var site = new Site())
+            {
+                var channel = site.AddByHand(site.Recorder, "54321").Channels.ElementAt(2);
+                ChannelGroupTree.Instance = new ChannelGroupTree(site.Perimeter);
+                site.Vm.NewGropCommand.Execute(null);
+                site.Vm.SelectedChannelGroupTreeItem = ChannelGroupTreeViewModel.Instance.ChannelGroupTreeItems.Single();
+
+                site.Vm.AddChannelToSelectedGroupCommand.Execute(channel);
+
+                var group = (ChannelGroup)new ChannelGroupTree(site.Perimeter).Root.ChildCollection.Single();
+                Assert.Equal("Новая группа", group.Name);
+                Assert.Same(channel, ((ChannelWrapper)group.ChildCollection.Single()).Channel);
+                group.Remove();
+                Assert.Empty(new ChannelGroupTree(site.Perimeter).Root.ChildCollection);
+            }
+        }
+
+        [SqliteFact]
+        public void TheAlarmsOfAnAddedDeviceReachThePerimeter()
+        {
+            using (var site = new Site())
+            {
+                var recorder = site.AddByHand(site.Recorder, "54321");
+                var alarms = new BlockingCollection<AlarmEventArgs>();
+                site.Perimeter.AlarmEvent += (sender, e) => alarms.Add(e);
+
+                site.Recorder.RaiseMotion(3, true);
+                site.Recorder.RaiseAlarmInput(2, false);
+
+                AlarmEventArgs motion, input;
+                Assert.True(alarms.TryTake(out motion, 5000));
+                Assert.True(alarms.TryTake(out input, 5000));
+                Assert.Same(recorder.Channels.ElementAt(2), ((ChannelAlarmEventArgs)motion).Channel);
+                Assert.True(motion.IsActive);
+                Assert.Equal(new object[] { recorder, 2, false },
+                             new object[] { ((DeviceAlarmInputEventArgs)input).Device, ((DeviceAlarmInputEventArgs)input).AlarmInputNumber, input.IsActive });
+            }
+        }
+
+        [SqliteFact]
+        public void AnIntegrationClientIsListedInTheDeviceTree()
+        {
+            using (var site = new Site())
+            {
+                var id = Guid.NewGuid();
+                using (var db = new JalteVikEntities())
+                {
+                    db.users.Add(new user { id = id.ToString(), username = "Клиент СКУД" }).roles.Add(db.roles.Find("integration"));
+                    db.SaveChanges();
+                }
+
+                site.Tree.AddIntegrationClient();
+                site.Tree.AddIntegrationClient();
+
+                var client = site.Tree.DeviceCollection.Single();
+                Assert.Equal(new object[] { "Клиент СКУД", id, DeviceStatuses.Connected },
+                             new object[] { client.Name, client.DeviceModel.DeviceGuid, client.Status });
+            }
+        }
+    }
+}
