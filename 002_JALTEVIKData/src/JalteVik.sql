@@ -366,6 +366,14 @@ INSERT INTO grid_scheme (id, name, scheme) VALUES
     (3, '3x3', X'0303000102030405060708'),
     (4, '4x4', X'0404000102030405060708090A0B0C0D0E0F');
 
+-- Lookups of the devices: the values of API.Vendor and DeviceTypes.
+INSERT INTO vendors (id, name) VALUES
+    (1, 'Generic');
+
+INSERT INTO device_type (id, name) VALUES
+    (1, 'Камера'),
+    (2, 'Видеорегистратор');
+
 INSERT INTO roles (id, name) VALUES
     ('admin', 'Администратор'),
     ('operator', 'Оператор'),

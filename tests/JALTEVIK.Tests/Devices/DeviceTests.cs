@@ -57,7 +57,6 @@ namespace JALTEVIK.Tests.Devices
                 ApplicationSettings.DeviceSearchPort = _network.SearchPort;
                 Camera = _network.Add(new StandInDevice("127.0.0.2", "admin", "12345", 1, 0));
                 Recorder = _network.Add(new StandInDevice("127.0.0.3", "admin", "54321", 4, 2));
-                using (var db = new JalteVikEntities()) { if (db.vendors.Find(1L) == null) db.vendors.Add(new vendor { id = 1, name = "g" }); if (db.device_type.Find(1L) == null) { db.device_type.Add(new device_type { id = 1, name = "c" }); db.device_type.Add(new device_type { id = 2, name = "r" }); } db.SaveChanges(); } // TEMP
                 var passwords = new PasswordsForAuthenticationRepository();
                 foreach (var record in defaultLogins)
                     passwords.Update(record);
