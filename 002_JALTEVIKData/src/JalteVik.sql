@@ -378,3 +378,10 @@ INSERT INTO roles (id, name) VALUES
     ('admin', 'Администратор'),
     ('operator', 'Оператор'),
     ('integration', 'Клиент интеграции');
+
+-- The first account: user admin, password admin (password_hash as UsersRepository.HashPassword makes it).
+INSERT INTO users (id, username, password_hash, creation_date, comment) VALUES
+    ('admin', 'admin', 'UDkL7xRpYKpU3d3A8iGH5w==:oY8pwDpPIryxtEycritWQ/OHTDU=', NULL, NULL);
+
+INSERT INTO user_role (user_id, role_id) VALUES
+    ('admin', 'admin');

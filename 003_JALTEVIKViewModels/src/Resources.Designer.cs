@@ -104,5 +104,135 @@ namespace JALTEVIK.ViewModels
         {
             get { return ResourceManager.GetString("DeviceConfig_Saved", Culture); }
         }
+
+        public static string DefaultScheduleName
+        {
+            get { return ResourceManager.GetString("DefaultScheduleName", Culture); }
+        }
+
+        public static string ScheduleMonday
+        {
+            get { return ResourceManager.GetString("ScheduleMonday", Culture); }
+        }
+
+        public static string ScheduleTuesday
+        {
+            get { return ResourceManager.GetString("ScheduleTuesday", Culture); }
+        }
+
+        public static string ScheduleWednesday
+        {
+            get { return ResourceManager.GetString("ScheduleWednesday", Culture); }
+        }
+
+        public static string ScheduleThursday
+        {
+            get { return ResourceManager.GetString("ScheduleThursday", Culture); }
+        }
+
+        public static string ScheduleFriday
+        {
+            get { return ResourceManager.GetString("ScheduleFriday", Culture); }
+        }
+
+        public static string ScheduleSaturday
+        {
+            get { return ResourceManager.GetString("ScheduleSaturday", Culture); }
+        }
+
+        public static string ScheduleSunday
+        {
+            get { return ResourceManager.GetString("ScheduleSunday", Culture); }
+        }
+
+        public static string ScheduleHoliday
+        {
+            get { return ResourceManager.GetString("ScheduleHoliday", Culture); }
+        }
+
+        public static string Recording
+        {
+            get { return ResourceManager.GetString("Recording", Culture); }
+        }
+
+        public static string NotRecording
+        {
+            get { return ResourceManager.GetString("NotRecording", Culture); }
+        }
+
+        public static string DummyFileName
+        {
+            get { return ResourceManager.GetString("DummyFileName", Culture); }
+        }
+
+        public static string ArchiveFolderSameAsSnapshotDirectory
+        {
+            get { return ResourceManager.GetString("ArchiveFolderSameAsSnapshotDirectory", Culture); }
+        }
+
+        public static string ErrorTitle
+        {
+            get { return ResourceManager.GetString("ErrorTitle", Culture); }
+        }
+
+        public static string FolderNotFoundMessage
+        {
+            get { return ResourceManager.GetString("FolderNotFoundMessage", Culture); }
+        }
+
+        public static string NotEnoughPrivileges
+        {
+            get { return ResourceManager.GetString("NotEnoughPrivileges", Culture); }
+        }
+
+        public static string AdminRole
+        {
+            get { return ResourceManager.GetString("AdminRole", Culture); }
+        }
+
+        public static string OperatorRole
+        {
+            get { return ResourceManager.GetString("OperatorRole", Culture); }
+        }
+
+        public static string IntegrationClientRole
+        {
+            get { return ResourceManager.GetString("IntegrationClientRole", Culture); }
+        }
+
+        public static string LoginError
+        {
+            get { return ResourceManager.GetString("LoginError", Culture); }
+        }
+
+        public static string UserNameRequired
+        {
+            get { return ResourceManager.GetString("UserNameRequired", Culture); }
+        }
+
+        public static string UserNameExists
+        {
+            get { return ResourceManager.GetString("UserNameExists", Culture); }
+        }
+
+        public static string PasswordRequired
+        {
+            get { return ResourceManager.GetString("PasswordRequired", Culture); }
+        }
+
+        public static string PasswordsDoNotMatch
+        {
+            get { return ResourceManager.GetString("PasswordsDoNotMatch", Culture); }
+        }
+
+        public static string WrongCurrentPassword
+        {
+            get { return ResourceManager.GetString("WrongCurrentPassword", Culture); }
+        }
+
+        public static string RoleRequired
+        {
+            get { return ResourceManager.GetString("RoleRequired", Culture); }
+        }
     }
 }

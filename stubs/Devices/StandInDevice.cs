@@ -1,7 +1,8 @@
 // Stand-in for a camera or recorder (a device, not rebuilt): it listens on a loopback address of
 // this machine and speaks the program's device protocol (Entities.DeviceOriented.DeviceConnection):
 // it checks the login, reports its type, alarm inputs, channels with their status and streams,
-// and sends alarm-input and motion events to every logged-in session.
+// and sends alarm-input and motion events to every logged-in session; a session that asks for a
+// channel's stream gets its frames.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -67,6 +68,24 @@ namespace Devices
                     session.WriteLine(kind + "\t" + number + "\t" + (active ? "1" : "0"));
         }
 
+        // A frame of the channel every 100 ms, "FRAME number data" (data in base64), while the session lasts.
+        private static void Stream(StreamWriter writer, string channel)
+        {
+            try
+            {
+                for (var frame = 0; ; frame++)
+                {
+                    lock (writer)
+                        writer.WriteLine("FRAME\t" + channel + "\t" + Convert.ToBase64String(Encoding.ASCII.GetBytes("frame " + frame + "\n")));
+                    Thread.Sleep(100);
+                }
+            }
+            catch (Exception e) when (e is IOException || e is ObjectDisposedException)
+            {
+                // The session is over.
+            }
+        }
+
         private void Accept()
         {
             try
@@ -104,8 +123,11 @@ namespace Devices
                     writer.WriteLine("END");
                     _sessions.Add(writer);
                 }
-                while (reader.ReadLine() != null)
+                for (var line = reader.ReadLine(); line != null; line = reader.ReadLine())
                 {
+                    var fields = line.Split('\t');
+                    if (fields[0] == "STREAM" && fields.Length == 3)
+                        new Thread(() => Stream(writer, fields[1])) { IsBackground = true }.Start();
                 }
             }
             catch (Exception e) when (e is IOException || e is ObjectDisposedException)

@@ -1,6 +1,5 @@
 using System;
 using DevExpress.Xpf.Mvvm;
-using JALTEVIK.BusinessLogic.Archive.ArchiveExplorer;
 
 namespace JALTEVIK.ViewModels.Archive
 {

@@ -322,8 +322,8 @@ namespace JALTEVIK.ViewModels.Archive
             get
             {
                 var current = _archiveSettings.ScheduleSettings.GetScheduleByChannelId(Id);
-                // A channel with no assigned schedule is never reported as changed.
-                if (current == null) return false;
+                // A channel with no assigned schedule is shown as Stop, so any other mode is a change.
+                if (current == null) return _currentSchedule != StopSchedule;
                 return _currentSchedule.Id != current.Id;
             }
         }

@@ -10,11 +10,21 @@ namespace JALTEVIK.BusinessLogic.Repository
             SessionLogSettingRepository = new SessionLogSettingRepository();
             DeviceRepository = new DeviceRepository();
             ChannelRepository = new ChannelRepository();
+            RecordFileCheckRepository = new RecordFileCheckRepository();
+            ScheduleSettingsRepository = new ScheduleSettingsRepository();
+            ArchiveSettingsRepository = new ArchiveSettingsRepository();
+            RecordFolderRepository = new RecordFolderRepository();
+            RecordFileRepository = new RecordFileRepository();
         }
 
         public ISystemLogSettingRepository SystemLogSettingRepository { get; private set; }
         public ISessionLogSettingRepository SessionLogSettingRepository { get; private set; }
         public IDeviceRepository DeviceRepository { get; private set; }
         public IChannelRepository ChannelRepository { get; private set; }
+        public IRecordFileCheckRepository RecordFileCheckRepository { get; private set; }
+        public IScheduleSettingsRepository ScheduleSettingsRepository { get; private set; }
+        public IArchiveSettingsRepository ArchiveSettingsRepository { get; private set; }
+        public IRecordFolderRepository RecordFolderRepository { get; private set; }
+        public IRecordFileRepository RecordFileRepository { get; private set; }
     }
 }

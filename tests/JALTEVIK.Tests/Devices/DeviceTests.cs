@@ -37,7 +37,7 @@ namespace JALTEVIK.Tests.Devices
 
         // The device screens as the start joins them on the UI thread, over a new database, with a
         // stand-in camera (one channel) and recorder (four channels, two alarm inputs) on loopback.
-        private sealed class Site : IDisposable
+        internal sealed class Site : IDisposable
         {
             private readonly SynchronizationContext _previousContext = SynchronizationContext.Current;
             private readonly TestDatabase _database = new TestDatabase();

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Entities.DeviceOriented;
+using JALTEVIK.BusinessLogic.Archive.Interfaces;
 using JALTEVIK.BusinessLogic.Security.Interfaces;
 using JALTEVIK.BusinessLogic.SystemLog;
 
@@ -41,6 +42,29 @@ namespace JALTEVIK.BusinessLogic.Repository.Interfaces
         void Update(IChannel channel);
     }
 
+    public interface IScheduleSettingsRepository
+    {
+        /// <summary>Writes the schedule of each channel.</summary>
+        void Update(IScheduleSettings settings);
+    }
+
+    public interface IArchiveSettingsRepository
+    {
+        void UpdateDefaultRecordFolder(long recordFolderId);
+    }
+
+    public interface IRecordFolderRepository
+    {
+        /// <summary>Writes back the folder's path and quota.</summary>
+        void Update(IRecordFolder recordFolder);
+    }
+
+    public interface IRecordFileRepository
+    {
+        IEnumerable<IRecordFile> GetFilesByFolder(string folderPath);
+        void Delete(IRecordFile recordFile);
+    }
+
     /// <summary>
     /// The repositories the screens read and write through.
     /// </summary>
@@ -50,5 +74,10 @@ namespace JALTEVIK.BusinessLogic.Repository.Interfaces
         ISessionLogSettingRepository SessionLogSettingRepository { get; }
         IDeviceRepository DeviceRepository { get; }
         IChannelRepository ChannelRepository { get; }
+        IRecordFileCheckRepository RecordFileCheckRepository { get; }
+        IScheduleSettingsRepository ScheduleSettingsRepository { get; }
+        IArchiveSettingsRepository ArchiveSettingsRepository { get; }
+        IRecordFolderRepository RecordFolderRepository { get; }
+        IRecordFileRepository RecordFileRepository { get; }
     }
 }

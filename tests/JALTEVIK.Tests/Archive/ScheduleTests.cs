@@ -1,0 +1,98 @@
+using System;
+using System.Linq;
+using JALTEVIK.BusinessLogic.Archive;
+using JALTEVIK.BusinessLogic.RuleService;
+using JALTEVIK.Tests.Data;
+using JALTEVIK.ViewModels;
+using JALTEVIK.ViewModels.Archive;
+using Xunit;
+
+namespace JALTEVIK.Tests.Archive
+{
+    [Collection("Database")]
+    public class ScheduleTests
+    {
+        private static SchedulesViewModel NewSchedulesScreen(ArchiveSettings settings)
+        {
+            return new SchedulesViewModel(settings, new RecordPlanner(settings), new RuleService()) { IsTabSelected = true };
+        }
+
+        private static string Plan(SchedulesViewModel vm, DayOfWeek day)
+        {
+            return string.Join(",", vm.SelectedSchedule.GetDailyScheduleByDayOfWeek(day).Intervals.Select(i => i.Start + "-" + i.Stop));
+        }
+
+        [SqliteFact]
+        public void ANewScheduleWithIntervalsOnTwoDaysSavesAndReloadsAndOneUsedByAChannelIsKept()
+        {
+            using (new TestDatabase())
+            {
+                var vm = NewSchedulesScreen(new ArchiveSettings());
+                vm.AddNewScheduleCommand.Execute(null);
+                vm.SelectedSchedule = vm.Schedules.Single();
+                vm.SelectedDailySchedule = vm.MondaySchedule;
+                vm.AddIntervalCommand.Execute(null);
+                vm.SelectedDailySchedule = vm.FridaySchedule;
+                vm.AddIntervalCommand.Execute(null);
+                vm.FridaySchedule.Intervals.Single().Stop = new TimeSpan(12, 0, 0);
+                Assert.True(vm.SaveScheduleCommand.CanExecute(null));
+
+                vm.SaveScheduleCommand.Execute(null);
+
+                var settings = new ArchiveSettings();
+                var reloaded = NewSchedulesScreen(settings);
+                Assert.Equal(Resources.DefaultScheduleName, reloaded.SelectedSchedule.Name);
+                Assert.Equal("00:00:00-23:59:59", Plan(reloaded, DayOfWeek.Monday));
+                Assert.Equal("00:00:00-12:00:00", Plan(reloaded, DayOfWeek.Friday));
+                Assert.Equal("", Plan(reloaded, DayOfWeek.Tuesday));
+                Assert.False(reloaded.SaveScheduleCommand.CanExecute(null));
+
+                var id = reloaded.SelectedSchedule.Id;
+                settings.ScheduleSettings.AddOrUpdate(5, settings.ScheduleSettings.Schedules.Single(s => s.Id == id));
+                Assert.True(reloaded.IsScheduleUsedInSystem(id));
+            }
+        }
+
+        [SqliteFact]
+        public void CopyingADayToAllDaysGivesEveryDayItsIntervals()
+        {
+            using (new TestDatabase())
+            {
+                var vm = NewSchedulesScreen(new ArchiveSettings());
+                vm.AddNewScheduleCommand.Execute(null);
+                vm.SelectedSchedule = vm.Schedules.Single();
+                vm.SelectedDailySchedule = vm.WednesdaySchedule;
+                vm.AddIntervalCommand.Execute(null);
+                vm.WednesdaySchedule.Intervals.Single().Start = new TimeSpan(8, 0, 0);
+                var copy = new SchedulesCopyViewModel(vm);
+                copy.Initialization();
+                Assert.Equal(ScheduleCopy.CopySelectedDailyScheduleFromWednesday, copy.HideScheduleCopyMode);
+
+                copy.ScheduleCopyMode = ScheduleCopy.CopySelectedDailyScheduleToAllDays;
+                copy.ApplyCommand.Execute(null);
+
+                foreach (DayOfWeek day in Enum.GetValues(typeof(DayOfWeek)))
+                {
+                    Assert.Equal("08:00:00-23:59:59", Plan(vm, day));
+                }
+                Assert.Empty(vm.HolidaySchedule.Intervals);
+            }
+        }
+
+        [Fact]
+        public void SavingMergesOverlappingIntervalsAndAnIntervalEndingBeforeItStartsIsAnError()
+        {
+            var schedule = new Schedule();
+            var monday = schedule.GetDailyScheduleByDayOfWeek(DayOfWeek.Monday);
+            foreach (var hours in new[] { 13, 9, 8 })
+                monday.Add(new ScheduleInterval(TimeSpan.FromHours(hours), TimeSpan.FromHours(hours == 8 ? 10 : hours + 1)));
+
+            schedule.MergeIntervals();
+
+            Assert.Equal(new[] { "08:00:00-10:00:00", "13:00:00-14:00:00" }, monday.Intervals.Select(i => i.Start + "-" + i.Stop));
+            Assert.False(schedule.IsInErrorState);
+            monday.Add(new ScheduleInterval(TimeSpan.FromHours(5), TimeSpan.FromHours(4)));
+            Assert.True(schedule.IsInErrorState);
+        }
+    }
+}
