@@ -366,6 +366,12 @@ INSERT INTO grid_scheme (id, name, scheme) VALUES
     (3, '3x3', X'0303000102030405060708'),
     (4, '4x4', X'0404000102030405060708090A0B0C0D0E0F');
 
+-- The streams of a channel: the values of StreamTypes (grid_channel_corespondance.stream_type_id).
+INSERT INTO stream_type (id, name) VALUES
+    (1, 'Primary'),
+    (2, 'Secondary'),
+    (3, 'Extra');
+
 -- Lookups of the devices: the values of API.Vendor and DeviceTypes.
 INSERT INTO vendors (id, name) VALUES
     (1, 'Generic');
