@@ -1,0 +1,9 @@
+using JALTEVIK.BusinessLogic.SystemMaintenance.Interfaces;
+
+namespace JALTEVIK.BusinessLogic.SystemMaintenance
+{
+    public class BlockService : IBlockService
+    {
+        public bool IsBlocked { get; set; }
+    }
+}
