@@ -154,7 +154,7 @@ namespace JALTEVIK.ViewModels.Archive
         {
             try
             {
-                var repository = _repositoryManager.RecordFileCheckRepository;
+                var repository = _repositoryManager.RecordFileRepository;
                 var paths = repository.GetPaths();
                 TotalRecordFiles = paths.Count;
                 var missing = new List<KeyValuePair<long, string>>();

@@ -147,6 +147,22 @@ namespace JALTEVIK.BusinessLogic.Repository
             }
         }
 
+        public Dictionary<long, string> GetPaths()
+        {
+            using (var db = new JalteVikEntities())
+                return db.record_file.ToDictionary(r => r.id, r => r.path);
+        }
+
+        public void Delete(IEnumerable<long> ids)
+        {
+            var idList = ids.ToList();
+            using (var db = new JalteVikEntities())
+            {
+                db.record_file.RemoveRange(db.record_file.Where(r => idList.Contains(r.id)));
+                db.SaveChanges();
+            }
+        }
+
         /// <summary>Stores a new file of the channel; returns its id.</summary>
         public long Add(long channelId, string path, System.DateTime start)
         {

@@ -10,7 +10,6 @@ namespace JALTEVIK.BusinessLogic.Repository
             SessionLogSettingRepository = new SessionLogSettingRepository();
             DeviceRepository = new DeviceRepository();
             ChannelRepository = new ChannelRepository();
-            RecordFileCheckRepository = new RecordFileCheckRepository();
             ScheduleSettingsRepository = new ScheduleSettingsRepository();
             ArchiveSettingsRepository = new ArchiveSettingsRepository();
             RecordFolderRepository = new RecordFolderRepository();
@@ -21,7 +20,6 @@ namespace JALTEVIK.BusinessLogic.Repository
         public ISessionLogSettingRepository SessionLogSettingRepository { get; private set; }
         public IDeviceRepository DeviceRepository { get; private set; }
         public IChannelRepository ChannelRepository { get; private set; }
-        public IRecordFileCheckRepository RecordFileCheckRepository { get; private set; }
         public IScheduleSettingsRepository ScheduleSettingsRepository { get; private set; }
         public IArchiveSettingsRepository ArchiveSettingsRepository { get; private set; }
         public IRecordFolderRepository RecordFolderRepository { get; private set; }

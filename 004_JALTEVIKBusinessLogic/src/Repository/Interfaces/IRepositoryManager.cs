@@ -63,6 +63,9 @@ namespace JALTEVIK.BusinessLogic.Repository.Interfaces
     {
         IEnumerable<IRecordFile> GetFilesByFolder(string folderPath);
         void Delete(IRecordFile recordFile);
+        /// <summary>The path of every record file, by row id.</summary>
+        Dictionary<long, string> GetPaths();
+        void Delete(IEnumerable<long> ids);
     }
 
     /// <summary>
@@ -74,7 +77,6 @@ namespace JALTEVIK.BusinessLogic.Repository.Interfaces
         ISessionLogSettingRepository SessionLogSettingRepository { get; }
         IDeviceRepository DeviceRepository { get; }
         IChannelRepository ChannelRepository { get; }
-        IRecordFileCheckRepository RecordFileCheckRepository { get; }
         IScheduleSettingsRepository ScheduleSettingsRepository { get; }
         IArchiveSettingsRepository ArchiveSettingsRepository { get; }
         IRecordFolderRepository RecordFolderRepository { get; }
