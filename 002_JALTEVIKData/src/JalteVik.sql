@@ -311,6 +311,10 @@ INSERT INTO schedules (id, name, is_permanent) VALUES
     (1, 'Непрерывная запись', 1),
     (2, 'Без записи', 1);
 
+-- Rule states (RuleStatus): always on, off, on by its schedule.
+INSERT INTO common_alarm_rule_status (id, name) VALUES
+    (1, 'Включено'), (2, 'Выключено'), (3, 'По расписанию');
+
 INSERT INTO day_type (id, name) VALUES
     (1, 'Понедельник'), (2, 'Вторник'), (3, 'Среда'), (4, 'Четверг'), (5, 'Пятница'),
     (6, 'Суббота'), (7, 'Воскресенье'), (8, 'Праздник');

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using DevExpress.Xpf.Mvvm;
 using Entities.DeviceOriented;
 using GalaSoft.MvvmLight.Threading;
@@ -22,13 +23,14 @@ namespace JALTEVIK.ViewModels
             ChannelModel = channelModel;
             _repositoryManager = repositoryManager;
             ChannelModel.PropertyChanged += (sender, e) => DispatcherHelper.CheckBeginInvokeOnUI(() => RaisePropertyChanged(e.PropertyName));
-            // The stream view models come with the live view.
-            StreamViewModelCollection = new List<IStreamViewModel>();
         }
 
         public IChannel ChannelModel { get; private set; }
 
-        public IEnumerable<IStreamViewModel> StreamViewModelCollection { get; private set; }
+        public IEnumerable<IStreamViewModel> StreamViewModelCollection
+        {
+            get { return ChannelModel.Streams.Select(s => new StreamViewModel(ChannelModel, s)).ToList(); }
+        }
 
         public string Name
         {

@@ -1,4 +1,3 @@
-using JALTEVIK.BusinessLogic.Providers;
 using JALTEVIK.ViewModels.Security.Interface;
 using JALTEVIK.ViewModels.SystemTab.Interface;
 using JALTEVIK.ViewModels.Archive.Interface;

@@ -100,6 +100,46 @@ namespace JALTEVIK.ViewModels
             get { return ResourceManager.GetString("MessageBox_Caption_AddDeviceExist", Culture); }
         }
 
+        public static string MessageBox_CaptionWarning
+        {
+            get { return ResourceManager.GetString("MessageBox_CaptionWarning", Culture); }
+        }
+
+        public static string DownloadArchive_HasIntersectFragments
+        {
+            get { return ResourceManager.GetString("DownloadArchive_HasIntersectFragments", Culture); }
+        }
+
+        public static string DownloadArchiveFragment_ValidDate
+        {
+            get { return ResourceManager.GetString("DownloadArchiveFragment_ValidDate", Culture); }
+        }
+
+        public static string DownloadArchiveFragmentsVm_Header_Number
+        {
+            get { return ResourceManager.GetString("DownloadArchiveFragmentsVm_Header_Number", Culture); }
+        }
+
+        public static string DownloadArchiveFragmentsVm_Header_Date
+        {
+            get { return ResourceManager.GetString("DownloadArchiveFragmentsVm_Header_Date", Culture); }
+        }
+
+        public static string DownloadArchiveFragmentsVm_Header_Start
+        {
+            get { return ResourceManager.GetString("DownloadArchiveFragmentsVm_Header_Start", Culture); }
+        }
+
+        public static string DownloadArchiveFragmentsVm_Header_End
+        {
+            get { return ResourceManager.GetString("DownloadArchiveFragmentsVm_Header_End", Culture); }
+        }
+
+        public static string ExportBusyIndicatorDeviceArchiveTitle
+        {
+            get { return ResourceManager.GetString("ExportBusyIndicatorDeviceArchiveTitle", Culture); }
+        }
+
         public static string DeviceConfig_Saved
         {
             get { return ResourceManager.GetString("DeviceConfig_Saved", Culture); }
@@ -233,6 +273,21 @@ namespace JALTEVIK.ViewModels
         public static string RoleRequired
         {
             get { return ResourceManager.GetString("RoleRequired", Culture); }
+        }
+
+        public static string AlarmRuleActiveText
+        {
+            get { return ResourceManager.GetString("AlarmRuleActiveText", Culture); }
+        }
+
+        public static string AlarmRulePassiveText
+        {
+            get { return ResourceManager.GetString("AlarmRulePassiveText", Culture); }
+        }
+
+        public static string AlarmRulesCopyVm_Title
+        {
+            get { return ResourceManager.GetString("AlarmRulesCopyVm_Title", Culture); }
         }
     }
 }

@@ -129,7 +129,7 @@ namespace JALTEVIK.Controls.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Каждый фрагмент в отдельный файл.
+        ///   Looks up a localized string similar to Все фрагменты в одном файле.
         /// </summary>
         public static string DownloadArchivePageControl_ExportArchiveMode_OneFile {
             get {
@@ -138,7 +138,7 @@ namespace JALTEVIK.Controls.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Все фрагменты в одном файле.
+        ///   Looks up a localized string similar to Каждый фрагмент в отдельный файл.
         /// </summary>
         public static string DownloadArchivePageControl_ExportArchiveMode_Separate {
             get {
@@ -174,7 +174,7 @@ namespace JALTEVIK.Controls.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Окончание периода выше начала.
+        ///   Looks up a localized string similar to Окончание периода раньше начала.
         /// </summary>
         public static string ErrorPeriodMessage {
             get {

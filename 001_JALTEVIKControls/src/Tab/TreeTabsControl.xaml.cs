@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Mvvm.UI.Interactivity;
-using GUI;
 using GUI.Client;
 using GUI.UiCore;
 using JALTEVIK.Controls.Filter;
@@ -15,7 +14,6 @@ using JALTEVIK.ViewModels;
 using UserControl = System.Windows.Controls.UserControl;
 using System.Threading.Tasks;
 using System.Windows.Threading;
-using BusinessLogic;
 
 namespace JALTEVIK.Controls.Tab
 {

@@ -1,16 +1,9 @@
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Grid;
-using GUI;
 using GUI.Client;
 using GUI.CustomException;
 using GUI.UiCore;
-using JALTEVIK.Controls.Events;
-using JALTEVIK.Controls.Model;
 using JALTEVIK.Controls.Resources;
-using JALTEVIK.Controls.Search;
-using JALTEVIK.Controls.Tabs;
-using JALTEVIK.Controls.Tabs.Tab;
-using JALTEVIK.Controls.ViewModel;
 using JALTEVIK.Utils.Logger;
 using System;
 using System.Collections.Generic;

@@ -37,6 +37,7 @@ namespace JALTEVIK.ViewModels.AlarmRules
             Visibility = Visibility.Collapsed;
             AlarmRuleEventsVm = new AlarmRuleEventsVm(deviceTreeViewModel);
             _autoSaveHelper = new AutoSaveRuleHelper(ruleService, this, AlarmRuleEventsVm, Rules);
+            DeviceTreeViewModel.SelectedItems.CollectionChanged += (sender, e) => OnTreeDeviceSelectionChanged();
         }
 
         public void OnTreeDeviceSelectionChanged()
@@ -47,7 +48,7 @@ namespace JALTEVIK.ViewModels.AlarmRules
             if (NeedAutoSave() && _isInitalization)
             {
                 _autoSaveHelper.AddRule(_selectedObject);
-                AlarmRuleEventsVm.Initialization();
+                AlarmRuleEventsVm.Initialization(null);
             }
             // Reset before reading the tree, so an empty selection leaves no stale object and
             // AlarmRule is cleared below.

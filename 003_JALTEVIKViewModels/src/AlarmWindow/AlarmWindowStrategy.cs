@@ -117,7 +117,7 @@ namespace JALTEVIK.ViewModels.AlarmWindow
         public void Start()
         {
             if (_onActionEvent != null)
-                _onActionEvent(this, new AlarmWindowActionEventArgs());
+                _onActionEvent(this, new AlarmWindowActionEventArgs(null));
         }
 
         public void Stop()

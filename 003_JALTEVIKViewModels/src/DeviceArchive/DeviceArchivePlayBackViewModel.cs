@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using DevExpress.Xpf.Mvvm;
 using Entities.DeviceOriented;
 using NLog;
@@ -47,6 +48,13 @@ namespace JALTEVIK.ViewModels.DeviceArchive
             _deviceTreeViewModel = deviceTreeViewModel;
             _archiveSettings = archiveSettings;
             BusyIndicatorViewModel = busyIndicatorViewModel;
+            // The recordings the devices keep for the channels selected in the tree.
+            _deviceTreeViewModel.SelectedItems.CollectionChanged += (sender, e) =>
+            {
+                _recordsList = _deviceTreeViewModel.SelectedItems.OfType<IChannelViewModel>()
+                    .SelectMany(ch => PlayBackDeviceRecord.Find(ch.ChannelModel, DateTime.MinValue, DateTime.MaxValue)).ToList();
+                RaisePropertyChanged("RecordsList");
+            };
         }
 
         public IDeviceTreeViewModel DeviceTreeViewModel
@@ -253,12 +261,12 @@ namespace JALTEVIK.ViewModels.DeviceArchive
         }
 
         /// <summary>
-        /// The bound property checks only the slow condition, which includes "playing and not
-        /// paused", and it is raised after each state change.
+        /// True while the speed can go either way ("playing and not paused" included); raised
+        /// after each state change.
         /// </summary>
         public bool CanExecuteScalePlaybackSpeed
         {
-            get { return CanExecuteSlowPlayBack(); }
+            get { return CanExecuteSlowPlayBack() || CanExecuteFastPlayBack(); }
         }
 
         private void SlowPlayBack()

@@ -13,7 +13,6 @@ using JALTEVIK.BusinessLogic.SystemMaintenance;
 using JALTEVIK.BusinessLogic.SystemMaintenance.Enums;
 using JALTEVIK.BusinessLogic.SystemMaintenance.Interfaces;
 using JALTEVIK.ViewModels.Security.Interface;
-using JALTEVIK.ViewModels.Settings.Interface;
 using JALTEVIK.ViewModels.SystemLog;
 using System.Windows.Threading;
 using System.Windows;

@@ -22,6 +22,7 @@ namespace JALTEVIK.BusinessLogic.Archive
         private readonly ISystemPerimeter _systemPerimeter;
         private readonly RecordFileRepository _recordFileRepository = new RecordFileRepository();
         private readonly Dictionary<long, Recording> _recordings = new Dictionary<long, Recording>();
+        private readonly HashSet<long> _manualChannelIds = new HashSet<long>();
         private readonly object _lock = new object();
         private readonly Timer _timer;
 
@@ -42,6 +43,25 @@ namespace JALTEVIK.BusinessLogic.Archive
             {
                 return _recordings.ContainsKey(channelId);
             }
+        }
+
+        /// <summary>Records the channel, whatever the plan says, until StopManualRecord.</summary>
+        public void StartManualRecord(long channelId)
+        {
+            lock (_lock)
+            {
+                _manualChannelIds.Add(channelId);
+            }
+            Check();
+        }
+
+        public void StopManualRecord(long channelId)
+        {
+            lock (_lock)
+            {
+                _manualChannelIds.Remove(channelId);
+            }
+            Check();
         }
 
         public void Dispose()
@@ -65,7 +85,8 @@ namespace JALTEVIK.BusinessLogic.Archive
                 var channels = _systemPerimeter.DeviceCollection.ToList().SelectMany(d => d.Channels).OfType<Channel>().ToList();
                 foreach (var channel in channels)
                 {
-                    var record = channel.CoupledDevice.Status == DeviceStatuses.Connected && _recordPlanner.IsRecordTime(channel.Id, now);
+                    var record = channel.CoupledDevice.Status == DeviceStatuses.Connected
+                        && (_manualChannelIds.Contains(channel.Id) || _recordPlanner.IsRecordTime(channel.Id, now));
                     if (record && !_recordings.ContainsKey(channel.Id) && Start(channel, now))
                     {
                         changes.Add(new ChannelRecordStatusChangedEventArgs(channel.Id, true));
@@ -73,7 +94,8 @@ namespace JALTEVIK.BusinessLogic.Archive
                 }
                 foreach (var channelId in _recordings.Keys.ToList())
                 {
-                    if (!channels.Any(c => c.Id == channelId && _recordPlanner.IsRecordTime(c.Id, now)) || _recordings[channelId].Ended)
+                    if (!channels.Any(c => c.Id == channelId && (_manualChannelIds.Contains(c.Id) || _recordPlanner.IsRecordTime(c.Id, now)))
+                        || _recordings[channelId].Ended)
                     {
                         Stop(channelId);
                         changes.Add(new ChannelRecordStatusChangedEventArgs(channelId, false));

@@ -174,6 +174,14 @@ namespace JALTEVIK.BusinessLogic.Repository
             }
         }
 
+        /// <summary>The paths of the channel's files recorded between from and to, oldest first.</summary>
+        public List<string> GetPaths(long channelId, System.DateTime from, System.DateTime to)
+        {
+            using (var db = new JalteVikEntities())
+                return db.record_file.Where(f => f.channel_id == channelId && f.start_record < to && (f.stop_record == null || f.stop_record > from))
+                    .OrderBy(f => f.start_record).Select(f => f.path).ToList();
+        }
+
         public void SetStop(long recordFileId, System.DateTime stop)
         {
             using (var db = new JalteVikEntities())

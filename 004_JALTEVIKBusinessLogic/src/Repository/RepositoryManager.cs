@@ -14,6 +14,7 @@ namespace JALTEVIK.BusinessLogic.Repository
             ArchiveSettingsRepository = new ArchiveSettingsRepository();
             RecordFolderRepository = new RecordFolderRepository();
             RecordFileRepository = new RecordFileRepository();
+            AlarmWindowSettingsRepository = new RuleService.AlarmWindowSettingsRepository();
         }
 
         public ISystemLogSettingRepository SystemLogSettingRepository { get; private set; }
@@ -24,5 +25,6 @@ namespace JALTEVIK.BusinessLogic.Repository
         public IArchiveSettingsRepository ArchiveSettingsRepository { get; private set; }
         public IRecordFolderRepository RecordFolderRepository { get; private set; }
         public IRecordFileRepository RecordFileRepository { get; private set; }
+        public IAlarmWindowSettingsRepository AlarmWindowSettingsRepository { get; private set; }
     }
 }

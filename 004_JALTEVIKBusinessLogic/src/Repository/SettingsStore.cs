@@ -11,6 +11,7 @@ namespace JALTEVIK.BusinessLogic.Repository
         public const long SystemLogNumberRecords = 2;
         public const long SessionLogNumberRecords = 3;
         public const long SessionLogSelectedTypes = 4;
+        public const long AlarmWindowSettings = 5;
 
         /// <summary>The stored value, or null when the key is not stored.</summary>
         public static string Get(long key)

@@ -25,9 +25,21 @@ namespace DevExpress.Xpf.Editors
         public object NewValue { get; private set; }
     }
 
-    public class EditValueChangingEventArgs : EventArgs
+    /// <summary>Raised (bubbling) before EditValue takes a new value.</summary>
+    public class EditValueChangingEventArgs : RoutedEventArgs
     {
+        public EditValueChangingEventArgs(object oldValue, object newValue)
+            : base(TextEdit.EditValueChangingEvent)
+        {
+            OldValue = oldValue;
+            NewValue = newValue;
+        }
+
+        public object OldValue { get; private set; }
+        public object NewValue { get; private set; }
     }
+
+    public delegate void EditValueChangingEventHandler(object sender, EditValueChangingEventArgs e);
 
     public delegate void EditValueChangedEventHandler(object sender, EditValueChangedEventArgs e);
 
@@ -42,6 +54,15 @@ namespace DevExpress.Xpf.Editors
 
         public event EditValueChangedEventHandler EditValueChanged;
 
+        public static readonly RoutedEvent EditValueChangingEvent = EventManager.RegisterRoutedEvent(
+            "EditValueChanging", RoutingStrategy.Bubble, typeof(EditValueChangingEventHandler), typeof(TextEdit));
+
+        public event EditValueChangingEventHandler EditValueChanging
+        {
+            add { AddHandler(EditValueChangingEvent, value); }
+            remove { RemoveHandler(EditValueChangingEvent, value); }
+        }
+
         /// <summary>A TimeSpan or DateTime is shown through the mask; typing a text that fits the mask gives a DateTime.</summary>
         public object EditValue
         {
@@ -51,6 +72,7 @@ namespace DevExpress.Xpf.Editors
                 if (Equals(_editValue, value))
                     return;
                 var oldValue = _editValue;
+                RaiseEvent(new EditValueChangingEventArgs(oldValue, value));
                 _editValue = value;
                 _isSettingText = true;
                 Text = Format(value);

@@ -5,11 +5,6 @@ using JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder;
 using JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder.BuilderEventArgs;
 using JALTEVIK.Controls.Resources;
 using Entities.DeviceOriented;
-using JALTEVIK.EntitiesInterfaces.Battery.BatteryPackArchive;
-using JALTEVIK.EntitiesInterfaces.DeviceOriented.FragementFilter;
-using JALTEVIK.EntitiesInterfaces.DeviceOriented.Stop;
-using JALTEVIK.EntitiesInterfaces.Frame.FrameFilter;
-using JALTEVIK.ExcelExporter;
 using JALTEVIK.ViewModels.Controls.Utils;
 using JALTEVIK.ViewModels.Controls.Utils.DownloadedFileObservable;
 
@@ -54,8 +49,8 @@ namespace JALTEVIK.Controls.TabControl.TabCommandControls
         }
 
         /// <summary>
-        /// The closing report uses the constructor without counts. A failed export gets one generic
-        /// message rather than the detailed error.
+        /// The closing report uses the constructor without counts. A failed export gets the
+        /// generic message with its first error.
         /// </summary>
         private void OnFinish(object sender, ArchivePackFinishEventArgs arg)
         {
@@ -65,24 +60,27 @@ namespace JALTEVIK.Controls.TabControl.TabCommandControls
 
             if (arg.HasError) 
             {
-                // Dispatcher.Invoke runs the message box on the UI thread and blocks this handler
-                // until the box is closed.
-                Application.Current.Dispatcher.Invoke(new Action(() =>
-                    {
-                        MessageBox.Show(ExceptionResource.ErrorExport);
-                    }));
+                ShowMessage(string.Format(ExceptionResource.ErrorExport, arg.Message));
             }
             RaiseFinishExport();
         }
 
         /// <summary>
-        /// Only shows the message; it neither reports progress nor raises RaiseFinishExport.
+        /// The export did not start: shows the message and ends it.
         /// </summary>
         private void OnError(object sender, ArchivePackErrorEventArgs arg)
         {
+            ShowMessage(arg.Message);
+            RaiseFinishExport();
+        }
+
+        // Dispatcher.Invoke runs the message box on the UI thread and blocks this handler until
+        // the box is closed.
+        private static void ShowMessage(string message)
+        {
             Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
-                    MessageBox.Show(arg.Message);
+                    System.Windows.MessageBox.Show(message);
                 }));
         }
 
@@ -101,13 +99,11 @@ namespace JALTEVIK.Controls.TabControl.TabCommandControls
         
 
         /// <summary>
-        /// RaiseFinishExport runs here at once, without waiting for the stop to complete. It runs
-        /// again in OnFinish if the director reports finishing.
+        /// Returns at once; the director then finishes the export, and OnFinish ends it.
         /// </summary>
         public void Stop()
         {
             Director.ExportStopAsync();
-            RaiseFinishExport();
         }
     }
 }

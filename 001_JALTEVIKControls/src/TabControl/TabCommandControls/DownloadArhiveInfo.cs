@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using JALTEVIK.BusinessLogic.Archive;
+using ArchivePackBuilder = JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder;
 using GUI.UiCore;
 
 namespace JALTEVIK.Controls.TabControl.TabCommandControls

@@ -124,8 +124,7 @@ namespace JALTEVIK.ViewModels.Controls.DownloadArchive
             // by the next step.
             if (HasIntersectFragments(fragments))
             {
-                if (MessageBox.Show(Resources.DownloadArchive_HasIntersectFragments,
-                        Resources.MessageBox_CaptionWarning, MessageBoxButton.YesNo) != MessageBoxResult.Yes)
+                if (!ConfirmIntersectFragments())
                 {
                     return;
                 }
@@ -158,6 +157,16 @@ namespace JALTEVIK.ViewModels.Controls.DownloadArchive
                         ExportArchiveMode,
                         fragments));
             }
+        }
+
+        /// <summary>
+        /// Спросить, объединить ли пересекающиеся фрагменты (MessageBox в своем методе: Export
+        /// работает и там, где нет WPF)
+        /// </summary>
+        private static bool ConfirmIntersectFragments()
+        {
+            return MessageBox.Show(Resources.DownloadArchive_HasIntersectFragments,
+                Resources.MessageBox_CaptionWarning, MessageBoxButton.YesNo) == MessageBoxResult.Yes;
         }
 
         /// <summary>

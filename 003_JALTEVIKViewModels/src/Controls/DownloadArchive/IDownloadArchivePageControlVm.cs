@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using JALTEVIK.BusinessLogic.Archive;
+using ArchivePackBuilder = JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder;
 using Entities.DeviceOriented;
 using DevExpress.Xpf.Mvvm;
 

@@ -59,6 +59,8 @@ namespace JALTEVIK.BusinessLogic.Archive.Interfaces
     {
         event EventHandler<ChannelRecordStatusChangedEventArgs> ChannelRecordStatusChanged;
         bool IsRecording(long channelId);
+        void StartManualRecord(long channelId);
+        void StopManualRecord(long channelId);
     }
 
     public class ChannelRecordStatusChangedEventArgs : EventArgs

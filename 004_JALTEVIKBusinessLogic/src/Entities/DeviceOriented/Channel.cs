@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
+using System.IO;
+using System.Linq;
 
 namespace Entities.DeviceOriented
 {
@@ -48,6 +51,48 @@ namespace Entities.DeviceOriented
                 _status = value;
                 RaisePropertyChanged("Status");
             }
+        }
+
+        /// <summary>
+        /// Every device of the program's protocol answers the month query.
+        /// </summary>
+        public bool IsQuickMonthQueryCheckRecordsSupported
+        {
+            get { return true; }
+        }
+
+        /// <summary>
+        /// Asked on a session of its own: "MONTH number year month", answered by "DAYS d,d,..."; none
+        /// when the device cannot be reached.
+        /// </summary>
+        public IEnumerable<byte> QuickMonthQueryCheckRecords(DateTime month)
+        {
+            var connection = DeviceConnection.Open(CoupledDevice);
+            if (connection == null)
+                return new byte[0];
+            using (connection)
+            {
+                try
+                {
+                    connection.Send("MONTH", Number.ToString(CultureInfo.InvariantCulture), month.Year.ToString(CultureInfo.InvariantCulture), month.Month.ToString(CultureInfo.InvariantCulture));
+                    var fields = connection.Receive();
+                    if (fields != null && fields[0] == "DAYS" && fields.Length > 1 && fields[1].Length > 0)
+                        return fields[1].Split(',').Select(day => byte.Parse(day, CultureInfo.InvariantCulture)).ToList();
+                }
+                catch (IOException)
+                {
+                }
+            }
+            return new byte[0];
+        }
+
+        public IEnumerable<byte> SlowMonthQueryCheckRecords(DateTime month)
+        {
+            var first = new DateTime(month.Year, month.Month, 1);
+            var records = PlayBackDeviceRecord.Find(this, first, first.AddMonths(1));
+            return Enumerable.Range(1, DateTime.DaysInMonth(month.Year, month.Month))
+                .Where(day => records.Any(r => r.NetRecordFileInfo.StartTime < first.AddDays(day) && r.NetRecordFileInfo.EndTime > first.AddDays(day - 1)))
+                .Select(day => (byte)day).ToList();
         }
 
         public event EventHandler OnChannelInitialized;

@@ -25,6 +25,34 @@ namespace Entities.DeviceOriented
             _writer = new StreamWriter(stream, new UTF8Encoding(false)) { AutoFlush = true, NewLine = "\n" };
         }
 
+        /// <summary>
+        /// A session of its own with the device, logged in and past the channel report; null when
+        /// the device cannot be reached or refuses the login.
+        /// </summary>
+        internal static DeviceConnection Open(IDevice device)
+        {
+            DeviceConnection connection = null;
+            try
+            {
+                connection = new DeviceConnection(device.IP, device.Port);
+                connection.Send("LOGIN", device.UserName ?? string.Empty, device.Password ?? string.Empty);
+                var fields = connection.Receive();
+                if (fields != null && fields[0] == "OK")
+                {
+                    while (fields != null && fields[0] != "END")
+                        fields = connection.Receive();
+                    if (fields != null)
+                        return connection;
+                }
+            }
+            catch (Exception e) when (e is IOException || e is SocketException)
+            {
+            }
+            if (connection != null)
+                connection.Dispose();
+            return null;
+        }
+
         internal void Send(params string[] fields)
         {
             _writer.WriteLine(string.Join("\t", fields));

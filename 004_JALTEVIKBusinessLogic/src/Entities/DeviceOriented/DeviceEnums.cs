@@ -45,7 +45,8 @@ namespace Entities.DeviceOriented
     public enum AlarmEventTypes
     {
         AlarmInput,
-        MotionDetection
+        MotionDetection,
+        External
     }
 
     public static class StreamTypesExtensions

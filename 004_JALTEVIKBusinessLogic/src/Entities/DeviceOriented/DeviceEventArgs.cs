@@ -62,4 +62,20 @@ namespace Entities.DeviceOriented
         public IDevice Device { get; private set; }
         public int AlarmInputNumber { get; private set; }
     }
+
+    /// <summary>
+    /// An alarm an integration client sends for one of its external rules.
+    /// </summary>
+    public class ExternalClientAlarmEventArgs : AlarmEventArgs
+    {
+        public ExternalClientAlarmEventArgs(Guid alarmRuleGuid, string source, bool isActive)
+            : base(AlarmEventTypes.External, isActive)
+        {
+            AlarmRuleGuid = alarmRuleGuid;
+            Source = source;
+        }
+
+        public Guid AlarmRuleGuid { get; private set; }
+        public string Source { get; private set; }
+    }
 }

@@ -23,5 +23,16 @@ namespace Entities.DeviceOriented
         bool IsInitialized { get; }
 
         event EventHandler OnChannelInitialized;
+
+        /// <summary>
+        /// The device answers the month query itself (QuickMonthQueryCheckRecords).
+        /// </summary>
+        bool IsQuickMonthQueryCheckRecordsSupported { get; }
+
+        /// <summary>The days of the month (1..31) that hold recordings of the channel on its device.</summary>
+        IEnumerable<byte> QuickMonthQueryCheckRecords(DateTime month);
+
+        /// <summary>The same days, found from the recordings the device lists for the month.</summary>
+        IEnumerable<byte> SlowMonthQueryCheckRecords(DateTime month);
     }
 }

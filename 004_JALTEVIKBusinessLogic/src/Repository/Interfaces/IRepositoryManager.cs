@@ -68,6 +68,14 @@ namespace JALTEVIK.BusinessLogic.Repository.Interfaces
         void Delete(IEnumerable<long> ids);
     }
 
+    public interface IAlarmWindowSettingsRepository
+    {
+        /// <summary>The stored settings, or null when none are stored.</summary>
+        RuleService.IAlarmWindowSettings Load();
+        /// <summary>Stores the settings; IsSavedOk tells whether that succeeded.</summary>
+        void Save(RuleService.IAlarmWindowSettings settings);
+    }
+
     /// <summary>
     /// The repositories the screens read and write through.
     /// </summary>
@@ -81,5 +89,6 @@ namespace JALTEVIK.BusinessLogic.Repository.Interfaces
         IArchiveSettingsRepository ArchiveSettingsRepository { get; }
         IRecordFolderRepository RecordFolderRepository { get; }
         IRecordFileRepository RecordFileRepository { get; }
+        IAlarmWindowSettingsRepository AlarmWindowSettingsRepository { get; }
     }
 }

@@ -24,6 +24,18 @@ namespace Entities.DeviceOriented.Fakes
         public IEnumerable<IStream> Streams { get; private set; }
         public bool IsInitialized { get; private set; }
 
+        public bool IsQuickMonthQueryCheckRecordsSupported { get; private set; }
+
+        public IEnumerable<byte> QuickMonthQueryCheckRecords(DateTime month)
+        {
+            return new byte[0];
+        }
+
+        public IEnumerable<byte> SlowMonthQueryCheckRecords(DateTime month)
+        {
+            return new byte[0];
+        }
+
         public event EventHandler OnChannelInitialized;
         public event PropertyChangedEventHandler PropertyChanged;
     }

@@ -1,0 +1,223 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Globalization;
+using System.Windows.Data;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using JALTEVIK.BusinessLogic;
+using JALTEVIK.BusinessLogic.Archive;
+using JALTEVIK.BusinessLogic.Archive.Interfaces;
+using JALTEVIK.BusinessLogic.Helpers;
+using JALTEVIK.ViewModels;
+using JALTEVIK.ViewModels.AlarmRules;
+using JALTEVIK.ViewModels.Archive;
+using JALTEVIK.ViewModels.Archive.Interface;
+using JALTEVIK.ViewModels.DeviceConfig;
+using JALTEVIK.ViewModels.Surveillance;
+using JALTEVIK.ViewModels.SystemLog;
+
+namespace JALTEVIK.Views
+{
+    /// <summary>What the screens' controls hand to their view models beyond bindings.</summary>
+    public partial class Screens : ResourceDictionary
+    {
+        public Screens()
+        {
+            InitializeComponent();
+        }
+
+        private static object ViewModel(object sender)
+        {
+            return ((FrameworkElement)sender).DataContext;
+        }
+
+        // A tree's selected device or channel is the view model's SelectedItems.
+        private void OnTreeSelectionChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            var tree = ViewModel(sender) as IDeviceTreeViewModel;
+            var config = ViewModel(sender) as IDeviceConfigViewModel;
+            var items = tree != null ? tree.SelectedItems : config.SelectedItems ?? (config.SelectedItems = new ObservableCollection<object>());
+            items.Clear();
+            if (e.NewValue != null)
+                items.Add(e.NewValue);
+            if (config != null)
+                config.SelectedItem = e.NewValue as IDeviceViewModel;
+        }
+
+        private void OnSearchSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var addDevice = (IAddDeviceViewModel)ViewModel(sender);
+            addDevice.SelectedAutoSearchItems = ((ListView)sender).SelectedItems;
+            addDevice.FillManualAddparameters();
+        }
+
+        private void OnGroupSelectionChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            ChannelGroupTreeViewModel.Instance.SelectedItem = e.NewValue;
+            ((AddDeviceViewModel)ViewModel(sender)).SetSelectedGroupTreeItemCommand.Execute(e.NewValue);
+        }
+
+        private void OnCopyModeToAll(object sender, RoutedEventArgs e)
+        {
+            var recordModes = (IRecordModesViewModel)ViewModel(sender);
+            if (recordModes.SelectedChannelViewModel != null)
+                recordModes.CopyModeToAllChannels();
+        }
+
+        private void OnDayFocused(object sender, RoutedEventArgs e)
+        {
+            var schedules = (ISchedulesViewModel)((FrameworkElement)sender).Tag;
+            schedules.SelectedDailySchedule = (IDailySchedule)ViewModel(sender);
+        }
+
+        private void OnIntervalSelected(object sender, SelectionChangedEventArgs e)
+        {
+            var schedules = (ISchedulesViewModel)((FrameworkElement)sender).Tag;
+            schedules.SelectedDailySchedule = (IDailySchedule)ViewModel(sender);
+            schedules.SelectedScheduleInterval = ((ListBox)sender).SelectedItem as IScheduleInterval;
+        }
+
+        private void OnCopyDay(object sender, RoutedEventArgs e)
+        {
+            var copy = new SchedulesCopyViewModel((ISchedulesViewModel)ViewModel(sender));
+            copy.Initialization();
+            var window = Dialogs.Window(copy, "Копирование расписания дня");
+            copy.OnApply += (s, a) => window.Close();
+            window.ShowDialog();
+        }
+
+        private void OnAddRecordFolder(object sender, RoutedEventArgs e)
+        {
+            var path = Dialogs.BrowseFolder();
+            if (path == null)
+                return;
+            long quota;
+            if (!long.TryParse(Dialogs.AskName("Квота папки, ГБ", "10"), out quota))
+                return;
+            var archive = (VideoArchiveViewModel)ViewModel(sender);
+            var drive = path.Substring(0, 1);
+            if (!archive.DrivesSpaces.ContainsKey(drive))
+                archive.DrivesSpaces.Add(drive, new DriveSpace { FreeSpace = DriveHelper.GetFreeSpaceOnDrive(path) });
+            var folder = new RecordFolderViewModel(archive, new RecordFolder { Path = path }, archive.DrivesSpaces[drive]) { ArchiveSpaceInGb = quota };
+            archive.RecordFoldersViewModels.Add(folder);
+            archive.SaveRecordFolder(folder);
+        }
+
+        private void OnDeleteRecordFolder(object sender, RoutedEventArgs e)
+        {
+            var archive = (VideoArchiveViewModel)ViewModel(sender);
+            var folder = archive.DefaultRecordFolderViewModel;
+            if (folder != null && Dialogs.Confirm("Удалить папку записи " + folder.Path + "?"))
+                archive.DeleteRecordFolder(folder, Dialogs.Confirm("Удалить и файлы записи на диске?"));
+        }
+
+        private void OnExportRemovedFiles(object sender, RoutedEventArgs e)
+        {
+            var path = Dialogs.SaveFile("Текст|*.txt");
+            if (path != null)
+                ((IRecordFilesVerifierViewModel)ViewModel(sender)).ExportRemovedFileNames(path);
+        }
+
+        private void OnExportSystemLog(object sender, RoutedEventArgs e)
+        {
+            var log = (SystemLogVm)ViewModel(sender);
+            var path = Dialogs.SaveFile("CSV|*.csv");
+            if (path != null && !log.ExportSystemLog(path, log.SearchResults.Cast<object>()))
+                Dialogs.Message("Не удалось сохранить журнал.");
+        }
+
+        private void OnSaveGridAs(object sender, RoutedEventArgs e)
+        {
+            var surveillance = (ISurveillanceViewModel)ViewModel(sender);
+            var name = Dialogs.AskName("Имя раскладки", surveillance.CurrentSurveillanceGrid.Name);
+            if (!string.IsNullOrWhiteSpace(name) && surveillance.SaveAsSurveillanceGridCommand.CanExecute(name))
+                surveillance.SaveAsSurveillanceGridCommand.Execute(name);
+        }
+
+        // The tree's selected channel goes to the first free cell; the scheme grows when the grid is full.
+        private void OnAddChannelToGrid(object sender, RoutedEventArgs e)
+        {
+            var surveillance = (ISurveillanceViewModel)ViewModel(sender);
+            var channel = surveillance.DeviceTreeViewModel.SelectedItems.OfType<IChannelViewModel>().FirstOrDefault();
+            if (channel == null)
+                return;
+            var position = surveillance.GetFirstFreePosition();
+            try
+            {
+                surveillance.CheckChangeNextSheme(true, position);
+            }
+            catch (OverflowException)
+            {
+                Dialogs.Message("Все ячейки заняты.");
+                return;
+            }
+            surveillance.AddSurveillanceCell(new SurveillanceCell(position, channel.ChannelModel));
+        }
+
+        private void OnCellExpand(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            var surveillance = (ISurveillanceViewModel)ViewModel(sender);
+            surveillance.ExpandedSurveillanceCellViewModel = surveillance.SelectedSurveillanceCellViewModel;
+        }
+
+        private void OnCellCollapse(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            ((ISurveillanceViewModel)ViewModel(sender)).ExpandedSurveillanceCellViewModel = null;
+        }
+
+        private void OnCellRecord(object sender, RoutedEventArgs e)
+        {
+            var cell = (ISurveillanceCellViewModel)ViewModel(sender);
+            if (cell.IsRecorded)
+                cell.StopRecord();
+            else
+                cell.StartRecord();
+        }
+
+        private void OnCellClose(object sender, RoutedEventArgs e)
+        {
+            ((ISurveillanceCellViewModel)ViewModel(sender)).Close();
+        }
+
+        private void OnRulesSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var rules = (IAlarmRulesVm)ViewModel(sender);
+            rules.SelectedRules.Clear();
+            foreach (IAlarmRuleVm rule in ((DataGrid)sender).SelectedItems)
+                rules.SelectedRules.Add(rule);
+        }
+
+        private void OnCopyRulesSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var copy = (IAlarmRulesCopyVm)ViewModel(sender);
+            copy.SelectedRules.Clear();
+            foreach (IAlarmRuleVm rule in ((ListBox)sender).SelectedItems)
+                copy.SelectedRules.Add(rule);
+        }
+
+        // The tree node chosen as the rule's source.
+        private void OnRuleSourceSelected(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            var edit = (AlarmRuleEditVm)ViewModel(sender);
+            edit.DeviceTreeViewModel.SelectedItems.Clear();
+            if (e.NewValue != null)
+                edit.DeviceTreeViewModel.SelectedItems.Add(e.NewValue);
+            edit.OnTreeDeviceSelectionChanged();
+        }
+    }
+
+    /// <summary>An enum property shown as radio buttons: true when it has the value named by the parameter.</summary>
+    public class EnumIsConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value != null && value.ToString() == (string)parameter;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return true.Equals(value) ? Enum.Parse(targetType, (string)parameter) : Binding.DoNothing;
+        }
+    }
+}
