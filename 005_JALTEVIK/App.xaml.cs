@@ -56,7 +56,11 @@ namespace JALTEVIK
             int port;
             if (int.TryParse(ConfigurationManager.AppSettings["DeviceSearchPort"], out port))
                 ApplicationSettings.DeviceSearchPort = port;
+            bool integration;
+            if (bool.TryParse(ConfigurationManager.AppSettings["EnableIntegration"], out integration))
+                ApplicationSettings.EnableIntegration = integration;
             JalteVikDatabase.CreateIfMissing(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "JalteVik.db"));
+            MarkSession(true);
 
             Register();
             ServiceLocator.SetLocatorProvider(() => Locator.Instance);
@@ -107,6 +111,9 @@ namespace JALTEVIK
             {
                 var users = new UsersViewModel(_ioc.GetInstance<IUsersRepository>());
                 users.UserDeleting += (sender, args) => users.DeleteCanceled = !Dialogs.Confirm("Удалить пользователя?");
+                users.UserCreated += (sender, args) => Dialogs.Message("Пользователь создан.");
+                users.UserUpdated += (sender, args) => Dialogs.Message("Пользователь сохранён.");
+                users.PasswordChanged += (sender, args) => Dialogs.Message("Пароль изменён.");
                 return users;
             });
             _ioc.Register<IAddDeviceViewModel>(() =>
@@ -152,8 +159,7 @@ namespace JALTEVIK
             _ioc.Register<IDownloadArchivePageControlVm>(() => new DownloadArchivePageControlVm(_ioc.GetInstance<ISystemPerimeter>(),
                 _ioc.GetInstance<IRepositoryManager>(), _ioc.GetInstance<ISystemLog>(), new DownloadArchiveFragmentsVm()));
             _ioc.Register<IAlarmWindowVm, AlarmWindowVm>();
-
-            RegisterPending();
+            _ioc.Register<IMainWindowViewModel, MainWindowViewModel>();
         }
 
         /// <summary>
@@ -169,7 +175,6 @@ namespace JALTEVIK
             // The alarms reach the alarm window through the rule service (the window stays hidden until one comes).
             new AlarmWindow(_ioc.GetInstance<IAlarmWindowVm>());
             _ioc.GetInstance<SystemLogCleaner>().Start(_ioc.GetInstance<IRepositoryManager>().SystemLogSettingRepository.Load().KeepingDay);
-            StartPending();
         }
 
         private void ShowLogin()
@@ -189,9 +194,7 @@ namespace JALTEVIK
         {
             if (_mainWindow == null)
             {
-                CreateMainWindow(ref _mainWindow);
-                if (_mainWindow == null)
-                    return;
+                _mainWindow = new MainWindow(_ioc.GetInstance<IMainWindowViewModel>());
                 _mainWindow.Closed += (sender, args) => Shutdown();
             }
             MainWindow = _mainWindow;
@@ -208,13 +211,22 @@ namespace JALTEVIK
         {
             ((IDisposable)_ioc.GetInstance<IRecordService>()).Dispose();
             _ioc.GetInstance<SystemLogCleaner>().Dispose();
+            MarkSession(false);
             base.OnExit(e);
         }
 
-        // ---- Parts whose types other issues are still writing (App.Pending.cs) ----
-        partial void RegisterPending();
-        partial void StartPending();
-        partial void CreateMainWindow(ref Window window);
+        /// <summary>session_info row 1 is the current session (the session log shows what came since its start).</summary>
+        private static void MarkSession(bool start)
+        {
+            using (var db = new JalteVikEntities())
+            {
+                var session = db.session_info.Find(1L);
+                if (start)
+                    session.start_time = DateTime.Now;
+                session.stop_time = start ? (DateTime?)null : DateTime.Now;
+                db.SaveChanges();
+            }
+        }
     }
 
     /// <summary>

@@ -8,6 +8,8 @@ using GUI.Client;
 using GUI.UiCore;
 using JALTEVIK.BusinessLogic;
 using JALTEVIK.BusinessLogic.Archive.Interfaces;
+using JALTEVIK.BusinessLogic.SystemMaintenance;
+using JALTEVIK.BusinessLogic.SystemMaintenance.Interfaces;
 using JALTEVIK.Controls.Filter;
 using JALTEVIK.Controls.MessageBox;
 using JALTEVIK.Controls.TabControl.TabCommandControls;
@@ -26,6 +28,7 @@ namespace JALTEVIK.Views
         private const int CellCount = 4;
         private readonly ObservableCollection<NodeViewData> _cells = new ObservableCollection<NodeViewData>(new NodeViewData[CellCount]);
         private readonly DownloadArhive _download = new DownloadArhive();
+        private readonly BlockService _blockService = (BlockService)ServiceLocator.Current.GetInstance<IBlockService>();
 
         public ArchivePlayerWindow()
         {
@@ -36,6 +39,8 @@ namespace JALTEVIK.Views
 
             var locator = ServiceLocator.Current;
             _download.Initialization(locator.GetInstance<ISystemPerimeter>(), locator.GetInstance<IArchiveSettings>());
+            // The program does not close while an export runs (MainWindowViewModel.OnWindowClosing).
+            _download.ExportFinished += (sender, e) => _blockService.IsBlocked = false;
             var export = locator.GetInstance<IDownloadArchivePageControlVm>();
             export.Initalization(true);
             export.OnExport += OnExport;
@@ -68,6 +73,7 @@ namespace JALTEVIK.Views
                 return;
             var format = new ExportFormatWindow { Owner = this };
             format.ShowDialog();
+            _blockService.IsBlocked = true;
             _download.Export(new DownloadArhiveInfoByFragment(e.Fragments, path, format.IsAvi, e.IdChannels, e.Mode));
         }
     }

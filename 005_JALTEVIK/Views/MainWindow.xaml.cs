@@ -37,6 +37,8 @@ namespace JALTEVIK.Views
 
             viewModel.OpenSurveillanceWindowRequest += (sender, e) => new SurveillanceWindow(e.SurveillanceViewModel, e.Properties).Show();
             viewModel.OpenArchivePlayerWindowRequest += (sender, e) => OpenArchivePlayer();
+            // An alarm brings the program forward.
+            ServiceLocator.Current.GetInstance<IAlarmWindowVm>().NewMessage += (sender, e) => viewModel.ActivateWindowOnEvent();
             viewModel.ActivateOnEvent += (sender, e) =>
             {
                 if (WindowState == WindowState.Minimized)

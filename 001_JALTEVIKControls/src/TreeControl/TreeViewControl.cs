@@ -171,8 +171,9 @@ namespace JALTEVIK.Controls.TreeControl
         private static void Raise(TreeViewEventHandler handler, object source)
         {
             var element = source as FrameworkElement;
-            if (handler != null && element != null)
-                handler(new TreeViewEventArgs(element.DataContext as NodeViewData));
+            var node = element == null ? null : element.DataContext as NodeViewData;
+            if (handler != null && node != null)
+                handler(new TreeViewEventArgs(node));
         }
 
         private static IEnumerable<NodeViewData> Flatten(IEnumerable<NodeViewData> nodes)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
 
 namespace JALTEVIK.Utils.Timers
@@ -14,6 +15,9 @@ namespace JALTEVIK.Utils.Timers
         private readonly bool _isRepeat;
         private readonly Timer _timer;
 
+        // A started action is kept here: its callers keep no reference, and an unreferenced Timer stops.
+        private static readonly HashSet<TimerAction> Started = new HashSet<TimerAction>();
+
         public TimerAction(int interval, Action action, bool isRepeat)
         {
             _interval = TimeSpan.FromSeconds(interval);
@@ -24,6 +28,8 @@ namespace JALTEVIK.Utils.Timers
 
         public void Start()
         {
+            lock (Started)
+                Started.Add(this);
             _timer.Change(_interval, Timeout.InfiniteTimeSpan);
         }
 
@@ -37,6 +43,9 @@ namespace JALTEVIK.Utils.Timers
             {
                 if (_isRepeat)
                     Start();
+                else
+                    lock (Started)
+                        Started.Remove(this);
             }
         }
     }
