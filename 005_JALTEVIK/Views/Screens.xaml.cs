@@ -58,6 +58,13 @@ namespace JALTEVIK.Views
             ((AddDeviceViewModel)ViewModel(sender)).SetSelectedGroupTreeItemCommand.Execute(e.NewValue);
         }
 
+        private void OnRemoveGroup(object sender, RoutedEventArgs e)
+        {
+            var selected = ChannelGroupTreeViewModel.Instance.SelectedItem;
+            if (selected != null)
+                ((AddDeviceViewModel)ViewModel(sender)).RemoveGropsCommand.Execute(new System.Collections.ArrayList { selected });
+        }
+
         private void OnCopyModeToAll(object sender, RoutedEventArgs e)
         {
             var recordModes = (IRecordModesViewModel)ViewModel(sender);
@@ -107,9 +114,21 @@ namespace JALTEVIK.Views
         private void OnDeleteRecordFolder(object sender, RoutedEventArgs e)
         {
             var archive = (VideoArchiveViewModel)ViewModel(sender);
-            var folder = archive.DefaultRecordFolderViewModel;
+            var folder = ((FrameworkElement)sender).Tag as IRecordFolderViewModel;
             if (folder != null && Dialogs.Confirm("Удалить папку записи " + folder.Path + "?"))
                 archive.DeleteRecordFolder(folder, Dialogs.Confirm("Удалить и файлы записи на диске?"));
+        }
+
+        // The channels picked in a folder wait there for another folder's relocation.
+        private void OnFolderChannelsSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var folder = ViewModel(sender) as IRecordFolderViewModel;
+            if (folder == null)
+                return;
+            foreach (IChannelViewModel channel in e.RemovedItems)
+                folder.SelectedChannelViewModels.Remove(channel);
+            foreach (IChannelViewModel channel in e.AddedItems)
+                folder.SelectedChannelViewModels.Add(channel);
         }
 
         private void OnExportRemovedFiles(object sender, RoutedEventArgs e)
