@@ -11,6 +11,7 @@ using JALTEVIK.BusinessLogic.Repository;
 using JALTEVIK.Controls.TabControl.TabCommandControls;
 using JALTEVIK.Tests.Data;
 using JALTEVIK.Tests.Devices;
+using JALTEVIK.ViewModels;
 using JALTEVIK.ViewModels.Controls.DownloadArchive;
 using JALTEVIK.ViewModels.Controls.Utils;
 using Xunit;
@@ -72,6 +73,21 @@ namespace JALTEVIK.Tests.Export
                 Site.Dispose();
                 Directory.Delete(Folder, true);
             }
+        }
+
+        [Fact]
+        public void AFragmentLyingInsideAnotherIsDroppedBeforeTheExportWithoutAQuestion()
+        {
+            var page = new DownloadArchivePageControlVm(null, null, null, new DownloadArchiveFragmentsVm());
+            page.SelectedChannel = new ChannelViewModel(new Entities.DeviceOriented.Fakes.FakeChannel(), null, null);
+            foreach (var hours in new[] { new[] { 10, 12 }, new[] { 10, 12 }, new[] { 13, 14 } })
+                page.DownloadArchiveFragmentsVm.Fragments.Add(new DownloadArchiveFragment { Date = DateTime.Today, Start = TimeSpan.FromHours(hours[0]), End = TimeSpan.FromHours(hours[1]) });
+            List<PackFragment> exported = null;
+            page.OnExport += (sender, e) => exported = e.Fragments;
+
+            page.ExportCommand.Execute(null);
+
+            Assert.Equal(new[] { "10:00:00-12:00:00", "13:00:00-14:00:00" }, exported.Select(f => f.Start + "-" + f.End));
         }
 
         [SqliteFact]
