@@ -37,7 +37,6 @@ namespace JALTEVIK.ViewModels.AlarmRules
             Visibility = Visibility.Collapsed;
             AlarmRuleEventsVm = new AlarmRuleEventsVm(deviceTreeViewModel);
             _autoSaveHelper = new AutoSaveRuleHelper(ruleService, this, AlarmRuleEventsVm, Rules);
-            DeviceTreeViewModel.SelectedItems.CollectionChanged += (sender, e) => OnTreeDeviceSelectionChanged();
         }
 
         public void OnTreeDeviceSelectionChanged()
