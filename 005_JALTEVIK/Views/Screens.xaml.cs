@@ -5,6 +5,7 @@ using System.Windows.Data;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 using JALTEVIK.BusinessLogic;
 using JALTEVIK.BusinessLogic.Archive;
 using JALTEVIK.BusinessLogic.Archive.Interfaces;
@@ -29,7 +30,8 @@ namespace JALTEVIK.Views
 
         private static object ViewModel(object sender)
         {
-            return ((FrameworkElement)sender).DataContext;
+            var element = sender as FrameworkElement;
+            return element == null ? null : element.DataContext;
         }
 
         // A tree's selected device or channel is the view model's SelectedItems.
@@ -50,6 +52,13 @@ namespace JALTEVIK.Views
             var addDevice = (IAddDeviceViewModel)ViewModel(sender);
             addDevice.SelectedAutoSearchItems = ((ListView)sender).SelectedItems;
             addDevice.FillManualAddparameters();
+        }
+
+        // An edited login or password enables the table's save.
+        private void OnPasswordEdited(object sender, DataGridCellEditEndingEventArgs e)
+        {
+            if (e.EditAction == DataGridEditAction.Commit)
+                ((IAddDeviceViewModel)ViewModel(sender)).IsPasswordGridModified = true;
         }
 
         private void OnGroupSelectionChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
@@ -146,12 +155,23 @@ namespace JALTEVIK.Views
                 Dialogs.Message("Не удалось сохранить журнал.");
         }
 
+        private void OnResetLogSettings(object sender, RoutedEventArgs e)
+        {
+            ((ISystemLogSettingVm)ViewModel(sender)).Reset();
+        }
+
         private void OnSaveGridAs(object sender, RoutedEventArgs e)
         {
             var surveillance = (ISurveillanceViewModel)ViewModel(sender);
-            var name = Dialogs.AskName("Имя раскладки", surveillance.CurrentSurveillanceGrid.Name);
+            var saveAs = new SaveAsViewModel { CellGridName = surveillance.CurrentSurveillanceGrid.Name };
+            var name = Dialogs.Window(saveAs, "Имя раскладки").ShowDialog() == true ? saveAs.CellGridName : null;
             if (!string.IsNullOrWhiteSpace(name) && surveillance.SaveAsSurveillanceGridCommand.CanExecute(name))
                 surveillance.SaveAsSurveillanceGridCommand.Execute(name);
+        }
+
+        private void OnNameAccepted(object sender, RoutedEventArgs e)
+        {
+            Window.GetWindow((DependencyObject)sender).DialogResult = true;
         }
 
         // The tree's selected channel goes to the first free cell; the scheme grows when the grid is full.
@@ -192,6 +212,18 @@ namespace JALTEVIK.Views
                 cell.StopRecord();
             else
                 cell.StartRecord();
+        }
+
+        // A cell's collapse request (a new scheme collapses all cells) brings the grid back.
+        private void OnCellLoaded(object sender, RoutedEventArgs e)
+        {
+            var cell = ViewModel(sender) as ISurveillanceCellViewModel;
+            var parent = (DependencyObject)sender;
+            while (parent != null && !(ViewModel(parent) is ISurveillanceViewModel))
+                parent = VisualTreeHelper.GetParent(parent);
+            var surveillance = ViewModel(parent) as ISurveillanceViewModel;
+            if (cell != null && surveillance != null)
+                cell.CollapseRequest += (s, a) => surveillance.ExpandedSurveillanceCellViewModel = null;
         }
 
         private void OnCellClose(object sender, RoutedEventArgs e)
