@@ -188,6 +188,8 @@ namespace JALTEVIK.ViewModels.Surveillance
                 StopRecord();
             if (_manualRecordControllerManager != null)
                 _manualRecordControllerManager.RecordStatusChanged -= OnRecordStatusChanged;
+            if (_channel != null)
+                _channel.OnChannelInitialized -= OnChannelInitialized;
             Raise(CloseRequest);
         }
 

@@ -67,8 +67,9 @@ namespace JALTEVIK.BusinessLogic
             get { return _gridScheme; }
             set
             {
+                if (_gridScheme != value)
+                    IsChanged = true;
                 _gridScheme = value;
-                IsChanged = true;
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using JALTEVIK.BusinessLogic.Repository;
 
@@ -23,17 +24,18 @@ namespace JALTEVIK.BusinessLogic
     }
 
     /// <summary>
-    /// Keeps a copy of each stored layout, so the grid on screen changes it only when saved.
+    /// Keeps a copy of each stored layout, so the grid on screen changes it only when saved; the
+    /// list of layouts reports its changes to the view, and a saved copy stays the same instance.
     /// </summary>
     public class SurveillanceGridManager : ISurveillanceGridManager
     {
         private readonly ISystemPerimeter _systemPerimeter;
-        private readonly List<ISurveillanceGrid> _gridCollection;
+        private readonly ObservableCollection<ISurveillanceGrid> _gridCollection;
 
         public SurveillanceGridManager(ISystemPerimeter systemPerimeter)
         {
             _systemPerimeter = systemPerimeter;
-            _gridCollection = SurveillanceGridStore.Load(false, _systemPerimeter);
+            _gridCollection = new ObservableCollection<ISurveillanceGrid>(SurveillanceGridStore.Load(false, _systemPerimeter));
         }
 
         public IEnumerable<ISurveillanceGrid> GridCollection
@@ -54,17 +56,23 @@ namespace JALTEVIK.BusinessLogic
         public void DeleteGrid(ISurveillanceGrid grid)
         {
             SurveillanceGridStore.Delete(grid.Id);
-            _gridCollection.RemoveAll(g => g.Id == grid.Id);
+            foreach (var saved in _gridCollection.Where(g => g.Id == grid.Id).ToList())
+                _gridCollection.Remove(saved);
             RaiseGridEvent(OnGridDeleted, grid);
         }
 
         public void UpdateGrid(ISurveillanceGrid grid)
         {
             SurveillanceGridStore.Update(grid);
-            var index = _gridCollection.FindIndex(g => g.Id == grid.Id);
-            if (index >= 0)
+            var saved = _gridCollection.FirstOrDefault(g => g.Id == grid.Id);
+            if (saved != null && saved != grid)
             {
-                _gridCollection[index] = (ISurveillanceGrid)grid.Clone();
+                saved.Name = grid.Name;
+                saved.GridScheme = grid.GridScheme;
+                foreach (var cell in saved.SurveillanceCellCollection.ToList())
+                    saved.RemoveCell(cell);
+                foreach (var cell in grid.SurveillanceCellCollection)
+                    saved.AddCell(cell);
             }
             RaiseGridEvent(OnGridSaved, grid);
         }

@@ -1,7 +1,10 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Entities.DeviceOriented;
+using GalaSoft.MvvmLight.Threading;
 using JALTEVIK.BusinessLogic;
 using JALTEVIK.BusinessLogic.Archive.ManualRecordController;
 using JALTEVIK.Data;
@@ -59,6 +62,25 @@ namespace JALTEVIK.Tests.Surveillance
                 Assert.True(archive.Recorder.IsRecording(channel.Id));
                 Assert.False(kept.SelectedMediaSource.MediaSource.IsPlaying);
             }
+        }
+
+        // A layout opened while its devices still connect and closed before they report: the
+        // closed cells must not start playing when the channel reports its streams later.
+        [Fact]
+        public void ACellClosedBeforeItsChannelReportsDoesNotPlayWhenItReports()
+        {
+            DispatcherHelper.Reset();
+            DispatcherHelper.Initialize();
+            var channel = new Channel(new Device("127.0.0.1", 1, "admin", "12345"), 0, "Камера");
+            var cell = new SurveillanceCellViewModel(new SurveillanceCell(0, channel), new VisibleFormatParameters(),
+                null, StreamTypes.Primary, null);
+
+            cell.Close();
+            typeof(Channel).GetMethod("Initialize", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(channel,
+                new object[] { ChannelStatuses.Connected, new List<IStream> { new Entities.DeviceOriented.Stream(StreamTypes.Primary) } });
+
+            Assert.True(channel.IsInitialized);
+            Assert.Null(cell.SelectedMediaSource);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Specialized;
 using System.Linq;
 using JALTEVIK.BusinessLogic;
 using JALTEVIK.BusinessLogic.Repository;
@@ -24,6 +25,8 @@ namespace JALTEVIK.Tests.Surveillance
                 grid.AddCell(new SurveillanceCell(0, channels[2]));
                 grid.AddCell(new SurveillanceCell(3, channels[0]));
                 var manager = new SurveillanceGridManager(site.Perimeter);
+                var listChanges = 0;
+                ((INotifyCollectionChanged)manager.GridCollection).CollectionChanged += (sender, e) => listChanges++;
 
                 manager.AddGrid(grid);
 
@@ -35,7 +38,17 @@ namespace JALTEVIK.Tests.Surveillance
                     stored.SurveillanceCellCollection.OrderBy(c => c.GridPosition).Select(c => c.Channel.Id));
                 Assert.Equal(new long[] { 0, 3 }, stored.SurveillanceCellCollection.Select(c => c.GridPosition).OrderBy(p => p));
 
+                // Overwriting keeps the listed copy the live view holds as its selection.
+                var listed = manager.GridCollection.Single();
+                grid.AddCell(new SurveillanceCell(1, channels[1]));
+                manager.UpdateGrid(grid);
+                Assert.Same(listed, manager.GridCollection.Single());
+                Assert.True(listed.IsEqual(grid));
+                Assert.True(new SurveillanceGridManager(site.Perimeter).GridCollection.Single().IsEqual(grid));
+
                 manager.DeleteGrid(grid);
+
+                Assert.Equal(2, listChanges);
 
                 Assert.Empty(manager.GridCollection);
                 Assert.Empty(new SurveillanceGridManager(site.Perimeter).GridCollection);

@@ -203,9 +203,9 @@ namespace JALTEVIK.ViewModels.AlarmWindow.AlarmWindowStrategy.ProcessingEventStr
                 }
             }
 
-            // The position reserved before the shift is reused so the new cell goes where the free
-            // slot was taken.
-            pos = pos == -1 ? surveillanceViewModel.GetFirstFreePosition() : pos;
+            // The free position is taken after the shift: a grown scheme gives the same one, a
+            // removed cell gives its place.
+            pos = surveillanceViewModel.GetFirstFreePosition();
             //Добавить новую видеоячейку слежения
             var sc = new SurveillanceCell(pos, channel);
             ISurveillanceCellViewModel survcvm = null;
