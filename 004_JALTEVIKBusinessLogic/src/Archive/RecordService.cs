@@ -23,6 +23,7 @@ namespace JALTEVIK.BusinessLogic.Archive
         private readonly RecordFileRepository _recordFileRepository = new RecordFileRepository();
         private readonly Dictionary<long, Recording> _recordings = new Dictionary<long, Recording>();
         private readonly HashSet<long> _manualChannelIds = new HashSet<long>();
+        private readonly List<long> _alarmChannelIds = new List<long>(); // a channel once for each alarm recording it
         private readonly object _lock = new object();
         private readonly Timer _timer;
 
@@ -64,6 +65,25 @@ namespace JALTEVIK.BusinessLogic.Archive
             Check();
         }
 
+        /// <summary>Records the channel for an alarm reaction until its StopAlarmRecord; the live view's manual stop leaves it.</summary>
+        public void StartAlarmRecord(long channelId)
+        {
+            lock (_lock)
+            {
+                _alarmChannelIds.Add(channelId);
+            }
+            Check();
+        }
+
+        public void StopAlarmRecord(long channelId)
+        {
+            lock (_lock)
+            {
+                _alarmChannelIds.Remove(channelId);
+            }
+            Check();
+        }
+
         public void Dispose()
         {
             _timer.Dispose();
@@ -86,7 +106,7 @@ namespace JALTEVIK.BusinessLogic.Archive
                 foreach (var channel in channels)
                 {
                     var record = channel.CoupledDevice.Status == DeviceStatuses.Connected
-                        && (_manualChannelIds.Contains(channel.Id) || _recordPlanner.IsRecordTime(channel.Id, now));
+                        && (_manualChannelIds.Contains(channel.Id) || _alarmChannelIds.Contains(channel.Id) || _recordPlanner.IsRecordTime(channel.Id, now));
                     if (record && !_recordings.ContainsKey(channel.Id) && Start(channel, now))
                     {
                         changes.Add(new ChannelRecordStatusChangedEventArgs(channel.Id, true));
@@ -94,7 +114,7 @@ namespace JALTEVIK.BusinessLogic.Archive
                 }
                 foreach (var channelId in _recordings.Keys.ToList())
                 {
-                    if (!channels.Any(c => c.Id == channelId && (_manualChannelIds.Contains(c.Id) || _recordPlanner.IsRecordTime(c.Id, now)))
+                    if (!channels.Any(c => c.Id == channelId && (_manualChannelIds.Contains(c.Id) || _alarmChannelIds.Contains(c.Id) || _recordPlanner.IsRecordTime(c.Id, now)))
                         || _recordings[channelId].Ended)
                     {
                         Stop(channelId);

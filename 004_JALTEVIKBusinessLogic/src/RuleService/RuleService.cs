@@ -188,9 +188,9 @@ namespace JALTEVIK.BusinessLogic.RuleService
         private void Record(long channelId, bool isActive, int duration)
         {
             if (isActive)
-                _recordService.StartManualRecord(channelId);
+                _recordService.StartAlarmRecord(channelId);
             else
-                Task.Delay(TimeSpan.FromSeconds(duration)).ContinueWith(t => _recordService.StopManualRecord(channelId));
+                Task.Delay(TimeSpan.FromSeconds(duration)).ContinueWith(t => _recordService.StopAlarmRecord(channelId));
         }
 
         private void OnPerimeterAlarm(object sender, AlarmEventArgs e)

@@ -23,7 +23,7 @@ namespace JALTEVIK.Tests.Surveillance
     public class SurveillanceCellTests
     {
         [SqliteFact]
-        public void ACellPlaysItsChannelRecordsItByHandAndClosingStopsBothUnlessTheRecordingIsKept()
+        public void ACellPlaysItsChannelRecordsItByHandAndClosingStopsBothUnlessTheRecordingIsKeptOrAnAlarmRecordsIt()
         {
             using (var archive = new RecordFolderTests.Archive())
             {
@@ -61,6 +61,13 @@ namespace JALTEVIK.Tests.Surveillance
 
                 Assert.True(archive.Recorder.IsRecording(channel.Id));
                 Assert.False(kept.SelectedMediaSource.MediaSource.IsPlaying);
+
+                // An alarm reaction's recording outlasts the cell's stop; it ends with the alarm.
+                archive.Recorder.StartAlarmRecord(channel.Id);
+                kept.StopRecord();
+                Assert.True(archive.Recorder.IsRecording(channel.Id));
+                archive.Recorder.StopAlarmRecord(channel.Id);
+                Assert.False(archive.Recorder.IsRecording(channel.Id));
             }
         }
 

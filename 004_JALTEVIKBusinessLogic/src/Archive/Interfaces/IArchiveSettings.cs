@@ -61,6 +61,8 @@ namespace JALTEVIK.BusinessLogic.Archive.Interfaces
         bool IsRecording(long channelId);
         void StartManualRecord(long channelId);
         void StopManualRecord(long channelId);
+        void StartAlarmRecord(long channelId);
+        void StopAlarmRecord(long channelId);
     }
 
     public class ChannelRecordStatusChangedEventArgs : EventArgs
