@@ -49,7 +49,7 @@ namespace JALTEVIK.ViewModels
 
         public DelegateCommand DeleteCommand
         {
-            get { return _deleteCommand ?? (_deleteCommand = new DelegateCommand(() => Raise(DeleteEvent, new AlarmRuleEventArgs(Selected.Rule.Id)), HasSelected)); }
+            get { return _deleteCommand ?? (_deleteCommand = new DelegateCommand(Delete, HasSelected)); }
         }
 
         public DelegateCommand SaveCommand
@@ -85,6 +85,16 @@ namespace JALTEVIK.ViewModels
                 _ruleService.SaveRule(ruleVm.Rule);
                 Raise(AlarmRuleStatusChangedEvent, new AlarmRuleEventArgs(ruleVm.Rule.Id, ruleVm.Status));
             }
+        }
+
+        // Удаление меняет и список, который редактор получает для проверки имён.
+        private void Delete()
+        {
+            var ruleVm = Selected;
+            _ruleService.DeleteRule(ruleVm.Rule);
+            Rules.Remove(ruleVm);
+            SelectedRules.Remove(ruleVm);
+            Raise(DeleteEvent, new AlarmRuleEventArgs(ruleVm.Rule.Id));
         }
 
         private void Copy(bool isSelectedAll)

@@ -16,6 +16,7 @@ namespace JALTEVIK.BusinessLogic.RuleService
         RecordeableRule GetRule(RuleType ruleType, long id);
         /// <summary>Stores a new rule or writes back a stored one with its reactions.</summary>
         void SaveRule(RecordeableRule rule);
+        void DeleteRule(RecordeableRule rule);
 
         /// <summary>The stored reaction rows.</summary>
         IEnumerable<rule_reaction_with_record> RuleReactions { get; }

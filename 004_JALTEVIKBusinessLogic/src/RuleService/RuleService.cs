@@ -128,6 +128,25 @@ namespace JALTEVIK.BusinessLogic.RuleService
             }
         }
 
+        /// <summary>Удаляет правило с его источником и реакциями.</summary>
+        public void DeleteRule(RecordeableRule rule)
+        {
+            using (var db = new JalteVikEntities())
+            {
+                var row = db.common_alarm_rule.Find(rule.Id);
+                db.alarm_input_rule.RemoveRange(row.alarm_input_rule.ToList());
+                db.motion_detection_rule.RemoveRange(row.motion_detection_rule.ToList());
+                db.alarm_external.RemoveRange(row.alarm_external.ToList());
+                db.rule_reaction_with_record.RemoveRange(row.rule_reaction_with_record.ToList());
+                db.common_alarm_rule.Remove(row);
+                db.SaveChanges();
+            }
+            lock (_lock)
+            {
+                Rules.Remove(rule);
+            }
+        }
+
         private List<RecordeableRule> Rules
         {
             get

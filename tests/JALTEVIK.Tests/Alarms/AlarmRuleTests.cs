@@ -35,7 +35,7 @@ namespace JALTEVIK.Tests.Alarms
         }
 
         [SqliteFact]
-        public void AnAlarmInputRuleSavedWithAReactionIsReadBackWithIt()
+        public void AnAlarmInputRuleSavedWithAReactionIsReadBackWithItAndDeletedWithIt()
         {
             using (var site = new DeviceTests.Site())
             {
@@ -53,6 +53,14 @@ namespace JALTEVIK.Tests.Alarms
                     new object[] { read.Id, read.Name, read.Device, read.AlarmInputNumber, read.Status, read.IsRegisterEvent });
                 var reaction = read.ReactionWithRecord.ChannelRecordSettings.Single();
                 Assert.Equal(new object[] { channel, true, true, 15 }, new object[] { reaction.Channel, reaction.IsShowWindow, reaction.IsRecording, reaction.Duration });
+
+                // Deleting it from the list removes it with its source and reactions.
+                rulesVm.SelectedRules.Add(rulesVm.Rules.Single());
+                rulesVm.DeleteCommand.Execute(null);
+                Assert.Empty(rulesVm.Rules);
+                Assert.Empty(new RuleService(site.Perimeter, new ArchiveSettings()).AlarmInputRules);
+                using (var db = new JalteVikEntities())
+                    Assert.Equal(0, db.alarm_input_rule.Count() + db.rule_reaction_with_record.Count());
             }
         }
 
