@@ -105,8 +105,7 @@ namespace JALTEVIK.BusinessLogic.Archive
                 var channels = _systemPerimeter.DeviceCollection.ToList().SelectMany(d => d.Channels).OfType<Channel>().ToList();
                 foreach (var channel in channels)
                 {
-                    var record = channel.CoupledDevice.Status == DeviceStatuses.Connected
-                        && (_manualChannelIds.Contains(channel.Id) || _alarmChannelIds.Contains(channel.Id) || _recordPlanner.IsRecordTime(channel.Id, now));
+                    var record = channel.CoupledDevice.Status == DeviceStatuses.Connected && IsWanted(channel.Id, now);
                     if (record && !_recordings.ContainsKey(channel.Id) && Start(channel, now))
                     {
                         changes.Add(new ChannelRecordStatusChangedEventArgs(channel.Id, true));
@@ -114,7 +113,7 @@ namespace JALTEVIK.BusinessLogic.Archive
                 }
                 foreach (var channelId in _recordings.Keys.ToList())
                 {
-                    if (!channels.Any(c => c.Id == channelId && (_manualChannelIds.Contains(c.Id) || _alarmChannelIds.Contains(c.Id) || _recordPlanner.IsRecordTime(c.Id, now)))
+                    if (!(channels.Any(c => c.Id == channelId) && IsWanted(channelId, now))
                         || _recordings[channelId].Ended)
                     {
                         Stop(channelId);
@@ -129,27 +128,24 @@ namespace JALTEVIK.BusinessLogic.Archive
             }
         }
 
+        // Recorded by hand, for an alarm or by the plan.
+        private bool IsWanted(long channelId, DateTime now)
+        {
+            return _manualChannelIds.Contains(channelId) || _alarmChannelIds.Contains(channelId) || _recordPlanner.IsRecordTime(channelId, now);
+        }
+
         private bool Start(Channel channel, DateTime now)
         {
             var folder = _archiveSettings.GetRecordFolder(channel.Id).Path;
             var path = Path.Combine(folder, channel.Id + "_" + now.ToString("yyyyMMdd_HHmmss") + ".rec");
-            DeviceConnection connection = null;
+            var connection = DeviceConnection.Open(channel.CoupledDevice);
+            if (connection == null)
+            {
+                return false;
+            }
             try
             {
                 Directory.CreateDirectory(folder);
-                var device = channel.CoupledDevice;
-                connection = new DeviceConnection(device.IP, device.Port);
-                connection.Send("LOGIN", device.UserName ?? string.Empty, device.Password ?? string.Empty);
-                var fields = connection.Receive();
-                if (fields == null || fields[0] != "OK")
-                {
-                    connection.Dispose();
-                    return false;
-                }
-                while (fields != null && fields[0] != "END")
-                {
-                    fields = connection.Receive();
-                }
                 connection.Send("STREAM", channel.Number.ToString(), channel.RecordStreamType.ToString());
                 var recording = new Recording(connection, new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.Read),
                     _recordFileRepository.Add(channel.Id, path, now));
@@ -158,10 +154,7 @@ namespace JALTEVIK.BusinessLogic.Archive
             }
             catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is System.Net.Sockets.SocketException)
             {
-                if (connection != null)
-                {
-                    connection.Dispose();
-                }
+                connection.Dispose();
                 return false;
             }
         }
