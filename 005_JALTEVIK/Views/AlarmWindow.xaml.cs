@@ -19,7 +19,7 @@ namespace JALTEVIK.Views
             InitializeComponent();
             _viewModel = viewModel;
             DataContext = viewModel;
-            SurveillanceWindow.Hook(viewModel.SurveillanceViewModel);
+            Dialogs.AnswerConfirmations(viewModel.SurveillanceViewModel);
             viewModel.OnActionEvent += (sender, e) => Dispatcher.BeginInvoke(new Action(() => Apply(e.WindowState)));
         }
 

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Windows;
 using CommonServiceLocator;
-using JALTEVIK.BusinessLogic.SystemMaintenance;
 using JALTEVIK.ViewModels;
 using JALTEVIK.ViewModels.Security.Interface;
 using JALTEVIK.ViewModels.SystemLog;
@@ -22,18 +21,8 @@ namespace JALTEVIK.Views
             _viewModel = viewModel;
             DataContext = viewModel;
             SessionLog.Content = ServiceLocator.Current.GetInstance<ISessionLogViewModel>();
-            SurveillanceWindow.Hook(viewModel.SurveillanceViewModel);
-
-            var saved = viewModel.GetMainWindowProperties() as WindowProperties;
-            if (saved != null)
-            {
-                WindowStartupLocation = WindowStartupLocation.Manual;
-                Left = saved.Left;
-                Top = saved.Top;
-                Width = saved.Width;
-                Height = saved.Height;
-                WindowState = saved.WindowState;
-            }
+            Dialogs.AnswerConfirmations(viewModel.SurveillanceViewModel);
+            Dialogs.Place(this, viewModel.GetMainWindowProperties());
 
             viewModel.OpenSurveillanceWindowRequest += (sender, e) => new SurveillanceWindow(e.SurveillanceViewModel, e.Properties).Show();
             viewModel.OpenArchivePlayerWindowRequest += (sender, e) => OpenArchivePlayer();

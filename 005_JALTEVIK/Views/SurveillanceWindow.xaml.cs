@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using JALTEVIK.BusinessLogic.SystemMaintenance;
 using JALTEVIK.BusinessLogic.SystemMaintenance.Interfaces;
 using JALTEVIK.ViewModels;
 
@@ -16,17 +15,8 @@ namespace JALTEVIK.Views
         {
             InitializeComponent();
             DataContext = surveillance;
-            Hook(surveillance);
-            var saved = properties as WindowProperties;
-            if (saved != null)
-            {
-                WindowStartupLocation = WindowStartupLocation.Manual;
-                Left = saved.Left;
-                Top = saved.Top;
-                Width = saved.Width;
-                Height = saved.Height;
-                WindowState = saved.WindowState;
-            }
+            Dialogs.AnswerConfirmations(surveillance);
+            Dialogs.Place(this, properties);
             LocationChanged += (sender, e) => WriteBack(surveillance);
             SizeChanged += (sender, e) => WriteBack(surveillance);
             StateChanged += (sender, e) => WriteBack(surveillance);
@@ -40,13 +30,6 @@ namespace JALTEVIK.Views
             surveillance.WindowWidth = RestoreBounds.Width;
             surveillance.WindowHeigth = RestoreBounds.Height;
             surveillance.WindowState = WindowState;
-        }
-
-        /// <summary>The live view's requests: confirmation of a layout's removal.</summary>
-        public static void Hook(ISurveillanceViewModel surveillance)
-        {
-            surveillance.ConfirmationRequest += (sender, e) =>
-                e.AcceptAction = MessageBox.Show(e.Message, e.Caption, MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes;
         }
     }
 }
