@@ -77,7 +77,8 @@ namespace Devices
         {
             lock (_sessions)
                 foreach (var session in _sessions)
-                    session.WriteLine(kind + "\t" + number + "\t" + (active ? "1" : "0"));
+                    lock (session) // the session's STREAM and PLAY threads write to it too
+                        session.WriteLine(kind + "\t" + number + "\t" + (active ? "1" : "0"));
         }
 
         // A frame of the channel every 100 ms, "FRAME number data" (data in base64), while the session lasts.
