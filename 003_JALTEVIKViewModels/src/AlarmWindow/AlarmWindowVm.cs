@@ -58,6 +58,7 @@ namespace JALTEVIK.ViewModels.AlarmWindow
         private ISurveillanceViewModel _surveillanceViewModel;
         private bool _isShow;
         private bool _isOpenHandle;
+        private ObservableCollection<IAlarmRuleVm> _rulesVms;
 
         public AlarmWindowVm(IViewModelFactory viewModelFactory, IRuleService ruleService, IRepositoryManager repositoryManager,
             ISystemPerimeter systemPerimeter)
@@ -67,8 +68,6 @@ namespace JALTEVIK.ViewModels.AlarmWindow
             _systemPerimeter = systemPerimeter;
             _settings = new AlarmWindowSettingsVm(repositoryManager);
             _settings.SaveEvent += (sender, e) => CreateController(_settings.StatusOnNewEvents);
-            RulesVms = new ObservableCollection<IAlarmRuleVm>(ruleService.AlarmInputRules.Cast<RecordeableRule>()
-                .Concat(ruleService.MotionDetectionRules).Concat(ruleService.AlarmExternalRules).Select(r => new AlarmRuleVm(r)));
             ResetSurveillanceVm();
             CreateController(_settings.StatusOnNewEvents);
             _ruleService.AlarmEvent += RuleService_AlarmEvent;
@@ -119,7 +118,15 @@ namespace JALTEVIK.ViewModels.AlarmWindow
             }
         }
 
-        public ObservableCollection<IAlarmRuleVm> RulesVms { get; private set; }
+        /// <summary>The rules' rows, made when first asked for (nothing at the start needs them).</summary>
+        public ObservableCollection<IAlarmRuleVm> RulesVms
+        {
+            get
+            {
+                return _rulesVms ?? (_rulesVms = new ObservableCollection<IAlarmRuleVm>(_ruleService.AlarmInputRules.Cast<RecordeableRule>()
+                    .Concat(_ruleService.MotionDetectionRules).Concat(_ruleService.AlarmExternalRules).Select(r => new AlarmRuleVm(r))));
+            }
+        }
 
         public event EventHandler NewMessage;
         public event AlarmWindowActionEventHandler OnActionEvent;

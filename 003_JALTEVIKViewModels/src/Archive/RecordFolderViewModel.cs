@@ -60,7 +60,11 @@ namespace JALTEVIK.ViewModels.Archive
             {
                 _archiveSpace = value;
                 RecordFolderIsChanged = true;
-                RaiseFieldsPropertyChanged();
+                // Only what the quota changes: the used and drive figures walk the disk.
+                RaisePropertyChanged("ArchiveSpace");
+                RaisePropertyChanged("ArchiveSpaceInGb");
+                RaisePropertyChanged("FreeArchiveSpaceInGb");
+                RaisePropertyChanged("RecordFolderQuotaTooltip");
             }
         }
 

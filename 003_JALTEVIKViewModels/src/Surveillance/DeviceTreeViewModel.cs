@@ -8,6 +8,7 @@ using Entities.DeviceOriented;
 using GalaSoft.MvvmLight.Threading;
 using JALTEVIK.BusinessLogic;
 using JALTEVIK.BusinessLogic.Repository.Interfaces;
+using JALTEVIK.BusinessLogic.Security;
 using JALTEVIK.BusinessLogic.SystemLog;
 using JALTEVIK.Data;
 using JALTEVIK.ViewModels.AlarmRules;
@@ -20,7 +21,6 @@ namespace JALTEVIK.ViewModels.Surveillance
     /// </summary>
     public class DeviceTreeViewModel : ViewModelBase, IDeviceTreeViewModel
     {
-        private const string IntegrationRole = "integration";
         private readonly IRepositoryManager _repositoryManager;
         private readonly ISystemLog _systemLog;
         private readonly ObservableCollection<IDeviceViewModel> _deviceCollection = new ObservableCollection<IDeviceViewModel>();
@@ -59,7 +59,7 @@ namespace JALTEVIK.ViewModels.Surveillance
         {
             using (var db = new JalteVikEntities())
             {
-                foreach (var client in db.users.Where(user => user.roles.Any(role => role.id == IntegrationRole)).ToList())
+                foreach (var client in db.users.Where(user => user.roles.Any(role => role.id == RolesHelper.IntegrationRoleId)).ToList())
                 {
                     var clientGuid = new Guid(client.id);
                     if (_deviceCollection.All(device => device.DeviceModel.DeviceGuid != clientGuid))

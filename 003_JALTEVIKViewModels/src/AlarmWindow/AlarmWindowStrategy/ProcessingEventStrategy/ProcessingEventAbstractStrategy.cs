@@ -165,8 +165,7 @@ namespace JALTEVIK.ViewModels.AlarmWindow.AlarmWindowStrategy.ProcessingEventStr
 
         private ISurveillanceCellViewModel AddNewSurvCell(IChannel channel, ISurveillanceViewModel surveillanceViewModel)
         {
-            // The value -1 marks that no position was taken while freeing a cell; it is replaced
-            // below with the first free position.
+            // The position is read again below, once a cell has been freed.
             int pos = -1;
             //Если в вью-module нет пустой ячейки, сдвинуть слежение
             if (!surveillanceViewModel.HasEmptyCell())
