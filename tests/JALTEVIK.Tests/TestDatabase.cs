@@ -10,18 +10,18 @@ namespace JALTEVIK.Tests
     // opens a database is in the "Database" collection, and those run one after the other.
     public sealed class TestDatabase : IDisposable
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "jaltevik-" + Guid.NewGuid().ToString("N"));
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "jaltevik-" + Guid.NewGuid().ToString("N"));
 
         public TestDatabase()
         {
-            Directory.CreateDirectory(_folder);
-            AppDomain.CurrentDomain.SetData("DataDirectory", _folder);
-            JalteVikDatabase.CreateIfMissing(Path.Combine(_folder, "JalteVik.db"));
+            Directory.CreateDirectory(Folder);
+            AppDomain.CurrentDomain.SetData("DataDirectory", Folder);
+            JalteVikDatabase.CreateIfMissing(Path.Combine(Folder, "JalteVik.db"));
         }
 
         public void Dispose()
         {
-            Directory.Delete(_folder, true);
+            Directory.Delete(Folder, true);
         }
     }
 

@@ -11,7 +11,7 @@ namespace JALTEVIK.Tests.Security
     [Collection("Database")]
     public class UsersTests
     {
-        private static void Create(UsersViewModel users, string name, string password, string role)
+        internal static void Create(UsersViewModel users, string name, string password, string role)
         {
             users.NewUser.Username = name;
             users.NewUser.Password = users.NewUser.PasswordConfirm = password;

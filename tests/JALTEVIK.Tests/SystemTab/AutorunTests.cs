@@ -10,6 +10,7 @@ using JALTEVIK.ViewModels.Archive;
 using JALTEVIK.ViewModels.Security;
 using JALTEVIK.ViewModels.SystemTab;
 using Microsoft.Win32;
+using JALTEVIK.Tests.Security;
 using Xunit;
 
 namespace JALTEVIK.Tests.SystemTab
@@ -40,14 +41,6 @@ namespace JALTEVIK.Tests.SystemTab
             AppDomain.CurrentDomain.ExecuteAssembly(Path.Combine(folder, "JalteVikEntry.exe"));
         }
 
-        private static void Create(UsersViewModel users, string name, string role)
-        {
-            users.NewUser.Username = name;
-            users.NewUser.Password = users.NewUser.PasswordConfirm = "secret";
-            users.NewUser.Role = role;
-            users.CreateUserCommand.Execute(null);
-        }
-
         [SqliteFact]
         public void AutorunAppliedForTheFirstOperatorWritesTheRunValueAndThePreferenceAndTurningItOffRemovesBoth()
         {
@@ -60,8 +53,8 @@ namespace JALTEVIK.Tests.SystemTab
                 var autorun = new AutorunViewModel(users, autorunSettings);
                 var system = new SystemSettingsViewModel(autorun, new RecordFilesVerifierViewModel(new RepositoryManager()));
                 Assert.Equal("admin", autorun.SelectedUser.Username);
-                Create(users, "client", Resources.IntegrationClientRole);
-                Create(users, "oper", Resources.OperatorRole);
+                UsersTests.Create(users, "client", "secret", Resources.IntegrationClientRole);
+                UsersTests.Create(users, "oper", "secret", Resources.OperatorRole);
                 Assert.Equal("oper", autorun.SelectedUser.Username);
                 Assert.DoesNotContain(autorun.Users, u => u.Username == "client");
 
