@@ -141,7 +141,11 @@ namespace JALTEVIK
 
             _ioc.Register<IAlarmRuleSettingsVm>(() =>
             {
-                var rules = new AlarmRuleSettingsVm(_ioc.GetInstance<IRuleService>(), _ioc.GetInstance<IArchiveSettings>(), Tree());
+                // Only the rule editor's tree lists the integration clients, the sources of external rules.
+                var tree = Tree();
+                if (ApplicationSettings.EnableIntegration)
+                    tree.AddIntegrationClient();
+                var rules = new AlarmRuleSettingsVm(_ioc.GetInstance<IRuleService>(), _ioc.GetInstance<IArchiveSettings>(), tree);
                 rules.CopyEvent += (sender, args) =>
                 {
                     var copy = new AlarmRulesCopyVm(rules.AlarmRulesVm, args.AlarmRuleVm, args.IsSelectedAll);

@@ -10,6 +10,7 @@ using JALTEVIK.BusinessLogic;
 using JALTEVIK.BusinessLogic.Archive;
 using JALTEVIK.BusinessLogic.Archive.Interfaces;
 using JALTEVIK.BusinessLogic.Helpers;
+using JALTEVIK.BusinessLogic.Security;
 using JALTEVIK.ViewModels;
 using JALTEVIK.ViewModels.AlarmRules;
 using JALTEVIK.ViewModels.Archive;
@@ -59,6 +60,15 @@ namespace JALTEVIK.Views
         {
             if (e.EditAction == DataGridEditAction.Commit)
                 ((IAddDeviceViewModel)ViewModel(sender)).IsPasswordGridModified = true;
+        }
+
+        // The grid can't make a row of the interface its collection holds: the button adds a stored
+        // record's class, which the table's save inserts.
+        private void OnAddPassword(object sender, RoutedEventArgs e)
+        {
+            var addDevice = (IAddDeviceViewModel)ViewModel(sender);
+            addDevice.DefaultPasswordCollection.Add(new PasswordsRecord());
+            addDevice.IsPasswordGridModified = true;
         }
 
         private void OnGroupSelectionChanged(object sender, RoutedPropertyChangedEventArgs<object> e)

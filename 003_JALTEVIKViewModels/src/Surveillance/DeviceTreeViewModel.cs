@@ -16,8 +16,8 @@ using JALTEVIK.ViewModels.AlarmRules;
 namespace JALTEVIK.ViewModels.Surveillance
 {
     /// <summary>
-    /// The devices of the perimeter, following its changes on the UI thread, and, when
-    /// integration is on, the integration clients (users in the integration role).
+    /// The devices of the perimeter, following its changes on the UI thread, and, once
+    /// AddIntegrationClient is called, the integration clients (users in the integration role).
     /// </summary>
     public class DeviceTreeViewModel : ViewModelBase, IDeviceTreeViewModel
     {
@@ -33,8 +33,6 @@ namespace JALTEVIK.ViewModels.Surveillance
             foreach (var device in systemPerimeter.DeviceCollection)
                 Add(device);
             systemPerimeter.CollectionChanged += SystemPerimeterCollectionChanged;
-            if (ApplicationSettings.EnableIntegration)
-                AddIntegrationClient();
         }
 
         public IEnumerable<IDeviceViewModel> DeviceCollection

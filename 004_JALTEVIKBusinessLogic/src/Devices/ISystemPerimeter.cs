@@ -27,9 +27,9 @@ namespace JALTEVIK.BusinessLogic
         event EventHandler<AlarmEventArgs> AlarmEvent;
 
         /// <summary>
-        /// Logs the device in on a thread of its own, with its own login or else with each default
+        /// Logs the device in on the caller's thread, with its own login or else with each default
         /// login in turn, stores it and raises AddCompletedEvent; a failure is also logged. A
-        /// cancelled add raises nothing.
+        /// cancelled (or aborted) add closes its connection and raises nothing.
         /// </summary>
         void StartAddDevice(IDevice device, IEnumerable<IPasswordsRecord> defaultPasswords, CancellationToken cancellationToken);
 

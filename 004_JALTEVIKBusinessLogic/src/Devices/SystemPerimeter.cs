@@ -88,7 +88,16 @@ namespace JALTEVIK.BusinessLogic
             CancellationTokenSource cancellation;
             lock (_lock)
                 cancellation = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, _addCancellation.Token);
-            new Thread(() => AddDevice(newDevice, logins, cancellation)) { IsBackground = true }.Start();
+            try
+            {
+                AddDevice(newDevice, logins, cancellation);
+            }
+            catch (ThreadAbortException)
+            {
+                // The add is over: its caller goes on as after a cancelled add.
+                newDevice.Close();
+                Thread.ResetAbort();
+            }
         }
 
         public void CancelAddDevices()

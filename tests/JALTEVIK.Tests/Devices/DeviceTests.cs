@@ -2,7 +2,10 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data.Entity;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Threading;
 using Devices;
@@ -164,6 +167,35 @@ namespace JALTEVIK.Tests.Devices
         }
 
         [SqliteFact]
+        public void ACancelledManualAddClosesItsConnectionAndAddsNothing()
+        {
+            using (var site = new Site())
+            {
+                // A device that takes the connection and does not answer the login.
+                var silent = new TcpListener(IPAddress.Parse("127.0.0.5"), 0);
+                silent.Start();
+                site.Vm.IpAdress = "127.0.0.5";
+                site.Vm.Port = ((IPEndPoint)silent.LocalEndpoint).Port;
+                site.Vm.UserName = "admin";
+                site.Vm.ManualAddDeviceCommand.Execute(null);
+                using (var connection = silent.AcceptTcpClient())
+                {
+                    connection.ReceiveTimeout = 5000;
+                    var reader = new StreamReader(connection.GetStream());
+                    Assert.StartsWith("LOGIN", reader.ReadLine());
+
+                    site.Vm.CancelManualAddCommand.Execute(null);
+
+                    Assert.Null(reader.ReadLine());
+                }
+                silent.Stop();
+                Assert.False(site.Vm.IsAddCommandStarted);
+                Assert.Empty(site.Perimeter.DeviceCollection);
+                Assert.Empty(site.Messages);
+            }
+        }
+
+        [SqliteFact]
         public void RemovingADeviceTakesItOutOfThePerimeterAndTheTreeAndMarksItRemoved()
         {
             using (var site = new Site())
@@ -245,7 +277,7 @@ namespace JALTEVIK.Tests.Devices
         }
 
         [SqliteFact]
-        public void AnIntegrationClientIsListedInTheDeviceTree()
+        public void TheIntegrationClientsAreListedOnlyInATreeThatAsksForThem()
         {
             using (var site = new Site())
             {
@@ -254,6 +286,16 @@ namespace JALTEVIK.Tests.Devices
                 {
                     db.users.Add(new user { id = id.ToString(), username = "Клиент СКУД" }).roles.Add(db.roles.Find("integration"));
                     db.SaveChanges();
+                }
+                ApplicationSettings.EnableIntegration = true;
+                try
+                {
+                    // The devices screen's tree, whose removal can't take a client.
+                    Assert.Empty(new DeviceTreeViewModel(site.Perimeter, new RepositoryManager(), site.Log).DeviceCollection);
+                }
+                finally
+                {
+                    ApplicationSettings.EnableIntegration = false;
                 }
 
                 site.Tree.AddIntegrationClient();
