@@ -62,55 +62,91 @@ namespace JALTEVIK.ViewModels.Archive
         public int TotalRecordFiles
         {
             get { return _totalRecordFiles; }
-            private set { _totalRecordFiles = value; RaisePropertyChanged("TotalRecordFiles"); }
+            private set
+            {
+                _totalRecordFiles = value;
+                RaisePropertyChanged("TotalRecordFiles");
+            }
         }
 
         public int CurrentRecordFile
         {
             get { return _currentRecordFile; }
-            private set { _currentRecordFile = value; RaisePropertyChanged("CurrentRecordFile"); }
+            private set
+            {
+                _currentRecordFile = value;
+                RaisePropertyChanged("CurrentRecordFile");
+            }
         }
 
         public int NonExitentRecordFilesCount
         {
             get { return _nonExitentRecordFilesCount; }
-            private set { _nonExitentRecordFilesCount = value; RaisePropertyChanged("NonExitentRecordFilesCount"); }
+            private set
+            {
+                _nonExitentRecordFilesCount = value;
+                RaisePropertyChanged("NonExitentRecordFilesCount");
+            }
         }
 
         public bool IsSearchingNonExistingRecordFiles
         {
             get { return _isSearchingNonExistingRecordFiles; }
-            private set { _isSearchingNonExistingRecordFiles = value; RaiseStateChanged("IsSearchingNonExistingRecordFiles"); }
+            private set
+            {
+                _isSearchingNonExistingRecordFiles = value;
+                RaiseStateChanged("IsSearchingNonExistingRecordFiles");
+            }
         }
 
         public bool IsRemovedRecordFilesFound
         {
             get { return _isRemovedRecordFilesFound; }
-            private set { _isRemovedRecordFilesFound = value; RaiseStateChanged("IsRemovedRecordFilesFound"); }
+            private set
+            {
+                _isRemovedRecordFilesFound = value;
+                RaiseStateChanged("IsRemovedRecordFilesFound");
+            }
         }
 
         public bool IsRecordFilesDeletionInProgress
         {
             get { return _isRecordFilesDeletionInProgress; }
-            private set { _isRecordFilesDeletionInProgress = value; RaiseStateChanged("IsRecordFilesDeletionInProgress"); }
+            private set
+            {
+                _isRecordFilesDeletionInProgress = value;
+                RaiseStateChanged("IsRecordFilesDeletionInProgress");
+            }
         }
 
         public bool IsSearchAborted
         {
             get { return _isSearchAborted; }
-            private set { _isSearchAborted = value; RaiseStateChanged("IsSearchAborted"); }
+            private set
+            {
+                _isSearchAborted = value;
+                RaiseStateChanged("IsSearchAborted");
+            }
         }
 
         public bool IsRecordFileDeletionCompleted
         {
             get { return _isRecordFileDeletionCompleted; }
-            private set { _isRecordFileDeletionCompleted = value; RaiseStateChanged("IsRecordFileDeletionCompleted"); }
+            private set
+            {
+                _isRecordFileDeletionCompleted = value;
+                RaiseStateChanged("IsRecordFileDeletionCompleted");
+            }
         }
 
         public bool IsNoErrorsFound
         {
             get { return _isNoErrorsFound; }
-            private set { _isNoErrorsFound = value; RaiseStateChanged("IsNoErrorsFound"); }
+            private set
+            {
+                _isNoErrorsFound = value;
+                RaiseStateChanged("IsNoErrorsFound");
+            }
         }
 
         public bool IsInInitialState

@@ -36,31 +36,51 @@ namespace JALTEVIK.ViewModels.Security
         public string Username
         {
             get { return _username; }
-            set { _username = value; RaisePropertyChanged("Username"); }
+            set
+            {
+                _username = value;
+                RaisePropertyChanged("Username");
+            }
         }
 
         public string Password
         {
             get { return _password; }
-            set { _password = value; RaisePropertyChanged("Password"); }
+            set
+            {
+                _password = value;
+                RaisePropertyChanged("Password");
+            }
         }
 
         public string LoginError
         {
             get { return _loginError; }
-            set { _loginError = value; RaisePropertyChanged("LoginError"); }
+            set
+            {
+                _loginError = value;
+                RaisePropertyChanged("LoginError");
+            }
         }
 
         public bool IsValidate
         {
             get { return _isValidate; }
-            set { _isValidate = value; RaisePropertyChanged("IsValidate"); }
+            set
+            {
+                _isValidate = value;
+                RaisePropertyChanged("IsValidate");
+            }
         }
 
         public bool IsValidateEnabled
         {
             get { return _isValidateEnabled; }
-            set { _isValidateEnabled = value; RaisePropertyChanged("IsValidateEnabled"); }
+            set
+            {
+                _isValidateEnabled = value;
+                RaisePropertyChanged("IsValidateEnabled");
+            }
         }
 
         public DelegateCommand LoginCommand

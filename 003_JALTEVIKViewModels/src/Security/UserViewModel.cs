@@ -21,43 +21,71 @@ namespace JALTEVIK.ViewModels.Security
         public String Id
         {
             get { return _id; }
-            set { _id = value; RaisePropertyChanged("Id"); }
+            set
+            {
+                _id = value;
+                RaisePropertyChanged("Id");
+            }
         }
 
         public String Username
         {
             get { return _username; }
-            set { _username = value; RaisePropertyChanged("Username"); }
+            set
+            {
+                _username = value;
+                RaisePropertyChanged("Username");
+            }
         }
 
         public String Password
         {
             get { return _password; }
-            set { _password = value; RaisePropertiesChanged("Password", "PasswordConfirm"); }
+            set
+            {
+                _password = value;
+                RaisePropertiesChanged("Password", "PasswordConfirm");
+            }
         }
 
         public String PasswordConfirm
         {
             get { return _passwordConfirm; }
-            set { _passwordConfirm = value; RaisePropertyChanged("PasswordConfirm"); }
+            set
+            {
+                _passwordConfirm = value;
+                RaisePropertyChanged("PasswordConfirm");
+            }
         }
 
         public String Role
         {
             get { return _role; }
-            set { _role = value; RaisePropertyChanged("Role"); }
+            set
+            {
+                _role = value;
+                RaisePropertyChanged("Role");
+            }
         }
 
         public String Comment
         {
             get { return _comment; }
-            set { _comment = value; RaisePropertyChanged("Comment"); }
+            set
+            {
+                _comment = value;
+                RaisePropertyChanged("Comment");
+            }
         }
 
         public String CurrentPassword
         {
             get { return _currentPassword; }
-            set { _currentPassword = value; RaisePropertyChanged("CurrentPassword"); }
+            set
+            {
+                _currentPassword = value;
+                RaisePropertyChanged("CurrentPassword");
+            }
         }
 
         public object Clone()

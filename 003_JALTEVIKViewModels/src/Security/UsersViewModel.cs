@@ -51,13 +51,21 @@ namespace JALTEVIK.ViewModels.Security
         public ObservableCollection<UserViewModel> Users
         {
             get { return _users; }
-            set { _users = value; RaisePropertyChanged("Users"); }
+            set
+            {
+                _users = value;
+                RaisePropertyChanged("Users");
+            }
         }
 
         public IUserViewModel NewUser
         {
             get { return _newUser; }
-            set { _newUser = value; RaisePropertyChanged("NewUser"); }
+            set
+            {
+                _newUser = value;
+                RaisePropertyChanged("NewUser");
+            }
         }
 
         public IUserViewModel SelectedUser
@@ -74,7 +82,11 @@ namespace JALTEVIK.ViewModels.Security
         public IUserViewModel EditedUser
         {
             get { return _editedUser; }
-            set { _editedUser = value; RaisePropertiesChanged("EditedUser", "CanRoleChange"); }
+            set
+            {
+                _editedUser = value;
+                RaisePropertiesChanged("EditedUser", "CanRoleChange");
+            }
         }
 
         public IEnumerable<String> Roles
@@ -93,7 +105,11 @@ namespace JALTEVIK.ViewModels.Security
         public String CurrentError
         {
             get { return _currentError; }
-            set { _currentError = value; RaisePropertyChanged("CurrentError"); }
+            set
+            {
+                _currentError = value;
+                RaisePropertyChanged("CurrentError");
+            }
         }
 
         public DelegateCommand CreateUserCommand

@@ -106,73 +106,121 @@ namespace JALTEVIK.ViewModels.Surveillance
         public VisibleFormatParameters VisibleFormatParameters
         {
             get { return _visibleFormatParameters; }
-            set { _visibleFormatParameters = value; RaisePropertyChanged("VisibleFormatParameters"); }
+            set
+            {
+                _visibleFormatParameters = value;
+                RaisePropertyChanged("VisibleFormatParameters");
+            }
         }
 
         public bool IsSelected
         {
             get { return _isSelected; }
-            set { _isSelected = value; RaisePropertyChanged("IsSelected"); }
+            set
+            {
+                _isSelected = value;
+                RaisePropertyChanged("IsSelected");
+            }
         }
 
         public string ChannelName
         {
             get { return _channelName; }
-            set { _channelName = value; RaisePropertyChanged("ChannelName"); }
+            set
+            {
+                _channelName = value;
+                RaisePropertyChanged("ChannelName");
+            }
         }
 
         public string EncodeType
         {
             get { return _encodeType; }
-            set { _encodeType = value; RaisePropertyChanged("EncodeType"); }
+            set
+            {
+                _encodeType = value;
+                RaisePropertyChanged("EncodeType");
+            }
         }
 
         public string ImageSize
         {
             get { return _imageSize; }
-            set { _imageSize = value; RaisePropertyChanged("ImageSize"); }
+            set
+            {
+                _imageSize = value;
+                RaisePropertyChanged("ImageSize");
+            }
         }
 
         public string Fps
         {
             get { return _fps; }
-            set { _fps = value; RaisePropertyChanged("Fps"); }
+            set
+            {
+                _fps = value;
+                RaisePropertyChanged("Fps");
+            }
         }
 
         public string Bitrate
         {
             get { return _bitrate; }
-            set { _bitrate = value; RaisePropertyChanged("Bitrate"); }
+            set
+            {
+                _bitrate = value;
+                RaisePropertyChanged("Bitrate");
+            }
         }
 
         public double SurveillanceCellWidth
         {
             get { return _surveillanceCellWidth; }
-            set { _surveillanceCellWidth = value; RaisePropertyChanged("SurveillanceCellWidth"); }
+            set
+            {
+                _surveillanceCellWidth = value;
+                RaisePropertyChanged("SurveillanceCellWidth");
+            }
         }
 
         public int GridColumn
         {
             get { return _gridColumn; }
-            set { _gridColumn = value; RaisePropertyChanged("GridColumn"); }
+            set
+            {
+                _gridColumn = value;
+                RaisePropertyChanged("GridColumn");
+            }
         }
 
         public int GridRow
         {
             get { return _gridRow; }
-            set { _gridRow = value; RaisePropertyChanged("GridRow"); }
+            set
+            {
+                _gridRow = value;
+                RaisePropertyChanged("GridRow");
+            }
         }
 
         public bool KeepAspectRatio
         {
             get { return _keepAspectRatio; }
-            set { _keepAspectRatio = value; RaisePropertyChanged("KeepAspectRatio"); }
+            set
+            {
+                _keepAspectRatio = value;
+                RaisePropertyChanged("KeepAspectRatio");
+            }
         }
 
         public bool IsSoundSwitchOn
         {
             get { return _isSoundSwitchOn; }
-            set { _isSoundSwitchOn = value; RaisePropertyChanged("IsSoundSwitchOn"); }
+            set
+            {
+                _isSoundSwitchOn = value;
+                RaisePropertyChanged("IsSoundSwitchOn");
+            }
         }
 
         public void StopPlayback()
@@ -274,7 +322,11 @@ namespace JALTEVIK.ViewModels.Surveillance
         public bool IsMousePtzOperationsActivated
         {
             get { return _isMousePtzOperationsActivated; }
-            set { _isMousePtzOperationsActivated = value; RaisePropertyChanged("IsMousePtzOperationsActivated"); }
+            set
+            {
+                _isMousePtzOperationsActivated = value;
+                RaisePropertyChanged("IsMousePtzOperationsActivated");
+            }
         }
 
         public bool IsMousePtzButtonVisible
