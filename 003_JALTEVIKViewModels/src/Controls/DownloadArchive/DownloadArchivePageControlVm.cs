@@ -160,8 +160,7 @@ namespace JALTEVIK.ViewModels.Controls.DownloadArchive
         }
 
         /// <summary>
-        /// Спросить, объединить ли пересекающиеся фрагменты (MessageBox в своем методе: Export
-        /// работает и там, где нет WPF)
+        /// Спросить пользователя, объединить ли пересекающиеся фрагменты: true, если он ответил «Да»
         /// </summary>
         private static bool ConfirmIntersectFragments()
         {
