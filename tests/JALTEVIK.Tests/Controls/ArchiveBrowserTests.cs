@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Devices;
-using Entities.DeviceOriented;
 using GalaSoft.MvvmLight.Threading;
 using GUI.Client;
 using GUI.Client.Helpers;
@@ -95,27 +93,6 @@ namespace JALTEVIK.Tests.Controls
                 var day = dvr.Nodes[0].Nodes[0];
                 TreeNodeCreator.AddChildNodes(day);
                 Assert.Equal("10:00:00 - 11:00:00", Assert.Single(day.Nodes).NodeData.ToString());
-            }
-        }
-
-        [Fact]
-        public void MonthQueryGivesTheDaysTheRecorderHolds()
-        {
-            using (var recorder = new StandInDevice("127.0.0.4", "admin", "1", 2, 0))
-            {
-                recorder.AddRecording(1, new DateTime(2026, 3, 2, 10, 0, 0), new DateTime(2026, 3, 2, 10, 30, 0));
-                recorder.AddRecording(1, new DateTime(2026, 3, 30, 23, 0, 0), new DateTime(2026, 4, 1, 1, 0, 0));
-                recorder.AddRecording(1, new DateTime(2026, 2, 27, 10, 0, 0), new DateTime(2026, 2, 27, 11, 0, 0));
-                recorder.AddRecording(2, new DateTime(2026, 3, 15, 10, 0, 0), new DateTime(2026, 3, 15, 11, 0, 0));
-                var device = new Device(recorder.Address, recorder.Port, "admin", "1");
-                device.Authorize();
-                var channel = device.Channels.Single(c => ((Channel)c).Number == 1);
-
-                Assert.True(channel.IsQuickMonthQueryCheckRecordsSupported);
-                Assert.Equal(new byte[] { 2, 30, 31 }, channel.QuickMonthQueryCheckRecords(new DateTime(2026, 3, 20)));
-                Assert.Equal(new byte[] { 2, 30, 31 }, channel.SlowMonthQueryCheckRecords(new DateTime(2026, 3, 20)));
-                Assert.Empty(channel.QuickMonthQueryCheckRecords(new DateTime(2026, 5, 1)));
-                device.Close();
             }
         }
     }

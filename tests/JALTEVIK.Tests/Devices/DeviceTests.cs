@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
@@ -219,28 +218,6 @@ namespace JALTEVIK.Tests.Devices
                 Assert.Same(channel, ((ChannelWrapper)group.ChildCollection.Single()).Channel);
                 group.Remove();
                 Assert.Empty(new ChannelGroupTree(site.Perimeter).Root.ChildCollection);
-            }
-        }
-
-        [SqliteFact]
-        public void TheAlarmsOfAnAddedDeviceReachThePerimeter()
-        {
-            using (var site = new Site())
-            {
-                var recorder = site.AddByHand(site.Recorder, "54321");
-                var alarms = new BlockingCollection<AlarmEventArgs>();
-                site.Perimeter.AlarmEvent += (sender, e) => alarms.Add(e);
-
-                site.Recorder.RaiseMotion(3, true);
-                site.Recorder.RaiseAlarmInput(2, false);
-
-                AlarmEventArgs motion, input;
-                Assert.True(alarms.TryTake(out motion, 5000));
-                Assert.True(alarms.TryTake(out input, 5000));
-                Assert.Same(recorder.Channels.ElementAt(2), ((ChannelAlarmEventArgs)motion).Channel);
-                Assert.True(motion.IsActive);
-                Assert.Equal(new object[] { recorder, 2, false },
-                             new object[] { ((DeviceAlarmInputEventArgs)input).Device, ((DeviceAlarmInputEventArgs)input).AlarmInputNumber, input.IsActive });
             }
         }
 

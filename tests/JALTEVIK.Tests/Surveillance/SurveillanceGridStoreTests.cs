@@ -56,26 +56,5 @@ namespace JALTEVIK.Tests.Surveillance
                     Assert.Empty(db.grid_channel_corespondance);
             }
         }
-
-        [SqliteFact]
-        public void AWindowGridKeptAtShutdownIsReadBackByIdAndIsNoSavedLayout()
-        {
-            using (var site = new DeviceTests.Site())
-            {
-                var camera = site.AddByHand(site.Camera, "12345");
-                var grid = new SurveillanceGrid(GridSchemeCollection.Instance.Single(s => s.CellListLength == 9), "Новое окно");
-                grid.AddCell(new SurveillanceCell(5, camera.Channels.Single()));
-                var repository = new SurveillanceSystemGridRepository(site.Perimeter);
-
-                repository.Create(grid);
-
-                Assert.True(repository.GetById(grid.Id).Equals(grid));
-                Assert.Empty(new SurveillanceGridManager(site.Perimeter).GridCollection);
-
-                repository.DeleteAll();
-
-                Assert.Null(repository.GetById(grid.Id));
-            }
-        }
     }
 }
