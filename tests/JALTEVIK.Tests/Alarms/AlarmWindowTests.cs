@@ -1,10 +1,11 @@
-using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Threading;
+using System.Threading.Tasks;
+using GalaSoft.MvvmLight.Threading;
 using JALTEVIK.BusinessLogic;
 using JALTEVIK.BusinessLogic.Repository;
 using JALTEVIK.Tests.Data;
+using JALTEVIK.Tests.Devices;
 using JALTEVIK.ViewModels;
 using JALTEVIK.ViewModels.AlarmWindow;
 using Xunit;
@@ -15,37 +16,40 @@ namespace JALTEVIK.Tests.Alarms
     public class AlarmWindowTests
     {
         // The window states the controller asks for at the start, on a new event and when the events
-        // have finished, as the settings choose the strategies. A state that waits for a countdown
-        // is handed to the UI thread through DispatcherHelper, which Mono's WindowsBase cannot do
-        // from another thread: here the countdown is seen to run out after its second and the
-        // state it then hands on is read from the strategy.
+        // have finished, as the settings choose the strategies. A countdown hands its state to the
+        // UI thread through DispatcherHelper, which Mono's Dispatcher cannot take from another
+        // thread: here the controller is driven from a task on the test thread's scheduler, so
+        // the countdowns run on that thread too and their states come through at once.
         [Theory]
-        [InlineData(AlarmWindowStatusOnNewEvents.MessageFromAllOperator, AlarmWindowStatusFinishEvents.Close, "Minimized | |", true)]
-        [InlineData(AlarmWindowStatusOnNewEvents.ShowNewEvent, AlarmWindowStatusFinishEvents.Minimize, "Show | Show |", false)]
-        [InlineData(AlarmWindowStatusOnNewEvents.NotShowNewEvent, AlarmWindowStatusFinishEvents.Show, "Minimized | Minimized | -", false)]
+        [InlineData(AlarmWindowStatusOnNewEvents.MessageFromAllOperator, AlarmWindowStatusFinishEvents.Close, "Minimized | | Show Close")]
+        [InlineData(AlarmWindowStatusOnNewEvents.ShowNewEvent, AlarmWindowStatusFinishEvents.Minimize, "Show | Show | Minimized")]
+        [InlineData(AlarmWindowStatusOnNewEvents.NotShowNewEvent, AlarmWindowStatusFinishEvents.Show, "Minimized | Minimized | -")]
         public void TheControllerShowsMinimizesOrClosesTheWindowAsTheSettingsSay(AlarmWindowStatusOnNewEvents onNew,
-            AlarmWindowStatusFinishEvents finish, string expected, bool countdown)
+            AlarmWindowStatusFinishEvents finish, string expected)
         {
+            DispatcherHelper.Reset();
+            DispatcherHelper.Initialize();
+            var previousContext = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(new DeviceTests.UiContext());
             var actions = new List<string>();
-            var onNewEvents = new OnNewEventsStrategyContext(AlarmWindowStrategies.OnNewEvents(onNew, 1));
-            var controller = new AlarmWindowStrategyController(onNewEvents,
+            var controller = new AlarmWindowStrategyController(new OnNewEventsStrategyContext(AlarmWindowStrategies.OnNewEvents(onNew, 1)),
                 new FinishEventsStrategyContext(AlarmWindowStrategies.FinishEvents(finish, 1)));
             AlarmWindowActionEventHandler record = (sender, e) => actions.Add(e.WindowState == null ? "-" : e.WindowState.ToString());
             controller.OnActionEventOnNewEvents += record;
             controller.OnActionEventFinishEvents += record;
-            var watch = Stopwatch.StartNew();
-            var runOut = new ManualResetEventSlim();
-            onNewEvents.TimeBeforeAction += (sender, e) => { if (e.Time == TimeSpan.Zero) runOut.Set(); };
 
-            controller.Start();
-            actions.Add("|");
-            controller.ReceiveEvent(true);
-            actions.Add("|");
-            controller.ReceiveEvent(false);
+            Task.Factory.StartNew(() =>
+            {
+                controller.Start();
+                actions.Add("|");
+                controller.ReceiveEvent(true);
+                actions.Add("|");
+                controller.ReceiveEvent(false);
+            }, CancellationToken.None, TaskCreationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
 
+            DeviceTests.Site.WaitFor(() => actions.Count >= expected.Split(' ').Length);
+            SynchronizationContext.SetSynchronizationContext(previousContext);
             Assert.Equal(expected, string.Join(" ", actions));
-            Assert.Equal(countdown, runOut.Wait(3000));
-            Assert.True(!countdown || watch.ElapsedMilliseconds >= 900);
             controller.Stop();
         }
 

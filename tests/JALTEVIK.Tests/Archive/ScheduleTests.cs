@@ -79,20 +79,34 @@ namespace JALTEVIK.Tests.Archive
             }
         }
 
-        [Fact]
+        [SqliteFact]
         public void SavingMergesOverlappingIntervalsAndAnIntervalEndingBeforeItStartsIsAnError()
         {
-            var schedule = new Schedule();
-            var monday = schedule.GetDailyScheduleByDayOfWeek(DayOfWeek.Monday);
-            foreach (var hours in new[] { 13, 9, 8 })
-                monday.Add(new ScheduleInterval(TimeSpan.FromHours(hours), TimeSpan.FromHours(hours == 8 ? 10 : hours + 1)));
+            using (new TestDatabase())
+            {
+                var vm = NewSchedulesScreen(new ArchiveSettings());
+                vm.AddNewScheduleCommand.Execute(null);
+                vm.SelectedSchedule = vm.Schedules.Single();
+                vm.SelectedDailySchedule = vm.MondaySchedule;
+                foreach (var hours in new[] { 13, 9, 8 })
+                {
+                    vm.AddIntervalCommand.Execute(null);
+                    var added = vm.MondaySchedule.Intervals.Last();
+                    added.Start = TimeSpan.FromHours(hours);
+                    added.Stop = TimeSpan.FromHours(hours == 8 ? 10 : hours + 1);
+                }
 
-            schedule.MergeIntervals();
+                vm.SaveScheduleCommand.Execute(null);
 
-            Assert.Equal(new[] { "08:00:00-10:00:00", "13:00:00-14:00:00" }, monday.Intervals.Select(i => i.Start + "-" + i.Stop));
-            Assert.False(schedule.IsInErrorState);
-            monday.Add(new ScheduleInterval(TimeSpan.FromHours(5), TimeSpan.FromHours(4)));
-            Assert.True(schedule.IsInErrorState);
+                var reloaded = NewSchedulesScreen(new ArchiveSettings());
+                Assert.Equal("08:00:00-10:00:00,13:00:00-14:00:00", Plan(reloaded, DayOfWeek.Monday));
+                reloaded.SelectedDailySchedule = reloaded.MondaySchedule;
+                reloaded.AddIntervalCommand.Execute(null);
+                Assert.True(reloaded.SaveScheduleCommand.CanExecute(null));
+                reloaded.MondaySchedule.Intervals.Last().Start = TimeSpan.FromHours(5);
+                reloaded.MondaySchedule.Intervals.Last().Stop = TimeSpan.FromHours(4);
+                Assert.False(reloaded.SaveScheduleCommand.CanExecute(null));
+            }
         }
     }
 }

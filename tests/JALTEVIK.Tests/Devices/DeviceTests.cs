@@ -24,7 +24,7 @@ namespace JALTEVIK.Tests.Devices
     {
         // Mono's WindowsBase has no DispatcherSynchronizationContext: this one, like WPF's, hands
         // what is posted to it to the test thread's dispatcher.
-        private sealed class UiContext : SynchronizationContext
+        internal sealed class UiContext : SynchronizationContext
         {
             private readonly Dispatcher _dispatcher = Dispatcher.CurrentDispatcher;
 

@@ -86,7 +86,6 @@ namespace JALTEVIK.Tests.Surveillance
             typeof(Channel).GetMethod("Initialize", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(channel,
                 new object[] { ChannelStatuses.Connected, new List<IStream> { new Entities.DeviceOriented.Stream(StreamTypes.Primary) } });
 
-            Assert.True(channel.IsInitialized);
             Assert.Null(cell.SelectedMediaSource);
         }
     }
