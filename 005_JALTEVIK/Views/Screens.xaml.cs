@@ -124,7 +124,8 @@ namespace JALTEVIK.Views
         {
             var archive = (VideoArchiveViewModel)ViewModel(sender);
             var folder = ((FrameworkElement)sender).Tag as IRecordFolderViewModel;
-            if (folder != null && Dialogs.Confirm("Удалить папку записи " + folder.Path + "?"))
+            // The last folder stays: the channels need one to move to.
+            if (folder != null && archive.RecordFoldersViewModels.Count > 1 && Dialogs.Confirm("Удалить папку записи " + folder.Path + "?"))
                 archive.DeleteRecordFolder(folder, Dialogs.Confirm("Удалить и файлы записи на диске?"));
         }
 

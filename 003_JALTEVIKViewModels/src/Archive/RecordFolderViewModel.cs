@@ -71,7 +71,14 @@ namespace JALTEVIK.ViewModels.Archive
         public long ArchiveSpaceInGb
         {
             get { return (long)Math.Round(ConvertHelper.BytesToGigabytes(ArchiveSpace)); }
-            set { ArchiveSpace = value * BytesInGb; }
+            set
+            {
+                // A quota edited on screen takes its increase from the drive until it is saved or
+                // refused (ReserveArchiveSpace credits a refused one back).
+                _driveSpace.FreeSpace -= value * BytesInGb - ArchiveSpace;
+                ArchiveSpace = value * BytesInGb;
+                RaisePropertyChanged("FreeDriveSpaceInGb");
+            }
         }
 
         public long UsedArchiveSpace

@@ -425,6 +425,12 @@ namespace JALTEVIK.ViewModels.Archive
 
         public void RefreshRecordFoldersInfo()
         {
+            // The disk's free space, less what the unsaved quota increases on it take.
+            foreach (var drive in RecordFoldersViewModels.GroupBy(rf => GetDriveLetter(rf.Path)))
+            {
+                _drivesSpaces[drive.Key].FreeSpace = DriveHelper.GetFreeSpaceOnDrive(drive.First().Path)
+                    - drive.Sum(rf => rf.ArchiveSpace - rf.RecordFolderModel.MaxSize);
+            }
             foreach (IRecordFolderViewModel recordFolderViewModel in RecordFoldersViewModels)
             {
                 recordFolderViewModel.RaiseFieldsPropertyChanged();

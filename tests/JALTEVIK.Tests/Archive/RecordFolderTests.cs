@@ -84,5 +84,28 @@ namespace JALTEVIK.Tests.Archive
                 }
             }
         }
+
+        [SqliteFact]
+        public void AQuotaIncreaseTakesTheDriveSpaceUntilItIsRefusedAndRefreshReadsTheDisk()
+        {
+            using (var archive = new Archive())
+            {
+                var vm = archive.Vm;
+                var folder = vm.DefaultRecordFolderViewModel;
+                var free = folder.FreeDriveSpaceInGb;
+
+                folder.ArchiveSpaceInGb = 100000;
+                Assert.InRange(folder.FreeDriveSpaceInGb, free - 100002, free - 99998);
+
+                vm.ApplyVideoArchiveSettingsCommand.Execute(null);
+                Assert.Equal(0, folder.ArchiveSpaceInGb);
+                Assert.InRange(folder.FreeDriveSpaceInGb, free - 2, free + 2);
+
+                // A figure gone stale (the disk changes under it) is read again.
+                vm.DrivesSpaces.Values.Single().FreeSpace = 0;
+                vm.RefreshRecordFoldersInfoCommand.Execute(null);
+                Assert.InRange(folder.FreeDriveSpaceInGb, free - 2, free + 2);
+            }
+        }
     }
 }
