@@ -103,6 +103,16 @@ namespace JALTEVIK.Views
             window.ShowDialog();
         }
 
+        // A schedule that channels or rules use is deleted only when the user agrees.
+        private void OnDeleteSchedule(object sender, RoutedEventArgs e)
+        {
+            var schedules = (ISchedulesViewModel)ViewModel(sender);
+            var schedule = schedules.SelectedSchedule;
+            if (schedule != null && (!schedules.IsScheduleUsedInSystem(schedule.Id)
+                                     || Dialogs.Confirm("Расписание " + schedule.Name + " используется. Удалить его?")))
+                schedules.DeleteScheduleCommand.Execute(null);
+        }
+
         private void OnAddRecordFolder(object sender, RoutedEventArgs e)
         {
             var path = Dialogs.BrowseFolder();

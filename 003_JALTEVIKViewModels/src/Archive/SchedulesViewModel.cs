@@ -123,6 +123,8 @@ namespace JALTEVIK.ViewModels.Archive
 			_archiveSettings.ScheduleSettings.RemoveScheduleById(SelectedSchedule.Id);
 			Schedules.Remove(SelectedSchedule);
 			RaisePropertyChanged("Schedules");
+			// The channels that recorded by it are planned again (without it).
+			_recordPlanner.InitializeDailySchedule(DateTime.Now);
 			// Refreshes copies held elsewhere so they no longer include the deleted schedule.
 			_archiveSettings.ScheduleSettings.RefreshCopiedSchedules();
 		}

@@ -56,6 +56,7 @@ namespace JALTEVIK.BusinessLogic.Archive
                 if (channelIds == null)
                 {
                     _day = day.Date;
+                    _plan.Clear();
                 }
                 foreach (var link in _archiveSettings.ScheduleSettings.ChannelSchedules.ToList())
                 {

@@ -64,6 +64,10 @@ namespace JALTEVIK.BusinessLogic.Archive
             {
                 Schedules.Remove(schedule);
             }
+            foreach (var channelId in GetChannelsIdsForScheduleId(scheduleId))
+            {
+                _channelSchedules.Remove(channelId);
+            }
             if (scheduleId != 0)
             {
                 _repository.Remove(scheduleId);
@@ -86,7 +90,8 @@ namespace JALTEVIK.BusinessLogic.Archive
 
         public void AddSchedule(ISchedule schedule)
         {
-            Schedules.Add(schedule);
+            // A copy: the screen edits its own object, and the change check compares the two.
+            Schedules.Add((ISchedule)schedule.Clone());
         }
     }
 }

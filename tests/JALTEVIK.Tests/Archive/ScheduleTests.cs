@@ -12,9 +12,9 @@ namespace JALTEVIK.Tests.Archive
     [Collection("Database")]
     public class ScheduleTests
     {
-        private static SchedulesViewModel NewSchedulesScreen(ArchiveSettings settings)
+        private static SchedulesViewModel NewSchedulesScreen(ArchiveSettings settings, RecordPlanner planner = null)
         {
-            return new SchedulesViewModel(settings, new RecordPlanner(settings), new RuleService()) { IsTabSelected = true };
+            return new SchedulesViewModel(settings, planner ?? new RecordPlanner(settings), new RuleService()) { IsTabSelected = true };
         }
 
         private static string Plan(SchedulesViewModel vm, DayOfWeek day)
@@ -23,7 +23,7 @@ namespace JALTEVIK.Tests.Archive
         }
 
         [SqliteFact]
-        public void ANewScheduleWithIntervalsOnTwoDaysSavesAndReloadsAndOneUsedByAChannelIsKept()
+        public void ANewScheduleWithIntervalsOnTwoDaysSavesReloadsAndEditsAgainAndDeletingOneAChannelUsesEndsItsPlan()
         {
             using (new TestDatabase())
             {
@@ -38,9 +38,12 @@ namespace JALTEVIK.Tests.Archive
                 Assert.True(vm.SaveScheduleCommand.CanExecute(null));
 
                 vm.SaveScheduleCommand.Execute(null);
+                vm.FridaySchedule.Intervals.Single().Stop = new TimeSpan(13, 0, 0);
+                Assert.True(vm.SaveScheduleCommand.CanExecute(null));
 
                 var settings = new ArchiveSettings();
-                var reloaded = NewSchedulesScreen(settings);
+                var planner = new RecordPlanner(settings);
+                var reloaded = NewSchedulesScreen(settings, planner);
                 Assert.Equal(Resources.DefaultScheduleName, reloaded.SelectedSchedule.Name);
                 Assert.Equal("00:00:00-23:59:59", Plan(reloaded, DayOfWeek.Monday));
                 Assert.Equal("00:00:00-12:00:00", Plan(reloaded, DayOfWeek.Friday));
@@ -50,6 +53,13 @@ namespace JALTEVIK.Tests.Archive
                 var id = reloaded.SelectedSchedule.Id;
                 settings.ScheduleSettings.AddOrUpdate(5, settings.ScheduleSettings.Schedules.Single(s => s.Id == id));
                 Assert.True(reloaded.IsScheduleUsedInSystem(id));
+                var monday = new DateTime(2024, 1, 1, 10, 0, 0);
+                Assert.True(planner.IsRecordTime(5, monday));
+
+                reloaded.DeleteScheduleCommand.Execute(null);
+
+                Assert.False(planner.IsRecordTime(5, monday));
+                Assert.False(reloaded.IsScheduleUsedInSystem(id));
             }
         }
 
