@@ -62,6 +62,8 @@ namespace JALTEVIK.ViewModels.SystemLog
             _systemLog = systemLog;
             AutoSearchByAddLog = autoSearchByAddLog;
             SessionLogSettingsViewModel = sessionLogSettingsViewModel;
+            // A saved filter is searched again with its types and limit.
+            SessionLogSettingsViewModel.SaveEvent += (sender, e) => InitStartSearch();
 
             // The start time is taken from session_info row 1 and replaces the midnight default
             // set above, so the log only covers the current session.

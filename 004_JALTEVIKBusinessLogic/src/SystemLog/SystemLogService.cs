@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using Entities.DeviceOriented;
 using JALTEVIK.Data;
 
@@ -6,6 +7,10 @@ namespace JALTEVIK.BusinessLogic.SystemLog
 {
     public class SystemLogService : ISystemLog
     {
+        // LogEvent is raised on the thread the service was made on (the UI thread), through its context.
+        private readonly SynchronizationContext _context = SynchronizationContext.Current;
+        private readonly Thread _thread = Thread.CurrentThread;
+
         public event EventHandler<LogIssueEventArgs> LogEvent;
 
         public void AddLogRecord(DateTime dateTime, SystemLogEventTypes eventType, string userName, string[] args,
@@ -29,8 +34,12 @@ namespace JALTEVIK.BusinessLogic.SystemLog
                 db.SaveChanges();
             }
             var handler = LogEvent;
-            if (handler != null)
+            if (handler == null)
+                return;
+            if (_context == null || Thread.CurrentThread == _thread)
                 handler(this, new LogIssueEventArgs(eventType));
+            else
+                _context.Post(state => handler(this, new LogIssueEventArgs(eventType)), null);
         }
     }
 }

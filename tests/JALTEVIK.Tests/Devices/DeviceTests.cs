@@ -16,6 +16,7 @@ using JALTEVIK.Data;
 using JALTEVIK.Tests.Data;
 using JALTEVIK.ViewModels;
 using JALTEVIK.ViewModels.Surveillance;
+using JALTEVIK.ViewModels.SystemLog;
 using Xunit;
 
 namespace JALTEVIK.Tests.Devices
@@ -43,7 +44,7 @@ namespace JALTEVIK.Tests.Devices
             private readonly TestDatabase _database = new TestDatabase();
             private readonly StandInNetwork _network = new StandInNetwork(0);
             public readonly StandInDevice Camera, Recorder;
-            public readonly SystemLogService Log = new SystemLogService();
+            public readonly SystemLogService Log;
             public readonly SystemPerimeter Perimeter;
             public readonly DeviceTreeViewModel Tree;
             public readonly AddDeviceViewModel Vm;
@@ -54,6 +55,7 @@ namespace JALTEVIK.Tests.Devices
                 DispatcherHelper.Reset();
                 DispatcherHelper.Initialize();
                 SynchronizationContext.SetSynchronizationContext(new UiContext());
+                Log = new SystemLogService();
                 ApplicationSettings.DeviceSearchPort = _network.SearchPort;
                 Camera = _network.Add(new StandInDevice("127.0.0.2", "admin", "12345", 1, 0));
                 Recorder = _network.Add(new StandInDevice("127.0.0.3", "admin", "54321", 4, 2));
@@ -150,11 +152,17 @@ namespace JALTEVIK.Tests.Devices
         }
 
         [SqliteFact]
-        public void AManualAddWithARefusedLoginEndsInTheErrorMessageAndALogRecord()
+        public void AManualAddWithARefusedLoginEndsInTheErrorMessageAndALogRecordOnTheOpenSessionLogPanel()
         {
             using (var site = new Site())
             {
+                var panel = new SessionLogViewModel(site.Log, new SessionLogSettingsViewModel(new RepositoryManager()), true);
+                Thread changedOn = null;
+                panel.SearchResults.CollectionChanged += (sender, e) => changedOn = Thread.CurrentThread;
+
                 site.AddByHand(site.Recorder, "12345");
+
+                Assert.Same(Thread.CurrentThread, changedOn);
 
                 Assert.Equal(Resources.MessageBox_AddDeviceError, site.Messages.Single().Message);
                 Assert.Empty(site.Perimeter.DeviceCollection);

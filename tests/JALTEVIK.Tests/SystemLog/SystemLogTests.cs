@@ -109,13 +109,18 @@ namespace JALTEVIK.Tests.SystemLog
         }
 
         [SqliteFact]
-        public void TheSessionFilterStoresItsCheckedTypesAndRecordCount()
+        public void TheSessionFilterStoresItsCheckedTypesAndRecordCountAndThePanelShowsWhatItLets()
         {
             using (new TestDatabase())
             {
+                var log = new SystemLogService();
+                LogFolder(log, DateTime.Now.AddMinutes(1), SystemLogEventTypes.RecordFolderCreated, "A");
+                LogFolder(log, DateTime.Now.AddMinutes(2), SystemLogEventTypes.RecordFolderCreated, "B");
+                LogFolder(log, DateTime.Now.AddMinutes(3), SystemLogEventTypes.RecordFolderDeleted, "C");
                 var filter = new SessionLogSettingsViewModel(new RepositoryManager());
+                var panel = new SessionLogViewModel(log, filter, true);
                 Leaf(filter.FilterTree, SystemLogEventTypes.RecordFolderDeleted).IsChecked = false;
-                filter.NumberRecords = 50;
+                filter.NumberRecords = 1;
 
                 filter.SaveCommand.Execute(null);
 
@@ -123,7 +128,8 @@ namespace JALTEVIK.Tests.SystemLog
                 Assert.Equal(filter.SelectedTypeIDCollection, stored.SelectedTypeIDCollection);
                 Assert.DoesNotContain((long)SystemLogEventTypes.RecordFolderDeleted, stored.SelectedTypeIDCollection);
                 Assert.Contains((long)SystemLogEventTypes.RecordFolderCreated, stored.SelectedTypeIDCollection);
-                Assert.Equal(50, stored.NumberRecords);
+                Assert.Equal(1, stored.NumberRecords);
+                Assert.Equal(new[] { "Создана папка записи B (10 ГБ)" }, panel.SearchResults.Select(r => r.message));
             }
         }
     }
