@@ -113,6 +113,16 @@ namespace JALTEVIK.Views
             window.ShowDialog();
         }
 
+        // A schedule that channels or rules use is deleted only when the user agrees.
+        private void OnDeleteSchedule(object sender, RoutedEventArgs e)
+        {
+            var schedules = (ISchedulesViewModel)ViewModel(sender);
+            var schedule = schedules.SelectedSchedule;
+            if (schedule != null && (!schedules.IsScheduleUsedInSystem(schedule.Id)
+                                     || Dialogs.Confirm("Расписание " + schedule.Name + " используется. Удалить его?")))
+                schedules.DeleteScheduleCommand.Execute(null);
+        }
+
         private void OnAddRecordFolder(object sender, RoutedEventArgs e)
         {
             var path = Dialogs.BrowseFolder();
@@ -134,7 +144,8 @@ namespace JALTEVIK.Views
         {
             var archive = (VideoArchiveViewModel)ViewModel(sender);
             var folder = ((FrameworkElement)sender).Tag as IRecordFolderViewModel;
-            if (folder != null && Dialogs.Confirm("Удалить папку записи " + folder.Path + "?"))
+            // The last folder stays: the channels need one to move to.
+            if (folder != null && archive.RecordFoldersViewModels.Count > 1 && Dialogs.Confirm("Удалить папку записи " + folder.Path + "?"))
                 archive.DeleteRecordFolder(folder, Dialogs.Confirm("Удалить и файлы записи на диске?"));
         }
 
