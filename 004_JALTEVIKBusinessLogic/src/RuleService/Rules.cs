@@ -78,6 +78,8 @@ namespace JALTEVIK.BusinessLogic.RuleService
 
         public event EventHandler<AlarmEventArgs> AlarmEvent;
 
+        private bool _isStartPassed;
+
         internal abstract bool IsSource(AlarmEventArgs e);
 
         internal bool IsActiveAt(DateTime time)
@@ -91,12 +93,13 @@ namespace JALTEVIK.BusinessLogic.RuleService
         }
 
         /// <summary>
-        /// Начало тревоги передаётся, если правило сейчас действует; конец - всегда.
+        /// Начало тревоги передаётся, если правило сейчас действует; конец - если передано её начало.
         /// </summary>
         internal bool Raise(AlarmEventArgs e)
         {
-            if (!IsSource(e) || (e.IsActive && !IsActiveAt(e.DateTime)))
+            if (!IsSource(e) || (e.IsActive ? !IsActiveAt(e.DateTime) : !_isStartPassed))
                 return false;
+            _isStartPassed = e.IsActive;
             var handler = AlarmEvent;
             if (handler != null)
                 handler(this, e);

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Threading;
 using CommonServiceLocator;
 using Entities.DeviceOriented;
 using GalaSoft.MvvmLight.Ioc;
@@ -8,6 +9,7 @@ using JALTEVIK.BusinessLogic.Archive;
 using JALTEVIK.BusinessLogic.RuleService;
 using JALTEVIK.BusinessLogic.SystemLog;
 using JALTEVIK.Data;
+using JALTEVIK.Tests.Archive;
 using JALTEVIK.Tests.Data;
 using JALTEVIK.Tests.Devices;
 using JALTEVIK.ViewModels;
@@ -27,10 +29,10 @@ namespace JALTEVIK.Tests.Alarms
             ServiceLocator.SetLocatorProvider(() => ioc);
         }
 
-        private static ReactionWithRecord Reaction(IChannel channel)
+        private static ReactionWithRecord Reaction(IChannel channel, int duration = 15)
         {
             var reaction = new ReactionWithRecord();
-            reaction.AddRecordedChannel(new ChannelRecordSettings { Channel = channel, IsShowWindow = true, IsRecording = true, Duration = 15 });
+            reaction.AddRecordedChannel(new ChannelRecordSettings { Channel = channel, IsShowWindow = true, IsRecording = true, Duration = duration });
             return reaction;
         }
 
@@ -143,6 +145,30 @@ namespace JALTEVIK.Tests.Alarms
                 Assert.False(rulesVm.Rules[0].AlarmRuleIsActive);
                 Assert.Equal(alarms[0].DateTime, rulesVm.Rules[0].LastStartTime);
                 Assert.Equal(default(System.DateTime), rulesVm.Rules[2].LastStartTime);
+            }
+        }
+    
+
+        // An alarm's end goes on only where its start went on: a motion under a disabled rule that
+        // records the same channel must not end the recording of an alarm input that still lasts.
+        [SqliteFact]
+        public void TheEndOfAnAlarmThatWasNotPassedOnLeavesAnotherAlarmsRecording()
+        {
+            using (var archive = new RecordFolderTests.Archive())
+            {
+                var channel = archive.Site.Perimeter.DeviceCollection.Single().Channels.Single();
+                var recorder = archive.Site.AddByHand(archive.Site.Recorder, "54321");
+                var service = new RuleService(archive.Site.Perimeter, archive.Settings, archive.Recorder);
+                service.SaveRule(new AlarmInputRule("Вход", false, recorder, 1, Reaction(channel, 0)) { Status = RuleStatus.Enabled });
+                service.SaveRule(new MotionDetectionRule("Движение", false, recorder.Channels.First(), Reaction(channel, 0)));
+
+                archive.Site.Recorder.RaiseAlarmInput(1, true);
+                DeviceTests.Site.WaitFor(() => archive.Recorder.IsRecording(channel.Id));
+                archive.Site.Recorder.RaiseMotion(1, true);
+                archive.Site.Recorder.RaiseMotion(1, false);
+                Thread.Sleep(1000);
+
+                Assert.True(archive.Recorder.IsRecording(channel.Id));
             }
         }
     }
