@@ -716,7 +716,7 @@ namespace JALTEVIK.ViewModels.AlarmRules
         }
 
         /// <summary>
-        /// Compares each loaded reaction with the rows held by the rule service by Id. Any
+        /// Compares each reaction of the grid with the rows held by the rule service by Id. Any
         /// difference in duration, channel, recording or alarm-window flag counts as a change.
         /// </summary>
         private bool EventChanged
@@ -724,7 +724,7 @@ namespace JALTEVIK.ViewModels.AlarmRules
             get
             {
                 return
-                    _ruleService.RuleReactions.Any(x => AlarmRule.Rule.ReactionWithRecord.ChannelRecordSettings.Any(y =>
+                    _ruleService.RuleReactions.Any(x => AlarmRuleEventsVm.GetReactionWithRecord().ChannelRecordSettings.Any(y =>
                         y.Id == x.id && (
                                             y.Duration != x.duration
                                             || y.Channel.Id != x.channel_id

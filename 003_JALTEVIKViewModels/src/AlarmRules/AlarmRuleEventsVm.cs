@@ -375,11 +375,11 @@ namespace JALTEVIK.ViewModels.AlarmRules
             }
 
             ReactionWithRecord reactionWithRecord = alarmRule.Rule.ReactionWithRecord;
-            // The rows are the rule's own ChannelRecordSettings objects, so an edit in the grid
-            // acts on them directly.
+            // The rows are copies of the rule's ChannelRecordSettings, so an edit in the grid
+            // reaches the running rule only when the editor saves it.
             foreach (ChannelRecordSettings channelRecordSettings in reactionWithRecord.ChannelRecordSettings)
             {
-                Source.Add(channelRecordSettings);
+                Source.Add(channelRecordSettings.Copy());
             }
 
             ResetEnabledChannel();

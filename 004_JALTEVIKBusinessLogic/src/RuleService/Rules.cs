@@ -33,6 +33,11 @@ namespace JALTEVIK.BusinessLogic.RuleService
         public bool IsShowWindow { get; set; }
         public bool IsRecording { get; set; }
         public int Duration { get; set; }
+
+        public ChannelRecordSettings Copy()
+        {
+            return (ChannelRecordSettings)MemberwiseClone();
+        }
     }
 
     public class ReactionWithRecord

@@ -171,5 +171,27 @@ namespace JALTEVIK.Tests.Alarms
                 Assert.True(archive.Recorder.IsRecording(channel.Id));
             }
         }
+
+        // Отмена leaves the running rule as stored: the editor's reaction grid works on copies.
+        // AlarmRuleEditVm names WPF's Visibility and does not load under Mono; its EditRule hands
+        // the grid the service's rule as here, and its Отмена only hides the editor.
+        [SqliteFact]
+        public void AReactionEditedInTheEditorLeavesTheRunningRuleUntilSaved()
+        {
+            using (var site = new DeviceTests.Site())
+            {
+                RegisterLog(site.Log);
+                var recorder = site.AddByHand(site.Recorder, "54321");
+                var service = new RuleService(site.Perimeter, new ArchiveSettings());
+                var rule = new AlarmInputRule("Вход", false, recorder, 1, Reaction(recorder.Channels.First()));
+                service.SaveRule(rule);
+                var events = new AlarmRuleEventsVm(site.Tree);
+                events.Initialization(new AlarmRuleVm(service.GetRule(RuleType.AlarmInput, rule.Id)));
+
+                events.Source.Single().Duration = 32;
+
+                Assert.Equal(15, service.GetRule(RuleType.AlarmInput, rule.Id).ReactionWithRecord.ChannelRecordSettings.Single().Duration);
+            }
+        }
     }
 }
