@@ -35,6 +35,9 @@ namespace JALTEVIK.Views
                     break;
                 case AlarmWindowState.Minimized:
                     WindowState = WindowState.Minimized;
+                    // In the task bar while alarms are handled (a settings save alone leaves it hidden).
+                    if (_viewModel.IsOpenHandle)
+                        Show();
                     break;
                 case AlarmWindowState.Close:
                     Hide();
