@@ -1,12 +1,24 @@
 using System.Collections.ObjectModel;
 using System.Linq;
+using DevExpress.Xpf.Mvvm;
 using Entities.DeviceOriented;
 
 namespace JALTEVIK.ViewModels.AlarmRules
 {
-    public class ChannelExt
+    public class ChannelExt : ViewModelBase
     {
-        public bool IsEnabled { get; set; }
+        private bool _isEnabled;
+
+        // ResetEnabledChannel changes it in place; the combo items of the reaction grid follow it.
+        public bool IsEnabled
+        {
+            get { return _isEnabled; }
+            set
+            {
+                _isEnabled = value;
+                RaisePropertyChanged("IsEnabled");
+            }
+        }
         public IChannel Channel { get; private set; }
 
         public ChannelExt(IChannel channel, bool isEnabled = true)
