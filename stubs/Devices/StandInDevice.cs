@@ -81,15 +81,16 @@ namespace Devices
                         session.WriteLine(kind + "\t" + number + "\t" + (active ? "1" : "0"));
         }
 
-        // A frame of the channel every 100 ms, "FRAME number data" (data in base64), while the session lasts.
-        private static void Stream(StreamWriter writer, string channel)
+        // A frame of the channel's stream every 100 ms, "FRAME number data" (data in base64, naming
+        // the stream type asked for), while the session lasts.
+        private static void Stream(StreamWriter writer, string channel, string streamType)
         {
             try
             {
                 for (var frame = 0; ; frame++)
                 {
                     lock (writer)
-                        writer.WriteLine("FRAME\t" + channel + "\t" + Convert.ToBase64String(Encoding.ASCII.GetBytes("frame " + frame + "\n")));
+                        writer.WriteLine("FRAME\t" + channel + "\t" + Convert.ToBase64String(Encoding.ASCII.GetBytes(streamType + " frame " + frame + "\n")));
                     Thread.Sleep(100);
                 }
             }
@@ -181,7 +182,7 @@ namespace Devices
                 {
                     var fields = line.Split('\t');
                     if (fields[0] == "STREAM" && fields.Length == 3)
-                        new Thread(() => Stream(writer, fields[1])) { IsBackground = true }.Start();
+                        new Thread(() => Stream(writer, fields[1], fields[2])) { IsBackground = true }.Start();
                     else if (fields[0] == "RECORDS" || fields[0] == "FETCH")
                         lock (writer)
                         {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Entities.DeviceOriented;
 using JALTEVIK.BusinessLogic.Repository;
 using JALTEVIK.Data;
 using JALTEVIK.Tests.Data;
@@ -31,6 +32,9 @@ namespace JALTEVIK.Tests.Archive
             {
                 var channel = archive.Vm.DefaultRecordFolderViewModel.ChannelViewModels.Single();
                 Assert.Equal(Resources.NotRecording, channel.IsRecordedStatus);
+                // The recorded stream, as SaveSettings applies and stores it.
+                channel.ChannelModel.RecordStreamType = StreamTypes.Secondary;
+                new RepositoryManager().ChannelRepository.Update(channel.ChannelModel);
 
                 SetMode(archive, channel.ChannelModel.Id, 1);
 
@@ -42,7 +46,7 @@ namespace JALTEVIK.Tests.Archive
 
                 DeviceTests.Site.WaitFor(() => channel.IsRecordedStatus == Resources.NotRecording);
                 Assert.False(archive.Recorder.IsRecording(channel.ChannelModel.Id));
-                Assert.StartsWith("frame 0\n", File.ReadAllText(file));
+                Assert.StartsWith("Secondary frame 0\n", File.ReadAllText(file));
                 using (var db = new JalteVikEntities())
                 {
                     var row = db.record_file.Single();
