@@ -7,7 +7,7 @@ namespace JALTEVIK.Views
 {
     /// <summary>
     /// An extra live-view window (OpenSurveillanceWindowRequest): placed where it was saved, it
-    /// writes its position back to its view model and reports its closing.
+    /// writes its position back to its view model; closing it closes its cells and reports it.
     /// </summary>
     public partial class SurveillanceWindow : Window
     {
@@ -20,7 +20,12 @@ namespace JALTEVIK.Views
             LocationChanged += (sender, e) => WriteBack(surveillance);
             SizeChanged += (sender, e) => WriteBack(surveillance);
             StateChanged += (sender, e) => WriteBack(surveillance);
-            Closed += (sender, e) => surveillance.RaiseSurvViewModelCloseEvent();
+            Closed += (sender, e) =>
+            {
+                // The closed window's cells stop playing and recording.
+                surveillance.CloseAllCellsCommand.Execute(null);
+                surveillance.RaiseSurvViewModelCloseEvent();
+            };
         }
 
         private void WriteBack(ISurveillanceViewModel surveillance)

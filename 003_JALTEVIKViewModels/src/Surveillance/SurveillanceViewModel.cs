@@ -26,6 +26,7 @@ namespace JALTEVIK.ViewModels.Surveillance
         private readonly ManualRecordControllerManager _manualRecordControllerManager;
         private readonly ISurveillanceSystemGridRepository _surveillanceSystemGridRepository;
         private readonly IArchiveSettings _archiveSettings;
+        private readonly ISystemPerimeter _systemPerimeter;
 
         #region Fields
 
@@ -118,6 +119,7 @@ namespace JALTEVIK.ViewModels.Surveillance
             _manualRecordControllerManager = manualRecordControllerManager;
             _surveillanceSystemGridRepository = surveillanceSystemGridRepository;
             _archiveSettings = archiveSettings;
+            _systemPerimeter = systemPerimeter;
 
             // Prefers a 4-cell scheme at startup. First throws when the repository holds no
             // schemes at all.
@@ -1339,6 +1341,10 @@ namespace JALTEVIK.ViewModels.Surveillance
         /// </summary>
         public virtual void RaiseSurvViewModelCloseEvent()
         {
+            // A closed view model no longer follows the saved layouts and the device removals.
+            _surveillanceGridManager.OnGridSaved -= _surveillanceGridManager_OnGridSaved;
+            _surveillanceGridManager.OnGridDeleted -= _surveillanceGridManager_OnGridDeleted;
+            _systemPerimeter.DeviceRemovalCompleted -= _systemPerimeter_DeviceRemovalCompleted;
             if (SurvViewModelCloseEvent != null)
             {
                 SurvViewModelCloseEvent(this, EventArgs.Empty);
