@@ -744,6 +744,21 @@ namespace JALTEVIK.ViewModels.Surveillance
             if (String.IsNullOrWhiteSpace(name))
                 throw new ArgumentException("name");
 
+            // Сохранить and Перезаписать find layouts by name: a stored name is overwritten only
+            // when the user agrees, and no second layout of that name is made.
+            if (_surveillanceGridManager.GridCollection.Any(g => string.Equals(g.Name, name)))
+            {
+                var confirmation = new ConformationRequestEventArgs("Раскладка «" + name + "» уже есть. Перезаписать её?",
+                    "Сохранение раскладки", "Перезаписать", "Отмена", "");
+                RaiseConfirmationRequest(confirmation);
+                if (confirmation.AcceptAction == true)
+                {
+                    CurrentSurveillanceGrid.Name = name;
+                    RewriteSurveillanceGrid(CurrentSurveillanceGrid);
+                }
+                return;
+            }
+
             var newRecord = (ISurveillanceGrid)CurrentSurveillanceGrid.Clone();
 
             newRecord.Name = name;
