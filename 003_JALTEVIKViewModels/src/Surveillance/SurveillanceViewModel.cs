@@ -26,6 +26,7 @@ namespace JALTEVIK.ViewModels.Surveillance
         private readonly ManualRecordControllerManager _manualRecordControllerManager;
         private readonly ISurveillanceSystemGridRepository _surveillanceSystemGridRepository;
         private readonly IArchiveSettings _archiveSettings;
+        private readonly ISystemPerimeter _systemPerimeter;
 
         #region Fields
 
@@ -118,6 +119,7 @@ namespace JALTEVIK.ViewModels.Surveillance
             _manualRecordControllerManager = manualRecordControllerManager;
             _surveillanceSystemGridRepository = surveillanceSystemGridRepository;
             _archiveSettings = archiveSettings;
+            _systemPerimeter = systemPerimeter;
 
             // Prefers a 4-cell scheme at startup. First throws when the repository holds no
             // schemes at all.
@@ -742,6 +744,21 @@ namespace JALTEVIK.ViewModels.Surveillance
             if (String.IsNullOrWhiteSpace(name))
                 throw new ArgumentException("name");
 
+            // Сохранить and Перезаписать find layouts by name: a stored name is overwritten only
+            // when the user agrees, and no second layout of that name is made.
+            if (_surveillanceGridManager.GridCollection.Any(g => string.Equals(g.Name, name)))
+            {
+                var confirmation = new ConformationRequestEventArgs("Раскладка «" + name + "» уже есть. Перезаписать её?",
+                    "Сохранение раскладки", "Перезаписать", "Отмена", "");
+                RaiseConfirmationRequest(confirmation);
+                if (confirmation.AcceptAction == true)
+                {
+                    CurrentSurveillanceGrid.Name = name;
+                    RewriteSurveillanceGrid(CurrentSurveillanceGrid);
+                }
+                return;
+            }
+
             var newRecord = (ISurveillanceGrid)CurrentSurveillanceGrid.Clone();
 
             newRecord.Name = name;
@@ -1339,6 +1356,10 @@ namespace JALTEVIK.ViewModels.Surveillance
         /// </summary>
         public virtual void RaiseSurvViewModelCloseEvent()
         {
+            // A closed view model no longer follows the saved layouts and the device removals.
+            _surveillanceGridManager.OnGridSaved -= _surveillanceGridManager_OnGridSaved;
+            _surveillanceGridManager.OnGridDeleted -= _surveillanceGridManager_OnGridDeleted;
+            _systemPerimeter.DeviceRemovalCompleted -= _systemPerimeter_DeviceRemovalCompleted;
             if (SurvViewModelCloseEvent != null)
             {
                 SurvViewModelCloseEvent(this, EventArgs.Empty);
