@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Devices;
 using Entities.DeviceOriented;
 using JALTEVIK.Tests.Devices;
@@ -39,6 +40,30 @@ namespace JALTEVIK.Tests.Export
 
                 Assert.Equal(start.AddSeconds(5), frames[0]);
                 Assert.Equal(new[] { true, true, true, false, true }, new[] { record.FastPlayBack(), record.FastPlayBack(), record.FastPlayBack(), record.FastPlayBack(), record.SlowPlayBack() });
+                record.StopPlayBack();
+                device.Close();
+            }
+        }
+
+        // The device reports its motion on every session, the playback's too.
+        [Fact]
+        public void AMotionReportedDuringAPlaybackDoesNotEndIt()
+        {
+            var start = new DateTime(2026, 3, 2, 10, 0, 0);
+            using (var standIn = new StandInDevice("127.0.0.9", "admin", "12345", 1, 0))
+            {
+                standIn.AddRecording(1, start, start.AddSeconds(10));
+                var device = new Device(standIn.Address, standIn.Port, "admin", "12345");
+                device.Authorize();
+                var record = PlayBackDeviceRecord.Find(device.Channels.Single(), start.Date, start.Date.AddDays(1)).Single();
+                var frames = 0;
+                record.NewFrameInfo += (sender, e) => Interlocked.Increment(ref frames);
+
+                record.StartPlaybackByTime(IntPtr.Zero, start);
+                DeviceTests.Site.WaitFor(() => frames >= 1);
+                standIn.RaiseMotion(1, true);
+
+                DeviceTests.Site.WaitFor(() => frames >= 5);
                 record.StopPlayBack();
                 device.Close();
             }

@@ -72,8 +72,10 @@ namespace Entities.DeviceOriented
                 try
                 {
                     connection.Send("RECORDS", Number(channel), from.Ticks.ToString(CultureInfo.InvariantCulture), to.Ticks.ToString(CultureInfo.InvariantCulture));
-                    for (var fields = connection.Receive(); fields != null && fields[0] == "RECORD"; fields = connection.Receive())
-                        records.Add(new PlayBackDeviceRecord(channel, new DateTime(long.Parse(fields[1], CultureInfo.InvariantCulture)), new DateTime(long.Parse(fields[2], CultureInfo.InvariantCulture))));
+                    // The session also carries the device's ALARM and MOTION lines.
+                    for (var fields = connection.Receive(); fields != null && fields[0] != "END"; fields = connection.Receive())
+                        if (fields[0] == "RECORD")
+                            records.Add(new PlayBackDeviceRecord(channel, new DateTime(long.Parse(fields[1], CultureInfo.InvariantCulture)), new DateTime(long.Parse(fields[2], CultureInfo.InvariantCulture))));
                 }
                 catch (IOException)
                 {
@@ -160,10 +162,10 @@ namespace Entities.DeviceOriented
         {
             try
             {
-                for (var fields = connection.Receive(); fields != null && fields[0] == "FRAME"; fields = connection.Receive())
+                for (var fields = connection.Receive(); fields != null && fields[0] != "END"; fields = connection.Receive())
                 {
                     var handler = NewFrameInfo;
-                    if (handler != null && _connection == connection)
+                    if (fields[0] == "FRAME" && handler != null && _connection == connection)
                         handler(this, new FrameInfoEventArgs(new DateTime(long.Parse(fields[1], CultureInfo.InvariantCulture))));
                 }
             }
