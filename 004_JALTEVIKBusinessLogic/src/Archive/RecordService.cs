@@ -13,7 +13,9 @@ namespace JALTEVIK.BusinessLogic.Archive
     /// Starts and stops the recording of each channel of the perimeter as the record planner says,
     /// checking every second and when the plan changes. A recording is a file in the channel's
     /// record folder with a record_file row: the frames the device streams on a session of its own
-    /// ("STREAM number streamType" after the login, answered by "FRAME number data" lines).
+    /// ("STREAM number streamType" after the login, answered by "FRAME number data" lines), each
+    /// kept with the time it came (DateTime ticks, 8 bytes; length, 4 bytes; data), so that an
+    /// export takes the frames of its time range.
     /// </summary>
     public class RecordService : IRecordService, IDisposable
     {
@@ -167,7 +169,7 @@ namespace JALTEVIK.BusinessLogic.Archive
             _recordFileRepository.SetStop(recording.RecordFileId, DateTime.Now);
         }
 
-        // One recording: a thread writes the data of each frame line to the file until the session ends.
+        // One recording: a thread writes each frame line's time and data to the file until the session ends.
         private sealed class Recording
         {
             private readonly DeviceConnection _connection;
@@ -202,6 +204,8 @@ namespace JALTEVIK.BusinessLogic.Archive
                         if (fields[0] == "FRAME" && fields.Length == 3)
                         {
                             var data = Convert.FromBase64String(fields[2]);
+                            _file.Write(BitConverter.GetBytes(DateTime.Now.Ticks), 0, 8);
+                            _file.Write(BitConverter.GetBytes(data.Length), 0, 4);
                             _file.Write(data, 0, data.Length);
                             _file.Flush();
                         }

@@ -42,7 +42,7 @@ namespace JALTEVIK.Tests.Archive
 
                 DeviceTests.Site.WaitFor(() => channel.IsRecordedStatus == Resources.NotRecording);
                 Assert.False(archive.Recorder.IsRecording(channel.ChannelModel.Id));
-                Assert.StartsWith("frame 0\n", File.ReadAllText(file));
+                Assert.Contains("frame 0\n", File.ReadAllText(file));
                 using (var db = new JalteVikEntities())
                 {
                     var row = db.record_file.Single();

@@ -46,7 +46,8 @@ namespace JALTEVIK.Tests.Export
                 foreach (var hour in new[] { 10, 11 })
                 {
                     var path = Path.Combine(Folder, hour + ".rec");
-                    File.WriteAllText(path, hour == 10 ? "A" : "B");
+                    // One frame as RecordService keeps it: time, length, data.
+                    File.WriteAllBytes(path, BitConverter.GetBytes(DateTime.Today.AddHours(hour).Ticks).Concat(BitConverter.GetBytes(1)).Concat(Encoding.ASCII.GetBytes(hour == 10 ? "A" : "B")).ToArray());
                     records.SetStop(records.Add(Channel.Id, path, DateTime.Today.AddHours(hour)), DateTime.Today.AddHours(hour).AddMinutes(10));
                 }
                 Busy.PropertyChanged += (sender, e) => { lock (Overlay) Overlay.Add(e.PropertyName + "=" + typeof(BusyIndicatorViewModel).GetProperty(e.PropertyName).GetValue(Busy)); };
@@ -121,6 +122,45 @@ namespace JALTEVIK.Tests.Export
                 Assert.Empty(export.Run(ExportArchiveMode.Separate, 10, 11));
                 System.Threading.Thread.Sleep(300);
                 Assert.Equal(2, export.Finished);
+            }
+        }
+
+        // The camera recorded by RecordService for 3 s: the tab's export of one second of it holds
+        // the frames of that second only, where an export of all its time holds them all.
+        [SqliteFact]
+        public void ALocalExportHoldsTheRecordedFramesOfItsRangeOnly()
+        {
+            using (var archive = new Archive.RecordFolderTests.Archive())
+            {
+                var channel = archive.Site.Perimeter.DeviceCollection.Single().Channels.Single();
+                var helper = new DownloadArhive();
+                helper.Initialization(archive.Site.Perimeter, null);
+                var finished = 0;
+                helper.ExportFinished += (sender, e) => finished++;
+                archive.Recorder.StartManualRecord(channel.Id);
+                System.Threading.Thread.Sleep(3000);
+                archive.Recorder.StopManualRecord(channel.Id);
+                DateTime start;
+                using (var db = new JALTEVIK.Data.JalteVikEntities())
+                    start = db.record_file.Single().start_record;
+                start = start.AddTicks(-(start.Ticks % TimeSpan.TicksPerSecond));
+                Func<int, int, string> export = (from, to) =>
+                {
+                    var folder = Path.Combine(archive.Folder, "export" + from);
+                    var done = finished;
+                    var node = new NodeViewData(new RecordNodeData(channel.Id, start, start.AddSeconds(4), null, channel), null);
+                    helper.Export(new DownloadArhiveInfo(new List<NodeViewData> { node }, start.AddSeconds(from), start.AddSeconds(to), folder, false));
+                    DeviceTests.Site.WaitFor(() => finished > done);
+                    return File.ReadAllText(Directory.GetFiles(folder).Single());
+                };
+
+                var all = export(0, 60);
+                var second = export(1, 2);
+
+                Assert.StartsWith("frame 0\n", all);
+                Assert.StartsWith("frame ", second);
+                Assert.Contains(second, all);
+                Assert.True(second.Length < all.Length);
             }
         }
 

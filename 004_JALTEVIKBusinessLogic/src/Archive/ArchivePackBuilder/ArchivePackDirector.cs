@@ -14,7 +14,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
     /// Exports the recorded video of channels over time fragments into a folder, on a thread of its
     /// own: one file a channel (OneFile) or a channel and fragment (Separate), named
     /// channelId_start.avi or .rva, none where nothing is recorded. The video comes from the local
-    /// archive (the record files of the channel that overlap a fragment, whole) or from the channel's
+    /// archive (the frames of the channel's record files inside a fragment) or from the channel's
     /// device ("FETCH number from to" with DateTime ticks, answered by "FRAME ticks data" lines and
     /// "END"). There is no encoder here: the frames are written as recorded, the format names the file.
     /// </summary>
@@ -82,8 +82,15 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
                                 Fetch(channel, fragments[part], file);
                             else
                                 foreach (var recordFile in _recordFileRepository.GetPaths(channel.Id, fragments[part].DateStart, fragments[part].DateEnd))
-                                    using (var source = new FileStream(recordFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-                                        source.CopyTo(file);
+                                    using (var source = new BinaryReader(new FileStream(recordFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                                        // Each frame as RecordService keeps it: time, length, data.
+                                        while (source.BaseStream.Length - source.BaseStream.Position >= 12)
+                                        {
+                                            var time = new DateTime(source.ReadInt64());
+                                            var data = source.ReadBytes(source.ReadInt32());
+                                            if (time >= fragments[part].DateStart && time < fragments[part].DateEnd)
+                                                file.Write(data, 0, data.Length);
+                                        }
                             Raise(OnDownloadedProgress, new DownloadProgressUpdatedEventArgs((part + 1) * 100 / fragments.Count));
                         }
                     // Nothing recorded in the fragments: no file.
