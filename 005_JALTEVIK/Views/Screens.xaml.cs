@@ -14,6 +14,7 @@ using JALTEVIK.ViewModels;
 using JALTEVIK.ViewModels.AlarmRules;
 using JALTEVIK.ViewModels.Archive;
 using JALTEVIK.ViewModels.Archive.Interface;
+using JALTEVIK.ViewModels.Controls.DownloadArchive;
 using JALTEVIK.ViewModels.DeviceConfig;
 using JALTEVIK.ViewModels.Surveillance;
 using JALTEVIK.ViewModels.SystemLog;
@@ -138,6 +139,14 @@ namespace JALTEVIK.Views
                 folder.SelectedChannelViewModels.Remove(channel);
             foreach (IChannelViewModel channel in e.AddedItems)
                 folder.SelectedChannelViewModels.Add(channel);
+        }
+
+        // The export page exports the channels picked in its list.
+        private void OnExportChannelsSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var page = ViewModel(sender) as IDownloadArchivePageControlVm;
+            if (page != null)
+                page.SelectedChannels = new ObservableCollection<IChannelViewModel>(((ListBox)sender).SelectedItems.Cast<IChannelViewModel>());
         }
 
         private void OnExportRemovedFiles(object sender, RoutedEventArgs e)

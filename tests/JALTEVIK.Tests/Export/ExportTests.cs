@@ -125,6 +125,30 @@ namespace JALTEVIK.Tests.Export
             }
         }
 
+        // The page exports the channels its list puts into SelectedChannels (the view's list fills
+        // them as the user picks): the recorder's channel 2, not the first channel.
+        [SqliteFact]
+        public void ThePageExportsTheChannelPickedInItsList()
+        {
+            using (var export = new Export(true))
+            {
+                var channel = export.Site.AddByHand(export.Site.Recorder, "54321").Channels.ElementAt(1);
+                export.Site.Recorder.AddRecording(2, DateTime.Today.AddHours(10), DateTime.Today.AddHours(10).AddMilliseconds(200));
+                export.Page.Initalization(true);
+                var picked = export.Page.Channels.Single(c => c.ChannelModel.Id == channel.Id);
+                export.Page.SelectedChannel = picked;
+                export.Page.SelectedChannels = new System.Collections.ObjectModel.ObservableCollection<IChannelViewModel> { picked };
+                export.Page.DownloadArchiveFragmentsVm.Fragments.Add(new DownloadArchiveFragment { Date = DateTime.Today, Start = TimeSpan.FromHours(9.9), End = TimeSpan.FromHours(10.5) });
+
+                export.Page.ExportCommand.Execute(null);
+
+                DeviceTests.Site.WaitFor(() => export.Finished == 1);
+                var file = Directory.GetFiles(Path.Combine(export.Folder, ExportArchiveMode.OneFile.ToString())).Single();
+                Assert.StartsWith(channel.Id + "_", Path.GetFileName(file));
+                Assert.Equal("frame 0\nframe 1\n", File.ReadAllText(file));
+            }
+        }
+
         // The camera recorded by RecordService for 3 s: the tab's export of one second of it holds
         // the frames of that second only, where an export of all its time holds them all.
         [SqliteFact]
