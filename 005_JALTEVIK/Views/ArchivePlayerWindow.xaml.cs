@@ -72,7 +72,8 @@ namespace JALTEVIK.Views
             if (path == null)
                 return;
             var format = new ExportFormatWindow { Owner = this };
-            format.ShowDialog();
+            if (format.ShowDialog() != true)
+                return;
             _blockService.IsBlocked = true;
             _download.Export(new DownloadArhiveInfoByFragment(e.Fragments, path, format.IsAvi, e.IdChannels, e.Mode));
         }
