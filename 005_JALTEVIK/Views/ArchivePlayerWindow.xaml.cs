@@ -36,6 +36,9 @@ namespace JALTEVIK.Views
             Cells.ItemsSource = _cells;
             Tree.Initialize(FindFileLocation.Local);
             Tree.Mediator = this;
+            // The calendar marks the days of the archive the shown tab holds: the devices' or the local one.
+            var filter = (FilterControl)Tree.FindName("filter");
+            Tree.SelectionChanged += (sender, e) => filter.IsFindFiles = Tree.SelectedTab == ModuleBase.Tabs.DrivesDevice ? FindFileLocation.DeviceArchive : FindFileLocation.Local;
 
             var locator = ServiceLocator.Current;
             _download.Initialization(locator.GetInstance<ISystemPerimeter>(), locator.GetInstance<IArchiveSettings>());

@@ -20,7 +20,10 @@ namespace JALTEVIK.Controls.Filter
     public class CalendarVideo : UserControl, INotifyPropertyChanged
     {
         private static readonly CultureInfo Culture = new CultureInfo("ru-RU");
-        private readonly ObservableCollection<DateTime> _dateVideos = new ObservableCollection<DateTime>();
+        private ObservableCollection<DateTime> _dateVideos = new ObservableCollection<DateTime>();
+        // Each place searched keeps its searcher and its days (a searcher's timers run on).
+        private readonly Dictionary<FindFileLocation, Tuple<CalendarVideoImplementor, ObservableCollection<DateTime>>> _places =
+            new Dictionary<FindFileLocation, Tuple<CalendarVideoImplementor, ObservableCollection<DateTime>>>();
         private readonly List<DateTime> _dateCash = new List<DateTime>();
         private readonly TextBlock _month = new TextBlock { HorizontalAlignment = HorizontalAlignment.Center };
         private readonly UniformGrid _days = new UniformGrid { Rows = 6, Columns = 7 };
@@ -96,14 +99,33 @@ namespace JALTEVIK.Controls.Filter
             get { return _isFindFiles; }
             set
             {
-                _isFindFiles = value;
-                _implementor = value == FindFileLocation.Local ? new LocalCalendarVideoImplementor()
-                    : value == FindFileLocation.DeviceArchive ? (CalendarVideoImplementor)new DeviceArchiveCalendarVideoImplementor()
-                    : null;
                 if (_implementor != null)
+                    _implementor.DeactivateCalendarSearch();
+                _isFindFiles = value;
+                Tuple<CalendarVideoImplementor, ObservableCollection<DateTime>> place;
+                if (_places.TryGetValue(value, out place))
                 {
-                    _implementor.LaunchFindFiles(this, _dateVideos, _dateCash, RaiseDateVideosChanged);
+                    _implementor = place.Item1;
+                    _dateVideos = place.Item2;
+                    // The month may have changed while another place was shown.
+                    if (_implementor != null)
+                        _implementor.Initialization(_dateTime, value != FindFileLocation.None, false);
                 }
+                else
+                {
+                    _dateVideos = new ObservableCollection<DateTime>();
+                    _implementor = value == FindFileLocation.Local ? new LocalCalendarVideoImplementor()
+                        : value == FindFileLocation.DeviceArchive ? (CalendarVideoImplementor)new DeviceArchiveCalendarVideoImplementor()
+                        : null;
+                    if (_implementor != null)
+                    {
+                        _implementor.LaunchFindFiles(this, _dateVideos, _dateCash, RaiseDateVideosChanged);
+                    }
+                    _places[value] = Tuple.Create(_implementor, _dateVideos);
+                }
+                if (_implementor != null)
+                    _implementor.ActivateCalendarSearch();
+                RaiseDateVideosChanged();
             }
         }
 
