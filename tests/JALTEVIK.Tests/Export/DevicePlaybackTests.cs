@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using Devices;
 using Entities.DeviceOriented;
 using JALTEVIK.Tests.Devices;
@@ -14,7 +13,7 @@ namespace JALTEVIK.Tests.Export
         // As DeviceArchivePlayBackViewModel drives it (its hidden WinForms host needs a window):
         // the records of the tree's channel, start at the record's start, seek by a restart later on.
         [Fact]
-        public void AStandInRecordingPlaysFrameByFrameAndASeekMovesTheFrameTimes()
+        public void AStandInRecordingPlaysFrameByFramePastAMotionReportAndASeekMovesTheFrameTimes()
         {
             var start = new DateTime(2026, 3, 2, 10, 0, 0);
             using (var standIn = new StandInDevice("127.0.0.9", "admin", "12345", 1, 0))
@@ -28,6 +27,8 @@ namespace JALTEVIK.Tests.Export
                 record.NewFrameInfo += (sender, e) => { lock (frames) frames.Add(e.DateTime); };
 
                 record.StartPlaybackByTime(IntPtr.Zero, record.NetRecordFileInfo.StartTime);
+                DeviceTests.Site.WaitFor(() => { lock (frames) return frames.Count >= 1; });
+                standIn.RaiseMotion(1, true); // the device reports it on every session, the playback's too
                 DeviceTests.Site.WaitFor(() => { lock (frames) return frames.Count >= 3; });
                 record.StopPlayBack();
                 lock (frames)
@@ -40,30 +41,6 @@ namespace JALTEVIK.Tests.Export
 
                 Assert.Equal(start.AddSeconds(5), frames[0]);
                 Assert.Equal(new[] { true, true, true, false, true }, new[] { record.FastPlayBack(), record.FastPlayBack(), record.FastPlayBack(), record.FastPlayBack(), record.SlowPlayBack() });
-                record.StopPlayBack();
-                device.Close();
-            }
-        }
-
-        // The device reports its motion on every session, the playback's too.
-        [Fact]
-        public void AMotionReportedDuringAPlaybackDoesNotEndIt()
-        {
-            var start = new DateTime(2026, 3, 2, 10, 0, 0);
-            using (var standIn = new StandInDevice("127.0.0.9", "admin", "12345", 1, 0))
-            {
-                standIn.AddRecording(1, start, start.AddSeconds(10));
-                var device = new Device(standIn.Address, standIn.Port, "admin", "12345");
-                device.Authorize();
-                var record = PlayBackDeviceRecord.Find(device.Channels.Single(), start.Date, start.Date.AddDays(1)).Single();
-                var frames = 0;
-                record.NewFrameInfo += (sender, e) => Interlocked.Increment(ref frames);
-
-                record.StartPlaybackByTime(IntPtr.Zero, start);
-                DeviceTests.Site.WaitFor(() => frames >= 1);
-                standIn.RaiseMotion(1, true);
-
-                DeviceTests.Site.WaitFor(() => frames >= 5);
                 record.StopPlayBack();
                 device.Close();
             }
