@@ -13,7 +13,7 @@ namespace JALTEVIK.Tests.Export
         // As DeviceArchivePlayBackViewModel drives it (its hidden WinForms host needs a window):
         // the records of the tree's channel, start at the record's start, seek by a restart later on.
         [Fact]
-        public void AStandInRecordingPlaysFrameByFrameAndASeekMovesTheFrameTimes()
+        public void AStandInRecordingPlaysFrameByFramePastAMotionReportAndASeekMovesTheFrameTimes()
         {
             var start = new DateTime(2026, 3, 2, 10, 0, 0);
             using (var standIn = new StandInDevice("127.0.0.9", "admin", "12345", 1, 0))
@@ -27,6 +27,8 @@ namespace JALTEVIK.Tests.Export
                 record.NewFrameInfo += (sender, e) => { lock (frames) frames.Add(e.DateTime); };
 
                 record.StartPlaybackByTime(IntPtr.Zero, record.NetRecordFileInfo.StartTime);
+                DeviceTests.Site.WaitFor(() => { lock (frames) return frames.Count >= 1; });
+                standIn.RaiseMotion(1, true); // the device reports it on every session, the playback's too
                 DeviceTests.Site.WaitFor(() => { lock (frames) return frames.Count >= 3; });
                 record.StopPlayBack();
                 lock (frames)

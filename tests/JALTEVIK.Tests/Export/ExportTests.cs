@@ -46,7 +46,8 @@ namespace JALTEVIK.Tests.Export
                 foreach (var hour in new[] { 10, 11 })
                 {
                     var path = Path.Combine(Folder, hour + ".rec");
-                    File.WriteAllText(path, hour == 10 ? "A" : "B");
+                    // One frame as RecordService keeps it: time, length, data.
+                    File.WriteAllBytes(path, BitConverter.GetBytes(DateTime.Today.AddHours(hour).Ticks).Concat(BitConverter.GetBytes(1)).Concat(Encoding.ASCII.GetBytes(hour == 10 ? "A" : "B")).ToArray());
                     records.SetStop(records.Add(Channel.Id, path, DateTime.Today.AddHours(hour)), DateTime.Today.AddHours(hour).AddMinutes(10));
                 }
                 Busy.PropertyChanged += (sender, e) => { lock (Overlay) Overlay.Add(e.PropertyName + "=" + typeof(BusyIndicatorViewModel).GetProperty(e.PropertyName).GetValue(Busy)); };
@@ -121,6 +122,69 @@ namespace JALTEVIK.Tests.Export
                 Assert.Empty(export.Run(ExportArchiveMode.Separate, 10, 11));
                 System.Threading.Thread.Sleep(300);
                 Assert.Equal(2, export.Finished);
+            }
+        }
+
+        // The page exports the channels its list puts into SelectedChannels (the view's list fills
+        // them as the user picks): the recorder's channel 2, not the first channel.
+        [SqliteFact]
+        public void ThePageExportsTheChannelPickedInItsList()
+        {
+            using (var export = new Export(true))
+            {
+                var channel = export.Site.AddByHand(export.Site.Recorder, "54321").Channels.ElementAt(1);
+                export.Site.Recorder.AddRecording(2, DateTime.Today.AddHours(10), DateTime.Today.AddHours(10).AddMilliseconds(200));
+                export.Page.Initalization(true);
+                var picked = export.Page.Channels.Single(c => c.ChannelModel.Id == channel.Id);
+                export.Page.SelectedChannel = picked;
+                export.Page.SelectedChannels = new System.Collections.ObjectModel.ObservableCollection<IChannelViewModel> { picked };
+                export.Page.DownloadArchiveFragmentsVm.Fragments.Add(new DownloadArchiveFragment { Date = DateTime.Today, Start = TimeSpan.FromHours(9.9), End = TimeSpan.FromHours(10.5) });
+
+                export.Page.ExportCommand.Execute(null);
+
+                DeviceTests.Site.WaitFor(() => export.Finished == 1);
+                var file = Directory.GetFiles(Path.Combine(export.Folder, ExportArchiveMode.OneFile.ToString())).Single();
+                Assert.StartsWith(channel.Id + "_", Path.GetFileName(file));
+                Assert.Equal("frame 0\nframe 1\n", File.ReadAllText(file));
+            }
+        }
+
+        // The camera recorded by RecordService for 3 s: the tab's export of one second of it holds
+        // the frames of that second only, where an export of all its time holds them all.
+        [SqliteFact]
+        public void ALocalExportHoldsTheRecordedFramesOfItsRangeOnly()
+        {
+            using (var archive = new Archive.RecordFolderTests.Archive())
+            {
+                var channel = archive.Site.Perimeter.DeviceCollection.Single().Channels.Single();
+                var helper = new DownloadArhive();
+                helper.Initialization(archive.Site.Perimeter, null);
+                var finished = 0;
+                helper.ExportFinished += (sender, e) => finished++;
+                archive.Recorder.StartManualRecord(channel.Id);
+                System.Threading.Thread.Sleep(3000);
+                archive.Recorder.StopManualRecord(channel.Id);
+                DateTime start;
+                using (var db = new JALTEVIK.Data.JalteVikEntities())
+                    start = db.record_file.Single().start_record;
+                start = start.AddTicks(-(start.Ticks % TimeSpan.TicksPerSecond));
+                Func<int, int, string> export = (from, to) =>
+                {
+                    var folder = Path.Combine(archive.Folder, "export" + from);
+                    var done = finished;
+                    var node = new NodeViewData(new RecordNodeData(channel.Id, start, start.AddSeconds(4), null, channel), null);
+                    helper.Export(new DownloadArhiveInfo(new List<NodeViewData> { node }, start.AddSeconds(from), start.AddSeconds(to), folder, false));
+                    DeviceTests.Site.WaitFor(() => finished > done);
+                    return File.ReadAllText(Directory.GetFiles(folder).Single());
+                };
+
+                var all = export(0, 60);
+                var second = export(1, 2);
+
+                Assert.StartsWith("frame 0\n", all);
+                Assert.StartsWith("frame ", second);
+                Assert.Contains(second, all);
+                Assert.True(second.Length < all.Length);
             }
         }
 
