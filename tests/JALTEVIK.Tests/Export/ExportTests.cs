@@ -181,8 +181,8 @@ namespace JALTEVIK.Tests.Export
                 var all = export(0, 60);
                 var second = export(1, 2);
 
-                Assert.StartsWith("frame 0\n", all);
-                Assert.StartsWith("frame ", second);
+                Assert.StartsWith("Primary frame 0\n", all);
+                Assert.StartsWith("Primary frame ", second);
                 Assert.Contains(second, all);
                 Assert.True(second.Length < all.Length);
             }
