@@ -779,6 +779,8 @@ namespace JALTEVIK.ViewModels
             // The timer is stopped first, so a cancel by the user is not followed by a second one
             // from the timer.
             _addProcessTimer.Stop();
+            // The token ends the add where it waits on the device; the abort ends the thread.
+            _cancellationTokenSource.Cancel();
             _mat.Abort();
             IsAddCommandStarted = false;
         }
