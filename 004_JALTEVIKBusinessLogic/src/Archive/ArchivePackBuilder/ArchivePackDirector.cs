@@ -115,10 +115,8 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
             {
                 connection.Send("FETCH", ((Channel)channel).Number.ToString(CultureInfo.InvariantCulture),
                     fragment.DateStart.Ticks.ToString(CultureInfo.InvariantCulture), fragment.DateEnd.Ticks.ToString(CultureInfo.InvariantCulture));
-                for (var fields = connection.Receive(); fields != null && fields[0] != "END" && !_isStopRequested; fields = connection.Receive())
+                for (var fields = connection.ReceiveAnswer(); fields != null && fields[0] == "FRAME" && !_isStopRequested; fields = connection.ReceiveAnswer())
                 {
-                    if (fields[0] != "FRAME")
-                        continue; // the device's ALARM and MOTION lines
                     var data = Convert.FromBase64String(fields[2]);
                     file.Write(data, 0, data.Length);
                 }

@@ -75,9 +75,7 @@ namespace Entities.DeviceOriented
                 try
                 {
                     connection.Send("MONTH", Number.ToString(CultureInfo.InvariantCulture), month.Year.ToString(CultureInfo.InvariantCulture), month.Month.ToString(CultureInfo.InvariantCulture));
-                    var fields = connection.Receive();
-                    while (fields != null && (fields[0] == "ALARM" || fields[0] == "MOTION")) // the device's reports on every session
-                        fields = connection.Receive();
+                    var fields = connection.ReceiveAnswer();
                     if (fields != null && fields[0] == "DAYS" && fields.Length > 1 && fields[1].Length > 0)
                         return fields[1].Split(',').Select(day => byte.Parse(day, CultureInfo.InvariantCulture)).ToList();
                 }

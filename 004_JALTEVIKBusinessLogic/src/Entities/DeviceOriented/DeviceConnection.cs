@@ -67,6 +67,18 @@ namespace Entities.DeviceOriented
             return line == null ? null : line.Split('\t');
         }
 
+        /// <summary>
+        /// The fields of the next line that answers a request, past the ALARM and MOTION lines every
+        /// logged-in session also carries; null when the device has closed the session.
+        /// </summary>
+        internal string[] ReceiveAnswer()
+        {
+            var fields = Receive();
+            while (fields != null && (fields[0] == "ALARM" || fields[0] == "MOTION"))
+                fields = Receive();
+            return fields;
+        }
+
         public void Dispose()
         {
             _client.Close();

@@ -72,10 +72,8 @@ namespace Entities.DeviceOriented
                 try
                 {
                     connection.Send("RECORDS", Number(channel), from.Ticks.ToString(CultureInfo.InvariantCulture), to.Ticks.ToString(CultureInfo.InvariantCulture));
-                    // The session also carries the device's ALARM and MOTION lines.
-                    for (var fields = connection.Receive(); fields != null && fields[0] != "END"; fields = connection.Receive())
-                        if (fields[0] == "RECORD")
-                            records.Add(new PlayBackDeviceRecord(channel, new DateTime(long.Parse(fields[1], CultureInfo.InvariantCulture)), new DateTime(long.Parse(fields[2], CultureInfo.InvariantCulture))));
+                    for (var fields = connection.ReceiveAnswer(); fields != null && fields[0] == "RECORD"; fields = connection.ReceiveAnswer())
+                        records.Add(new PlayBackDeviceRecord(channel, new DateTime(long.Parse(fields[1], CultureInfo.InvariantCulture)), new DateTime(long.Parse(fields[2], CultureInfo.InvariantCulture))));
                 }
                 catch (IOException)
                 {
@@ -162,10 +160,10 @@ namespace Entities.DeviceOriented
         {
             try
             {
-                for (var fields = connection.Receive(); fields != null && fields[0] != "END"; fields = connection.Receive())
+                for (var fields = connection.ReceiveAnswer(); fields != null && fields[0] == "FRAME"; fields = connection.ReceiveAnswer())
                 {
                     var handler = NewFrameInfo;
-                    if (fields[0] == "FRAME" && handler != null && _connection == connection)
+                    if (handler != null && _connection == connection)
                         handler(this, new FrameInfoEventArgs(new DateTime(long.Parse(fields[1], CultureInfo.InvariantCulture))));
                 }
             }
