@@ -174,13 +174,12 @@ namespace JALTEVIK.ViewModels.AlarmRules
             {
                 _alarmRuleIsActive = value;
                 RaisePropertyChanged("AlarmRuleIsActive");
+                RaisePropertyChanged("AlarmRuleIsActiveText");
             }
         }
 
         public string AlarmRuleIsActiveText
         {
-            // Reads the field, yet no property change is raised for this text when
-            // AlarmRuleIsActive changes, so a bound view keeps the old text until it is refreshed.
             get { return (_alarmRuleIsActive) ? Resources.AlarmRuleActiveText : Resources.AlarmRulePassiveText; }
         }
 

@@ -133,10 +133,12 @@ namespace JALTEVIK.Tests.Alarms
                 var rulesVm = new AlarmRulesVm(service, archive);
                 var alarms = new List<AlarmEventArgs>();
                 service.AlarmEvent += (sender, e) => { lock (alarms) alarms.Add(e); };
+                var announced = new List<string>();
+                ((System.ComponentModel.INotifyPropertyChanged)rulesVm.Rules[0]).PropertyChanged += (sender, e) => { lock (announced) announced.Add(e.PropertyName); };
 
                 for (var number = 1; number <= 3; number++)
                     site.Recorder.RaiseMotion(number, true);
-                DeviceTests.Site.WaitFor(() => rulesVm.Rules[0].AlarmRuleIsActive);
+                DeviceTests.Site.WaitFor(() => { lock (announced) return rulesVm.Rules[0].AlarmRuleIsActive && announced.Contains("AlarmRuleIsActiveText"); });
                 site.Recorder.RaiseMotion(1, false);
                 DeviceTests.Site.WaitFor(() => alarms.Count == 2);
 
