@@ -65,7 +65,7 @@ namespace JALTEVIK.Controls.DownloadArchive
             {
                 if (e.Key == Key.Left || e.Key == Key.Right)
                 {
-                    var textSpinEdit = View.ActiveEditor.EditCore as TextSpinEdit;
+                    var textSpinEdit = View.ActiveEditor == null ? null : View.ActiveEditor.EditCore as TextSpinEdit;
                     if (textSpinEdit != null)
                     {
                         // Left and Right are swallowed, keeping the caret inside the spinner,

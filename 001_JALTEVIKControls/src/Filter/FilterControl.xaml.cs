@@ -95,16 +95,17 @@ namespace JALTEVIK.Controls.Filter
         }
 
         /// <summary>
-        /// Handles Changing rather than Changed, so listeners are notified during the edit as well.
+        /// Changing comes before the new time is committed to TimeBegin or TimeEnd, so the refresh is
+        /// queued on the dispatcher and reads the time once the edit has set it.
         /// </summary>
         private void timeEnd_EditValueChanging(object sender, DevExpress.Xpf.Editors.EditValueChangingEventArgs e)
         {
-            OnRefreshTree();
+            Dispatcher.BeginInvoke(new Action(OnRefreshTree));
         }
 
         private void timeBegin_EditValueChanging(object sender, DevExpress.Xpf.Editors.EditValueChangingEventArgs e)
         {
-            OnRefreshTree();
+            Dispatcher.BeginInvoke(new Action(OnRefreshTree));
         }
 
         private void tseTime_ValueChanged(object sender, RoutedEventArgs e)

@@ -180,13 +180,14 @@ namespace JALTEVIK.Controls.Filter
                     
                     var hour = Value.Hours;
                     hour += dif;
-                    // Only the lower bound is clamped here. The upper bound is checked in the
-                    // click handler against the whole value.
+                    // The lower bound is clamped on the part; the whole value is kept within
+                    // Maximum, so 23:00:00 plus one hour gives 23:59:59, not 24:00:00.
                     if (hour < 0)
                     {
                         hour = 0;
                     }
-                    Value = new TimeSpan(hour, Value.Minutes, Value.Seconds);
+                    var hourTime = new TimeSpan(hour, Value.Minutes, Value.Seconds);
+                    Value = hourTime > Maximum ? Maximum : hourTime;
                     break;
                 case 3:
                     var minute = Value.Minutes;
@@ -196,8 +197,9 @@ namespace JALTEVIK.Controls.Filter
                         minute = 0;
                     }
                     // The TimeSpan constructor carries overflow into the next field, so 10:59:00
-                    // plus one minute gives 11:00:00, not 10:60:00.
-                    Value = new TimeSpan(Value.Hours, minute, Value.Seconds);
+                    // plus one minute gives 11:00:00, not 10:60:00; past Maximum it stops at Maximum.
+                    var minuteTime = new TimeSpan(Value.Hours, minute, Value.Seconds);
+                    Value = minuteTime > Maximum ? Maximum : minuteTime;
                     break;
                 case 6:
                     var second = Value.Seconds;

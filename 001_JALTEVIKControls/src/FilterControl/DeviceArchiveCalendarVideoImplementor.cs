@@ -35,6 +35,7 @@ namespace JALTEVIK.Controls.FilterControl
         private Timer _timer;
         private Task<IEnumerable<byte>> _taskSearchRecords;
         private CancellationTokenSource _cts;
+        private bool _isSearchActive;
 
         #endregion Fields
 
@@ -61,15 +62,20 @@ namespace JALTEVIK.Controls.FilterControl
             {
                 PerformInitialization(_currentMonth, isFindFiles);
 
-                _timer.Change(TimerPeriod, -1);   // launches next timer tick only once the current tick completes
+                lock (_timer)
+                {
+                    // launches next timer tick only once the current tick completes, and only while the search is active
+                    if (_isSearchActive)
+                        _timer.Change(TimerPeriod, -1);
+                }
             }, null, -1, -1);
         }
 
         internal override void Initialization(DateTime date, bool isFindFiles, bool isFindByRing, bool isRefresh = false)
         {
-            // Only a change of month restarts the search. Moving to another day in the same month
-            // keeps the current list.
-            if (_currentMonth.Month != date.Month)
+            // Only a change of month (or of year) restarts the search. Moving to another day in the
+            // same month keeps the current list.
+            if (_currentMonth.Month != date.Month || _currentMonth.Year != date.Year)
             {
                 _currentMonth = date.Date;
 
@@ -84,14 +90,19 @@ namespace JALTEVIK.Controls.FilterControl
 
         internal override void ActivateCalendarSearch()
         {
+            _isSearchActive = true;
             _timer.Change(0, -1);
         }
 
         internal override void DeactivateCalendarSearch()
         {
-            // Stops further ticks only. A search already started is not cancelled and still
-            // updates the list.
-            _timer.Change(Timeout.Infinite, Timeout.Infinite);
+            // Stops further ticks only, including the re-arm of a tick running now. A search already
+            // started is not cancelled and still updates the list.
+            lock (_timer)
+            {
+                _isSearchActive = false;
+                _timer.Change(Timeout.Infinite, Timeout.Infinite);
+            }
         }
 
         #endregion Public Members

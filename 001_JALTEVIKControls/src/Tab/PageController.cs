@@ -121,11 +121,12 @@ namespace JALTEVIK.Controls.Tab
                     //Для корректной отрисовки психологического состояния "Пожалуйста, подождите, идет загрузка"
                     var loadingNode = new NodeViewDataFakeLoad();
                     e.Node.Nodes.Add(loadingNode);
+                    // Отмечается до запуска задачи, чтобы повторное раскрытие не начало вторую загрузку
+                    e.Node.IsLoading = true;
                     Task.Factory.StartNew(() =>
                     {
                         try
                         {
-                            e.Node.IsLoading = true;
                             //Загрузка дерева
                             TreeNodeCreator.AddChildNodes(e.Node);
 
@@ -277,7 +278,8 @@ namespace JALTEVIK.Controls.Tab
                         {
                             _logger.WriteLog("Ошибка обновления дерева Message: {0}", e.Message);
                             _logger.WriteLog("Ошибка обновления дерева StackTrace: {0}", e.StackTrace);
-                            throw new BusinessLogicException(ExceptionResource.ErrorLoadingTree, e);
+                            // Исключение задачи никто не наблюдает: оно передаётся в поток вызвавшего
+                            currentDispatcher.BeginInvoke(new Action(() => { throw new BusinessLogicException(ExceptionResource.ErrorLoadingTree, e); }));
                         }
                         finally
                         {

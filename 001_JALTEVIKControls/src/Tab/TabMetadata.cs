@@ -59,9 +59,9 @@ namespace JALTEVIK.Controls.Tab
             }
             if (treeControlTypeTime != null)
             {
-                // Unlike the first tree, either check suffices here; a null or failing type leaves
+                // As for the first tree, both checks must hold; a null or failing type leaves
                 // TreeControlTimeType null and the tab shows one tree.
-                if (treeControlTypeTime.IsSubclassOf(typeof(System.Windows.Controls.Control)) ||
+                if (treeControlTypeTime.IsSubclassOf(typeof(System.Windows.Controls.Control)) &&
                     IsITreeControl(treeControlTypeTime))
                 {
                     TreeControlTimeType = treeControlTypeTime;

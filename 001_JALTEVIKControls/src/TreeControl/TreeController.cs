@@ -59,6 +59,9 @@ namespace JALTEVIK.Controls.TreeControl
                     e.Node.Nodes.Clear();
                     var fakeLoader = new NodeViewDataFakeLoad();
                     e.Node.Nodes.Add(fakeLoader);
+                    // Marked before the worker starts, so an expand that comes before it runs
+                    // finds the node loading.
+                    e.Node.IsLoading = true;
                     // Children load on a worker thread, so this method returns while the
                     // placeholder node is still shown; the cursor is reset in the finally below
                     // before loading ends.
@@ -66,7 +69,6 @@ namespace JALTEVIK.Controls.TreeControl
                     {
                         try
                         {
-                            e.Node.IsLoading = true;
                             TreeNodeCreator.AddChildNodes(e.Node);
                             // Only nodes whose data supports file-system synchronization get a
                             // synchronizer, started after their children exist.
@@ -140,6 +142,7 @@ namespace JALTEVIK.Controls.TreeControl
                 provider = _module.GetNodeProvider(Guid.Empty);
                 var root = NodeViewData.GetRootFakeNode(new NodeProviderData(provider, tcp));
                 sw = Stopwatch.StartNew();
+                var currentDispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
                 Task.Factory.StartNew(() =>
                 {
                     try
@@ -162,7 +165,9 @@ namespace JALTEVIK.Controls.TreeControl
                     {
                         _logger.WriteLog("Ошибка обновления дерева Message: {0}", ex.Message);
                         _logger.WriteLog("Ошибка обновления дерева StackTrace: {0}", ex.StackTrace);
-                        throw new BusinessLogicException(ExceptionResource.ErrorLoadingTree, ex);
+                        // Nothing observes the task's exception, so the error is raised on the
+                        // caller's thread.
+                        currentDispatcher.BeginInvoke(new Action(() => { throw new BusinessLogicException(ExceptionResource.ErrorLoadingTree, ex); }));
                     }
                     finally
                     {
