@@ -90,13 +90,13 @@ namespace JALTEVIK.ViewModels.SystemLog
             _systemLogSettingRepository = repository.SessionLogSettingRepository;
             try
             {
-                // If loading fails, _settings stays null and NumberRecords keeps its default of
-                // 1000; SelectItem and Save both use _settings without checking it.
+                // If loading fails, the filter starts from the defaults, as with no stored settings.
                 _settings = _systemLogSettingRepository.Load();
             }
             catch (Exception)
             {
                 _logger.Error("Не удалось загрузить настройки системного журнала сессии");
+                _settings = new SessionLogSetting(true) { NumberRecords = _numberRecords, SelectedTypeIDCollection = new List<long>() };
             }
 
             if (_settings != null)

@@ -22,9 +22,9 @@ namespace JALTEVIK.ViewModels.SystemLog
         /// </summary>
         private int _initKeepingDay = 30;
         /// <summary>
-        /// Serves both as the backing field of NumberRecords and as the value Reset restores, so
-        /// Reset cannot undo an unsaved edit of the record limit.
+        /// Restored by Reset, like _initKeepingDay.
         /// </summary>
+        private int _initNumberRecords = 1000;
         private int _numberRecords = 1000;
         #endregion
 
@@ -38,6 +38,7 @@ namespace JALTEVIK.ViewModels.SystemLog
                 KeepingDay = _settings.KeepingDay;
                 _initKeepingDay = KeepingDay;
                 NumberRecords = _settings.NumberRecords;
+                _initNumberRecords = NumberRecords;
             }
         }
 
@@ -53,7 +54,7 @@ namespace JALTEVIK.ViewModels.SystemLog
             _settings.NumberRecords = NumberRecords;
             _systemLogSettingRepository.Save(_settings);          
             _initKeepingDay = KeepingDay;
-            _numberRecords = NumberRecords;
+            _initNumberRecords = NumberRecords;
             // The cleaner is started on every save, not only when the retention days changed.
             _systemLogCleaner.Start(KeepingDay);
             if(SaveEvent != null)
@@ -138,7 +139,7 @@ namespace JALTEVIK.ViewModels.SystemLog
         /// </summary>
         public void Reset() {
             KeepingDay = _initKeepingDay;
-            NumberRecords = _numberRecords;
+            NumberRecords = _initNumberRecords;
         }
         #endregion
 

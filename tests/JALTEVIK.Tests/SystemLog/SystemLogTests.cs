@@ -132,5 +132,20 @@ namespace JALTEVIK.Tests.SystemLog
                 Assert.Equal(new[] { "Создана папка записи B (10 ГБ)" }, panel.SearchResults.Select(r => r.message));
             }
         }
+
+        // A stored record count the repository cannot read: the filter starts from the defaults, as
+        // with nothing stored, and its save stores them anew.
+        [SqliteFact]
+        public void ASessionFilterWhoseSettingsFailToLoadStartsAllCheckedAndSaves()
+        {
+            using (new TestDatabase())
+            {
+                SettingsStore.Set(SettingsStore.SessionLogNumberRecords, "");
+                var filter = new SessionLogSettingsViewModel(new RepositoryManager());
+                Assert.True(Leaf(filter.FilterTree, SystemLogEventTypes.RecordFolderCreated).IsChecked);
+                filter.SaveCommand.Execute(null);
+                Assert.Equal(1000, new RepositoryManager().SessionLogSettingRepository.Load().NumberRecords);
+            }
+        }
     }
 }
