@@ -49,14 +49,15 @@ namespace JALTEVIK.ViewModels.SystemTab
         }
 
         /// <summary>
-        /// Enabled when any choice differs from the stored record or no user is stored yet;
-        /// SelectedUser must not be null when a stored user exists.
+        /// Enabled when any choice differs from the stored record, no user is stored yet or none
+        /// is selected.
         /// </summary>
         private bool CanExecuteSaveAutorunCommand()
         {
             return  IsAutorunChecked != _autorunRecord.IsAutorunChecked ||
                     IsAutoLoginChecked != _autorunRecord.IsAutoLoginChecked ||
                     _autorunRecord.User == null ||
+                    SelectedUser == null ||
                     !SelectedUser.Id.Equals(_autorunRecord.User.id);
         }
 
@@ -149,8 +150,10 @@ namespace JALTEVIK.ViewModels.SystemTab
         {
             _autorunRecord.IsAutorunChecked = _isAutorunChecked;
             _autorunRecord.IsAutoLoginChecked = _isAutoLoginChecked;
-            // Stores only the user id; SelectedUser must be non-null here.
-            if(_autorunRecord.User == null)
+            // Stores only the user id, or no user when none is selected.
+            if(_selectedUser == null)
+                _autorunRecord.User = null;
+            else if(_autorunRecord.User == null)
                 _autorunRecord.User = new user() {id = _selectedUser.Id};
             else
                 _autorunRecord.User.id = _selectedUser.Id;
@@ -159,6 +162,8 @@ namespace JALTEVIK.ViewModels.SystemTab
 
         private void Users_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            // Unsaved choices are not stored here: SaveAutorun stores them with the Run key.
+            var isSaved = !CanExecuteSaveAutorunCommand();
             // When the selected user is deleted, auto-login is switched off and a fallback
             // operator or admin is chosen from the remaining users.
             if (e.Action == NotifyCollectionChangedAction.Remove && e.OldItems.Contains(_selectedUser))
@@ -181,8 +186,10 @@ namespace JALTEVIK.ViewModels.SystemTab
                 SelectedUser = operatorUser;
             }
 
-            // Persisted on every collection change, including actions other than Add and Remove.
-            WriteChanges();
+            // Persisted on every collection change, including actions other than Add and Remove,
+            // while the form held no unsaved choice.
+            if (isSaved)
+                WriteChanges();
             RaisePropertyChanged("Users");
         }
 

@@ -1,9 +1,11 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
 using JALTEVIK.BusinessLogic.Repository;
 using JALTEVIK.BusinessLogic.Security;
+using JALTEVIK.Data;
 using JALTEVIK.Tests.Data;
 using JALTEVIK.ViewModels;
 using JALTEVIK.ViewModels.Archive;
@@ -67,6 +69,11 @@ namespace JALTEVIK.Tests.SystemTab
                 Assert.Equal("oper", stored.User.username);
                 new AccountViewModel(store, autorunSettings).AutoLoginCommand.Execute(null);
                 Assert.Equal("oper", AccountHelper.CurrentUserIdentityName);
+                // An unsaved choice is not stored when the users change: Apply still has it to store.
+                autorun.IsAutorunChecked = false;
+                UsersTests.Create(users, "oper2", "secret", Resources.OperatorRole);
+                Assert.True(autorunSettings.GetAutorunSettings().IsAutorunChecked);
+                Assert.True(system.ApplySettingsCommand.CanExecute(null));
 
                 autorun.IsAutorunChecked = autorun.IsAutoLoginChecked = false;
                 system.ApplySettingsCommand.Execute(null);
@@ -74,6 +81,34 @@ namespace JALTEVIK.Tests.SystemTab
                 stored = autorunSettings.GetAutorunSettings();
                 Assert.False(stored.IsAutorunChecked || stored.IsAutoLoginChecked);
                 AccountHelper.CurrentUserIdentityName = null;
+            }
+        }
+
+        // The auto-login user, made an integration client since, is not offered: with no user
+        // selected, Apply stays enabled and stores the choices without a user.
+        [SqliteFact]
+        public void WithTheAutoLoginUserNoLongerOfferedApplyStoresNoUser()
+        {
+            SetEntryAssembly();
+            using (new TestDatabase())
+            {
+                var autorunSettings = new AutorunSettingsRepository();
+                var users = new UsersViewModel(new UsersRepository());
+                UsersTests.Create(users, "oper", "secret", Resources.OperatorRole);
+                users.SelectedUser = users.Users.Single(u => u.Username == "oper");
+                autorunSettings.Update(new AutorunRecord { IsAutoLoginChecked = true, User = new user { id = users.SelectedUser.Id } });
+                users.EditedUser.Role = Resources.IntegrationClientRole;
+                users.UpdateUserCommand.Execute(null);
+
+                var autorun = new AutorunViewModel(users, autorunSettings);
+                Assert.Null(autorun.SelectedUser);
+                Assert.True(autorun.SaveAutorunCommand.CanExecute(null));
+                autorun.IsAutorunChecked = true;
+                autorun.SaveAutorunCommand.Execute(null);
+                Assert.Null(autorunSettings.GetAutorunSettings().User);
+                autorun.IsAutorunChecked = false;
+                autorun.SaveAutorunCommand.Execute(null);
+                Assert.Null(RunValue());
             }
         }
     }
