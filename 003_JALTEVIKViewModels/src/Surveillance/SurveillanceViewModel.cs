@@ -177,7 +177,7 @@ namespace JALTEVIK.ViewModels.Surveillance
             {
                 // The open cells are closed first, then every saved grid is cleaned, and then each
                 // grid is updated by its Id.
-                if (cell.SurveillanceCellModel.Channel.CoupledDevice == e.Device)
+                if (cell.SurveillanceCellModel.Channel?.CoupledDevice == e.Device)
                 {
                     CloseCell(cell);
                 }
@@ -199,7 +199,7 @@ namespace JALTEVIK.ViewModels.Surveillance
 
         void RemoveSurveillanceCells(ISurveillanceGrid grid, Entities.DeviceOriented.IDevice device)
         {
-            var cells = grid.SurveillanceCellCollection.Where(x => x.Channel.CoupledDevice == device);
+            var cells = grid.SurveillanceCellCollection.Where(x => x.Channel?.CoupledDevice == device);
             // The cells are materialized before removal so that RemoveCell does not modify the
             // sequence that Where is still reading.
             var survCells = cells as ISurveillanceCell[] ?? cells.ToArray();
