@@ -89,6 +89,7 @@ namespace JALTEVIK.Tests.Export
             page.ExportCommand.Execute(null);
 
             Assert.Equal(new[] { "10:00:00-12:00:00", "13:00:00-14:00:00" }, exported.Select(f => f.Start + "-" + f.End));
+            Assert.False(new DownloadArchiveFragment { Start = TimeSpan.FromHours(12), End = TimeSpan.FromHours(10) }.IsValid);
         }
 
         [SqliteFact]
@@ -134,7 +135,12 @@ namespace JALTEVIK.Tests.Export
             {
                 var channel = export.Site.AddByHand(export.Site.Recorder, "54321").Channels.ElementAt(1);
                 export.Site.Recorder.AddRecording(2, DateTime.Today.AddHours(10), DateTime.Today.AddHours(10).AddMilliseconds(200));
+                var changed = new List<string>();
+                export.Page.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
                 export.Page.Initalization(true);
+                // A list bound before the initialization follows the new channels and selection.
+                Assert.Contains("Channels", changed);
+                Assert.Contains("SelectedChannels", changed);
                 var picked = export.Page.Channels.Single(c => c.ChannelModel.Id == channel.Id);
                 export.Page.SelectedChannel = picked;
                 export.Page.SelectedChannels = new System.Collections.ObjectModel.ObservableCollection<IChannelViewModel> { picked };

@@ -45,9 +45,8 @@ namespace JALTEVIK.ViewModels.Controls.DownloadArchive
 
         public string Error
         {
-            // Asks with a null column name, which matches no case, so Error is always empty and
-            // IsValid always true.
-            get { return this[null]; }
+            // The fragment's error is the error of its one rule.
+            get { return this["Start"]; }
         }
 
         public bool Validate()

@@ -51,8 +51,9 @@ namespace JALTEVIK.ViewModels.Controls.DownloadArchive
             }
             // Selection is reset before Channels is rebuilt, so the default channel is added to an
             // empty list and no view model from a previous call remains.
-            _selectedChannels = new ObservableCollection<IChannelViewModel>();
+            SelectedChannels = new ObservableCollection<IChannelViewModel>();
             Channels = dev.SelectMany(d => d.Channels).Select(ch => (IChannelViewModel) new ChannelViewModel(ch, _repositoryManager, _systemLog, null)).ToList();
+            RaisePropertyChanged("Channels");
             SelectByDefault();
         }
 
