@@ -60,8 +60,8 @@ namespace JALTEVIK.ViewModels.Archive
                 if (st != StreamTypes.Unknown)
                     _avaliableStreamTypes.Add(new StreamTypeViewModel(st, false));
             }
-            // Null when the channel's record stream type is Unknown or not in the list;
-            // IsRecordableStreamChanged would then throw on access.
+            // Null when the channel's record stream type is Unknown or not in the list, until
+            // the user picks a stream.
             RecordableStream = _avaliableStreamTypes.FirstOrDefault(x => x.StreamType == _channelModel.RecordStreamType);
 
             if (_channelModel.IsInitialized)
@@ -168,7 +168,7 @@ namespace JALTEVIK.ViewModels.Archive
                     DispatcherHelper.CheckBeginInvokeOnUI(() => RaisePropertyChanged("Status"));
                     break;
                 case "Name":
-                    DispatcherHelper.CheckBeginInvokeOnUI(() => RaisePropertyChanged("Name"));
+                    DispatcherHelper.CheckBeginInvokeOnUI(() => RaisePropertyChanged("ChannelName"));
                     break;
                 default:
                     break;
@@ -246,6 +246,7 @@ namespace JALTEVIK.ViewModels.Archive
                 else if (_selectedScheduleType == ScheduleType.Schedule)
                     _currentSchedule = _selectedSchedule;
                 RaisePropertyChanged("SelectedScheduleType");
+                RaisePropertyChanged("CurrentSchedule");
             }
         }
 
@@ -263,13 +264,14 @@ namespace JALTEVIK.ViewModels.Archive
         public bool IsRecordableStreamChanged
         {
             // Always false before initialization, so a pending change is not reported while
-            // availability is still unknown.
-            get { return _recordableStream.StreamType != _channelModel.RecordStreamType && IsInit; }
+            // availability is still unknown, and while no stream is picked.
+            get { return _recordableStream != null && _recordableStream.StreamType != _channelModel.RecordStreamType && IsInit; }
         }
 
         public void ApplyRecordStreamChanges()
         {
-            _channelModel.RecordStreamType = RecordableStream.StreamType;
+            if (RecordableStream != null)
+                _channelModel.RecordStreamType = RecordableStream.StreamType;
 
             RaisePropertiesChanged("IsRecordableStreamChanged");
         }
@@ -306,6 +308,18 @@ namespace JALTEVIK.ViewModels.Archive
         public ISchedule StopSchedule { get { return _archiveSettings.ScheduleSettings.Schedules.FirstOrDefault(s => s.Id == 2); } }
         public ISchedule ContinousSchedule { get { return _archiveSettings.ScheduleSettings.Schedules.FirstOrDefault(s => s.Id == 1); } }
         #endregion
+
+        /// <summary>
+        /// Lets go of the channel's, its device's and the schedules' events once the screen has
+        /// built its rows anew.
+        /// </summary>
+        public void Release()
+        {
+            _channelModel.OnChannelInitialized -= _channelModel_OnChannelInitialized;
+            _channelModel.PropertyChanged -= ChannelModelPropertyChanged;
+            _channelModel.CoupledDevice.PropertyChanged -= CoupledDevice_PropertyChanged;
+            _archiveSettings.ScheduleSettings.Schedules.CollectionChanged -= Schedules_CollectionChanged;
+        }
 
         public bool IsInit
         {

@@ -63,6 +63,17 @@ namespace JALTEVIK.ViewModels.Archive
             ChannelCollection = collection;
         }
 
+        /// <summary>
+        /// Lets go of the device's events, and its channel rows of theirs, once the screen has built
+        /// its rows anew.
+        /// </summary>
+        public void Release()
+        {
+            _deviceModel.PropertyChanged -= _deviceModel_PropertyChanged;
+            foreach (RecordModeChannelViewModel channelViewModel in ChannelCollection)
+                channelViewModel.Release();
+        }
+
         public IDevice DeviceModel { get { return _deviceModel; } }
 
         public IEnumerable<IRecordModeChannelViewModel> ChannelCollection { get; private set; }

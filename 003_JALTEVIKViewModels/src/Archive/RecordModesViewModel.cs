@@ -42,9 +42,7 @@ namespace JALTEVIK.ViewModels.Archive
 			set
 			{
 				_selectedItems = value;
-				// The change is raised under a different name than this property, so bindings to
-				// SelectedItems are not notified.
-				RaisePropertyChanged("SelectedTypeIDCollection");
+				RaisePropertyChanged("SelectedItems");
 			}
 		}
 
@@ -186,7 +184,9 @@ namespace JALTEVIK.ViewModels.Archive
 		private void Init()
 		{
             // Init runs again on every perimeter change, so both collections are cleared first to
-            // avoid duplicates.
+            // avoid duplicates, and the rows of the last build stop following the models.
+            foreach (RecordModeDeviceViewModel recordModeDeviceViewModel in _deviceCollection)
+                recordModeDeviceViewModel.Release();
             _deviceCollection.Clear();
             ChannelsCollection.Clear();
 			// New device view models are built, so any selection or unsaved edit from before the
