@@ -223,9 +223,8 @@ namespace JALTEVIK.ViewModels.Archive
 				return;
 
 			CopyDailyScheduleToAllDays();
-			// The holiday slot is set to the same selected day-plan object, not a field copy, so
-			// later edits to one also show in the other.
-			SelectedSchedule.HolidaySchedule = SelectedDailySchedule;
+			// A field copy, as for the weekdays, so the holiday keeps a plan of its own.
+			SelectedSchedule.HolidaySchedule.CopyDailyScheduleFields(SelectedDailySchedule);
 		}
 
 		private void AddFullintervalToSelectedSchedule()

@@ -74,12 +74,12 @@ namespace JALTEVIK.ViewModels.Archive
 				RaisePropertyChanged("SaturdaySchedule");
 				RaisePropertyChanged("SundaySchedule");
 				RaisePropertyChanged("HolidaySchedule");
-				// Records whether any schedule other than the new selection differs from storage,
-				// so switching selection keeps the save command enabled for edits made to the
-				// previously selected one.
+				// Records whether any schedule other than the new selection (any at all when none is
+				// selected) differs from storage, so switching selection keeps the save command
+				// enabled for edits made to the previously selected one.
 				_schedulesChanged =
 					_archiveSettings.ScheduleSettings.CheckScheduleChanges(
-						Schedules.Select(x => x).Where(y => y.Id != SelectedSchedule.Id));
+						Schedules.Select(x => x).Where(y => y.Id != SelectedSchedule?.Id));
 			}
 		}
 

@@ -56,7 +56,10 @@ namespace JALTEVIK.Tests.Archive
                 var monday = new DateTime(2024, 1, 1, 10, 0, 0);
                 Assert.True(planner.IsRecordTime(5, monday));
 
+                reloaded.AddNewScheduleCommand.Execute(null);
                 reloaded.DeleteScheduleCommand.Execute(null);
+                // The list lets go of the deleted schedule while another one is left.
+                reloaded.SelectedSchedule = null;
 
                 Assert.False(planner.IsRecordTime(5, monday));
                 Assert.False(reloaded.IsScheduleUsedInSystem(id));
@@ -64,7 +67,7 @@ namespace JALTEVIK.Tests.Archive
         }
 
         [SqliteFact]
-        public void CopyingADayToAllDaysGivesEveryDayItsIntervals()
+        public void CopyingADayToAllDaysGivesEveryDayItsIntervalsAndTheHolidaysACopyOfThem()
         {
             using (new TestDatabase())
             {
@@ -86,6 +89,11 @@ namespace JALTEVIK.Tests.Archive
                     Assert.Equal("08:00:00-23:59:59", Plan(vm, day));
                 }
                 Assert.Empty(vm.HolidaySchedule.Intervals);
+
+                copy.ScheduleCopyMode = ScheduleCopy.CopySelectedDailyScheduleToAllDaysAndHolidays;
+                copy.ApplyCommand.Execute(null);
+                vm.WednesdaySchedule.Intervals.Single().Start = new TimeSpan(9, 0, 0);
+                Assert.Equal(new TimeSpan(8, 0, 0), vm.HolidaySchedule.Intervals.Single().Start);
             }
         }
 
