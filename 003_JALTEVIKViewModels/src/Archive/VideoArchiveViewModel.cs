@@ -476,9 +476,8 @@ namespace JALTEVIK.ViewModels.Archive
                 // Quotas are not touched while any channel of the folder is recording.
                 if (!IsFolderRecording(recordFolderViewModel))
                 {
-                    // A quota below the data already in the folder, or above the current maximum,
-                    // is logged and reserved again.
-                    if (recordFolderViewModel.ArchiveSpace < DriveHelper.FolderSize(recordFolderViewModel.Path))
+                    // A quota below or above the saved maximum is logged and reserved again.
+                    if (recordFolderViewModel.ArchiveSpace < recordFolderModel.MaxSize)
                     {
                         AddEditQuotaSystemLogMessage(recordFolderViewModel);
                         ReserveArchiveSpace(recordFolderViewModel);

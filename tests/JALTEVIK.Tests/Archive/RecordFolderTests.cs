@@ -86,7 +86,7 @@ namespace JALTEVIK.Tests.Archive
         }
 
         [SqliteFact]
-        public void AQuotaIncreaseTakesTheDriveSpaceUntilItIsRefusedAndRefreshReadsTheDisk()
+        public void AQuotaIncreaseTakesTheDriveSpaceUntilItIsRefusedADecreaseIsSavedAndRefreshReadsTheDisk()
         {
             using (var archive = new Archive())
             {
@@ -100,6 +100,12 @@ namespace JALTEVIK.Tests.Archive
                 vm.ApplyVideoArchiveSettingsCommand.Execute(null);
                 Assert.Equal(0, folder.ArchiveSpaceInGb);
                 Assert.InRange(folder.FreeDriveSpaceInGb, free - 2, free + 2);
+
+                // Below the saved quota, above what the folder holds.
+                folder.ArchiveSpace = 1 << 19;
+                vm.ApplyVideoArchiveSettingsCommand.Execute(null);
+                Assert.Equal(1 << 19, new ArchiveSettings().DefaultRecordFolder.MaxSize);
+                Assert.Equal(1 << 19, new FileInfo(Path.Combine(folder.Path, ArchiveReserver.DummyFileName)).Length);
 
                 // A figure gone stale (the disk changes under it) is read again.
                 vm.DrivesSpaces.Values.Single().FreeSpace = 0;
