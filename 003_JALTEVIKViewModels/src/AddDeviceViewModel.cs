@@ -317,11 +317,11 @@ namespace JALTEVIK.ViewModels
         }
 
         /// <summary>
-        /// Count() is Enumerable.Count over the rows, which always equals the Count property here.
+        /// The rows whose device is not yet in the perimeter.
         /// </summary>
         private void UpdateNewDeviceCount()
         {
-            NewDeviceCount = DeviceSearchResult.Count();
+            NewDeviceCount = DeviceSearchResult.Count(d => !d.AlreadyInPerimeter);
         }
 
         public int PerimeterDeviceCount
@@ -407,8 +407,8 @@ namespace JALTEVIK.ViewModels
             lock (Lock)
             {
                 // Every completion event lowers the count, whether it succeeded or failed. When
-                // the count reaches zero, the add is over: the busy flag is cleared and the
-                // bulk-add timeout is stopped.
+                // the count reaches zero, the add is over: the busy flag is cleared and both
+                // time-outs are stopped.
                 _addDeviceCount--;
                 if (e.Sucessful)
                 {
@@ -441,12 +441,13 @@ namespace JALTEVIK.ViewModels
                 {
                     RaiseMessageBoxShow(Resources.MessageBox_AddDeviceError, Resources.MessageBox_Caption_AddDeviceError);
                 }
-                // The UI flag is set through the dispatcher, but the timer is stopped directly on
+                // The UI flag is set through the dispatcher, but the timers are stopped directly on
                 // the thread that raised the event.
                 if (_addDeviceCount == 0)
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() => IsAddCommandStarted = false);
                     _addSelectedDeviceCommandTimer.Stop();
+                    _addProcessTimer.Stop();
              }
             }
         }
@@ -457,7 +458,7 @@ namespace JALTEVIK.ViewModels
         /// </summary>
         void _addSelectedDeviceCommandTimer_Tick(object sender, EventArgs e)
         {
-            InterruptSelectedAddDeviceCommand();
+            _cancelAddSelectedDevicesCommandExecute();
         }
 
         void deviceCollection_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
@@ -502,7 +503,8 @@ namespace JALTEVIK.ViewModels
         private void TryStartAddDevice(IDevice dev, CancellationToken cancellationToken, IEnumerable<IPasswordsRecord> defaultPasswords = null)
         {
             // A failure to start is recorded in the system log, not thrown, so neither a
-            // background thread nor the add task ends with an unhandled exception.
+            // background thread nor the add task ends with an unhandled exception. It then ends on
+            // the UI thread as a failed add does, so the count falls and the user is told.
             try
             {
                 _systemPerimeter.StartAddDevice(dev, defaultPasswords, cancellationToken);
@@ -511,6 +513,8 @@ namespace JALTEVIK.ViewModels
             {
                 _systemLog.AddLogRecord(DateTime.Now, SystemLogEventTypes.SystemMessages_AddDeviceError, AccountHelper.CurrentUserIdentityName,
                                   new[] { dev.IP, dev.Port.ToString(CultureInfo.InvariantCulture) }, dev, null);
+                DispatcherHelper.UIDispatcher.BeginInvoke(DispatcherPriority.Normal,
+                    new Action(() => SystemPerimeter_AddCompletedEvent(_systemPerimeter, new AddCompletedEventEventArgs(false, dev))));
             }
         }
 
@@ -776,12 +780,14 @@ namespace JALTEVIK.ViewModels
 
         private void CancelManualAddCommandExecute()
         {
-            // The timer is stopped first, so a cancel by the user is not followed by a second one
-            // from the timer.
+            // The timers are stopped first, so a cancel by the user is not followed by a second one
+            // from a timer. The button is enabled during a bulk add too, which the token ends.
             _addProcessTimer.Stop();
-            // The token ends the add where it waits on the device; the abort ends the thread.
+            _addSelectedDeviceCommandTimer.Stop();
+            // The token ends the add where it waits on the device; the abort ends the thread of a
+            // manual add, if one was started.
             _cancellationTokenSource.Cancel();
-            _mat.Abort();
+            _mat?.Abort();
             IsAddCommandStarted = false;
         }
 
@@ -797,6 +803,7 @@ namespace JALTEVIK.ViewModels
         private void _cancelAddSelectedDevicesCommandExecute()
         {
             _addSelectedDeviceCommandTimer.Stop();
+            _addProcessTimer.Stop();
             InterruptSelectedAddDeviceCommand();
         }
 

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Threading;
 using Devices;
@@ -123,6 +124,7 @@ namespace JALTEVIK.Tests.Devices
 
                 Assert.Equal(new[] { true, false }, site.Vm.DeviceSearchResult.OrderBy(r => r.IpAddress).Select(r => r.AlreadyInPerimeter));
                 Assert.Equal(1, site.Vm.DeviceInPerimeterSearchResult);
+                Assert.Equal(1, site.Vm.NewDeviceCount);
             }
         }
 
@@ -170,6 +172,12 @@ namespace JALTEVIK.Tests.Devices
                 Assert.Empty(site.Perimeter.DeviceCollection);
                 using (var db = new JalteVikEntities())
                     Assert.Equal("Не удалось добавить устройство 127.0.0.3:" + site.Recorder.Port, db.system_log.Single().message);
+
+                // A port no device can have: the add fails before any device is reached.
+                site.Vm.Port = 70000;
+                site.Vm.ManualAddDeviceCommand.Execute(null);
+                Site.WaitFor(() => site.Messages.Count == 2 && !site.Vm.IsAddCommandStarted);
+                Assert.Equal(Resources.MessageBox_AddDeviceError, site.Messages[1].Message);
             }
         }
 
@@ -199,6 +207,43 @@ namespace JALTEVIK.Tests.Devices
                 Assert.False(site.Vm.IsAddCommandStarted);
                 Assert.Empty(site.Perimeter.DeviceCollection);
                 Assert.Empty(site.Messages);
+            }
+        }
+
+        [SqliteFact]
+        public void AnAddThatIsCancelledTimedOutOrOverStopsBothTimeOuts()
+        {
+            using (var site = new Site(new PasswordsRecord { Login = "admin", Password = "12345" }))
+            {
+                var timers = new[] { "_addProcessTimer", "_addSelectedDeviceCommandTimer" }.Select(name =>
+                    (DispatcherTimer)typeof(AddDeviceViewModel).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(site.Vm)).ToArray();
+                // A device that takes the connection and does not answer the login, as a search row.
+                var silent = new TcpListener(IPAddress.Parse("127.0.0.5"), 0);
+                silent.Start();
+                var port = ((IPEndPoint)silent.LocalEndpoint).Port;
+                site.Vm.SelectedAutoSearchItems = new List<object> { new DeviceInfoViewModel(new DeviceSearchInfo("127.0.0.5", port, null, null)) };
+                Action<Action, Action> endWhileWaiting = (add, end) =>
+                {
+                    add();
+                    using (silent.AcceptTcpClient())
+                        end();
+                    Assert.False(site.Vm.IsAddCommandStarted);
+                    Assert.Equal(new[] { false, false }, timers.Select(t => t.IsEnabled));
+                };
+
+                // Each tab's cancel during the other kind of add (the manual one before any manual add).
+                endWhileWaiting(() => site.Vm.AddSelectedDeviceCommand.Execute(null), () => site.Vm.CancelManualAddCommand.Execute(null));
+                site.Vm.IpAdress = "127.0.0.5";
+                site.Vm.Port = port;
+                site.Vm.UserName = "admin";
+                endWhileWaiting(() => site.Vm.ManualAddDeviceCommand.Execute(null), () => site.Vm.CancelAddSelectedDevicesCommand.Execute(null));
+                // A bulk add's time-out, made short.
+                timers[1].Interval = TimeSpan.FromMilliseconds(100);
+                endWhileWaiting(() => site.Vm.AddSelectedDeviceCommand.Execute(null), () => Site.WaitFor(() => !site.Vm.IsAddCommandStarted));
+                silent.Stop();
+
+                site.AddByHand(site.Camera, "12345");
+                Assert.Equal(new[] { false, false }, timers.Select(t => t.IsEnabled));
             }
         }
 
