@@ -10,6 +10,7 @@ using JALTEVIK.BusinessLogic;
 using JALTEVIK.BusinessLogic.Archive;
 using JALTEVIK.BusinessLogic.Archive.Interfaces;
 using JALTEVIK.BusinessLogic.Helpers;
+using JALTEVIK.BusinessLogic.RuleService;
 using JALTEVIK.BusinessLogic.Security;
 using JALTEVIK.ViewModels;
 using JALTEVIK.ViewModels.AlarmRules;
@@ -275,6 +276,15 @@ namespace JALTEVIK.Views
             copy.SelectedRules.Clear();
             foreach (IAlarmRuleVm rule in ((ListBox)sender).SelectedItems)
                 copy.SelectedRules.Add(rule);
+        }
+
+        // The reaction rows picked in the grid are the ones Удалить реакцию removes.
+        private void OnReactionsSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var events = (IAlarmRuleEventsVm)ViewModel(sender);
+            events.SelectedItems.Clear();
+            foreach (ChannelRecordSettings row in ((DataGrid)sender).SelectedItems)
+                events.SelectedItems.Add(row);
         }
 
         // The tree node chosen as the rule's source.

@@ -652,9 +652,9 @@ namespace JALTEVIK.ViewModels.AlarmRules
         private void Initialization()
         {
             AlarmRule = null;
-            // The default number is added to whatever list is current, because Initialization does
-            // not rebuild AlarmNumbers.
-            AlarmNumbers.Add(AlarmNumberVm.GetDefault());
+            // The list is replaced by one holding only the default number, so no device's inputs
+            // or earlier defaults stay in it.
+            AlarmNumbers = new ObservableCollection<AlarmNumberVm> { AlarmNumberVm.GetDefault() };
             AlarmNumber = AlarmNumbers[0];
             AlarmRuleEventsVm.IsRegisterEvent = false;
             AlarmRuleEventsVm.IsEnableControl = false;

@@ -87,6 +87,13 @@ namespace JALTEVIK.ViewModels.AlarmRules
                 // Elapsed runs on a thread-pool thread, so once the application has shut down
                 // there's no dispatcher to post to and the tick is skipped.
                 if (Application.Current == null) return;
+                // The sync itself runs on the UI thread, which also changes the collections it
+                // reads (the tree's devices, Source and Channels).
+                if (!Application.Current.Dispatcher.CheckAccess())
+                {
+                    Application.Current.Dispatcher.BeginInvoke(new Action(() => TimerOnElapsed(sender, elapsedEventArgs)));
+                    return;
+                }
                 //синхронизация списка камер
                 var channels = new List<IChannel>();
                 if (_deviceTreeViewModel.DeviceCollection != null)
@@ -97,8 +104,8 @@ namespace JALTEVIK.ViewModels.AlarmRules
                             (deviceModel, channelModel) => channelModel.ChannelModel));
                 }
 
-                // This is a snapshot taken on the timer thread, so a channel that is added later
-                // is enabled only if it wasn't in Source at that moment.
+                // This is a snapshot taken at the tick, so a channel that is added later is
+                // enabled only if it wasn't in Source at that moment.
                 var existsChannels = GetChannelsFromSource();
 
                 foreach (var channel in channels)
@@ -243,20 +250,15 @@ namespace JALTEVIK.ViewModels.AlarmRules
         {
             if (SelectedItems != null)
             {
-                // The GUIDs are collected into a list first, because removing rows from Source can
+                // The rows are collected into a list first, because removing rows from Source can
                 // change SelectedItems while it is being enumerated.
-                var itemGuids = SelectedItems.Where(item => item.Channel != null).Select(item => item.Channel.ChannelGuid).ToList();
+                var items = SelectedItems.ToList();
 
-                foreach (var itemGuid in itemGuids)
+                foreach (var item in items)
                 {
-                    // Rows are matched by channel GUID, so a selected row with no channel is never
-                    // removed. Several placeholder rows share one GUID, so for the placeholder
-                    // only the first match goes.
-                    var channelRecordSettings = Source.FirstOrDefault(s => s.Channel != null && s.Channel.ChannelGuid == itemGuid);
-                    if (channelRecordSettings != null)
-                    {
-                        Source.Remove(channelRecordSettings);
-                    }
+                    // The selected rows themselves go, whatever their channel: several placeholder
+                    // rows share one channel, and a row may have none.
+                    Source.Remove(item);
                 }
             }
             if (_alarmRuleVm != null)

@@ -52,7 +52,7 @@ namespace JALTEVIK.ViewModels.AlarmRules
         private void AlarmRulesVm_CopyEvent(object sender, AlarmRuleCopySettingsEventArgs e)
         {
             if (CopyEvent != null)
-                CopyEvent(CopyEvent, e);
+                CopyEvent(this, e);
         }
 
         public event AlarmRuleCopySettingsEventHandler CopyEvent;

@@ -148,10 +148,9 @@ namespace JALTEVIK.ViewModels.AlarmRules
             {
                 if (Status.Equals(RuleStatus.Сonditionally))
                 {
-                    // Schedule is read without a null check, so a rule that had a schedule but now
-                    // has Schedule null under conditional status throws here.
+                    // A rule that had a schedule and now has none has changed too.
                     if (Rule.Schedule != null)
-                        return Rule.Schedule.Id != Schedule.Id || Schedule.Id == 0;
+                        return Schedule == null || Rule.Schedule.Id != Schedule.Id || Schedule.Id == 0;
                     return Schedule != null;
                 }
                 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Linq;
 using DevExpress.Xpf.Mvvm;
 
 namespace JALTEVIK.ViewModels.AlarmRules
@@ -93,15 +94,15 @@ namespace JALTEVIK.ViewModels.AlarmRules
 
         public void CheckIsSelected()
         {
-            // The checkbox follows the selection: it is checked only when the count of selected
-            // rules equals the count of all rules.
-            if (AlarmRulesVm.Rules != null && AlarmRulesVm.Rules.Count == SelectedRules.Count)
+            // The checkbox follows the selection: it is checked only when every rule that can be
+            // selected (all but the source rule) is selected.
+            if (AlarmRulesVm.Rules != null && AlarmRulesVm.Rules.Count(r => r.IsEnabledSelected) == SelectedRules.Count(r => r.IsEnabledSelected))
             {
                 _unSelected = true;
                 IsSelectedAll = true;
             }
 
-            if (AlarmRulesVm.Rules != null && AlarmRulesVm.Rules.Count != SelectedRules.Count)
+            if (AlarmRulesVm.Rules != null && AlarmRulesVm.Rules.Count(r => r.IsEnabledSelected) != SelectedRules.Count(r => r.IsEnabledSelected))
             {
                 _unSelected = true;
                 IsSelectedAll = false;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using CommonServiceLocator;
 using Entities.DeviceOriented;
@@ -100,6 +101,11 @@ namespace JALTEVIK.Tests.Alarms
                 rulesVm.CopySomeCommand.Execute(null);
                 var copyVm = new AlarmRulesCopyVm(rulesVm, copy.AlarmRuleVm, copy.IsSelectedAll);
                 copyVm.SelectedRules.Add(rulesVm.Rules[1]);
+                // Every rule but the source selected checks Все правила.
+                copyVm.SelectedRules.Add(rulesVm.Rules[2]);
+                copyVm.CheckIsSelected();
+                Assert.True(copyVm.IsSelectedAll);
+                copyVm.SelectedRules.Remove(rulesVm.Rules[2]);
 
                 copyVm.SaveCommand.Execute(null);
                 rulesVm.SaveCommand.Execute(null);
@@ -109,6 +115,14 @@ namespace JALTEVIK.Tests.Alarms
                 Assert.Equal(new[] { "Сonditionally:2", "Сonditionally:2", "Disabled:0" }, read);
                 using (var db = new JalteVikEntities())
                     Assert.Equal(2, db.system_log.Count(l => l.event_concrete_type_id == (long)SystemLogEventTypes.ChangeMdRuleToEnabled));
+
+                // A conditional rule with no schedule yet, copied onto one with a schedule, clears it there.
+                rulesVm.Rules[2].Status = RuleStatus.Сonditionally;
+                var clearVm = new AlarmRulesCopyVm(rulesVm, rulesVm.Rules[2], false);
+                clearVm.SelectedRules.Add(rulesVm.Rules[1]);
+                clearVm.SaveCommand.Execute(null);
+                rulesVm.SaveCommand.Execute(null);
+                Assert.Null(rulesVm.Rules[1].Rule.Schedule);
             }
         }
 
@@ -193,6 +207,16 @@ namespace JALTEVIK.Tests.Alarms
                 events.Source.Single().Duration = 32;
 
                 Assert.Equal(15, service.GetRule(RuleType.AlarmInput, rule.Id).ReactionWithRecord.ChannelRecordSettings.Single().Duration);
+
+                // Of two rows on the placeholder channel, Удалить реакцию removes the selected one (its
+                // method is called directly: the command needs SelectedItem, whose setter names WPF's CommandManager).
+                events.Source.Add(new ChannelRecordSettings { Channel = events.Channels[0].Channel });
+                var picked = new ChannelRecordSettings { Channel = events.Channels[0].Channel };
+                events.Source.Add(picked);
+                events.SelectedItems.Add(picked);
+                typeof(AlarmRuleEventsVm).GetMethod("DeleteEventChannel", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(events, null);
+                Assert.Equal(2, events.Source.Count);
+                Assert.DoesNotContain(picked, events.Source);
             }
         }
     }
