@@ -55,9 +55,10 @@ namespace JALTEVIK.ViewModels.AlarmWindow
         private void CreateTimer(float delay)
         {
             _tokenAction = new CancellationTokenSource();
-            // The lambda reads the field when it runs, so a quick second Start can hand it the
-            // newer token source.
-            _taskAction = new Task(() => Execute(delay,_tokenAction.Token), _tokenAction.Token);
+            // The task keeps its own token, so a quick second Start cancels it instead of handing
+            // it the newer one.
+            var token = _tokenAction.Token;
+            _taskAction = new Task(() => Execute(delay, token), token);
         }
         
         /// <summary>

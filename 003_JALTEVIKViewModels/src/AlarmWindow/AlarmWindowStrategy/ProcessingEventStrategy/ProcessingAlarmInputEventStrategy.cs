@@ -56,9 +56,8 @@ namespace JALTEVIK.ViewModels.AlarmWindow.AlarmWindowStrategy.ProcessingEventStr
             DeviceAlarmInputEventArgs eventArgs = GetAlarmInputEventArgs(alarmEventArgs);
             IDevice device = eventArgs.Device;
             
-            // Only the first rule for the device is used; further rules for the same device are
-            // ignored.
-            AlarmInputRule targetRule = _ruleService.AlarmInputRules.FirstOrDefault(air => air.Device == device);
+            // The rule of this device's input that raised the event.
+            AlarmInputRule targetRule = _ruleService.AlarmInputRules.FirstOrDefault(air => air.Device == device && air.AlarmInputNumber == eventArgs.AlarmInputNumber);
             if (targetRule == null)
                 return new List<IChannel>(); //return empty list
             // The result is lazy and is re-read from the rule's settings each time it is
@@ -69,18 +68,17 @@ namespace JALTEVIK.ViewModels.AlarmWindow.AlarmWindowStrategy.ProcessingEventStr
         protected override IEnumerable<AlarmEvent> GetSameSourceEvents(AlarmEventArgs alarmEventArgs)
         {
             DeviceAlarmInputEventArgs eventArgs = GetAlarmInputEventArgs(alarmEventArgs);
-            // Matching is by device only, so any event recorded for that device is replaced,
-            // whatever its input number.
-            return _alarmEvents.Where(ev => ev.Device == eventArgs.Device);
+            // Matching is by device and input number, so only the event of the same input is
+            // replaced (a motion event of the device's channel has no input number).
+            return _alarmEvents.Where(ev => ev.Device == eventArgs.Device && ev.AlarmInputNumber == eventArgs.AlarmInputNumber);
         }
 
         protected override AlarmEvent GetActiveEvent(AlarmEventArgs alarmEventArgs)
         {
             DeviceAlarmInputEventArgs eventArgs = GetAlarmInputEventArgs(alarmEventArgs);
-            // The first event of the device is deactivated regardless of which alarm input went
-            // inactive.
+            // The event of the device's input that went inactive is deactivated.
             return
-                _alarmEvents.FirstOrDefault(ev => ev.Device == eventArgs.Device);
+                _alarmEvents.FirstOrDefault(ev => ev.Device == eventArgs.Device && ev.AlarmInputNumber == eventArgs.AlarmInputNumber);
         }
         /// <summary>
         /// Извлечь параметры входного события в формате DeviceAlarmInputEventArgs

@@ -103,9 +103,9 @@ namespace JALTEVIK.ViewModels.AlarmWindow.AlarmWindowStrategy.ProcessingEventStr
                 {
                     Thread.Sleep(100);
                     times--;
-                    // Reaching zero throws at once, so events already added to earlier cells stay
-                    // there and the event stays in the list.
-                    if (times == 0)
+                    // Reaching zero without the add throws, so events already added to earlier
+                    // cells stay there and the event stays in the list.
+                    if (times == 0 && !scvm.RelatedEventsCollection.Contains(alarmEvent))
                         throw new TimeoutException("DispatcherHelper не добавил alarmEvent в SurveillanceCellViewModel за отведенное время");
                 }
             }
@@ -197,7 +197,7 @@ namespace JALTEVIK.ViewModels.AlarmWindow.AlarmWindowStrategy.ProcessingEventStr
                 {
                     Thread.Sleep(100);
                     times--;
-                    if (times == 0)
+                    if (times == 0 && !surveillanceViewModel.HasEmptyCell())
                         throw new TimeoutException("DispatcherHelper не выполнил операцию по предоставлению пустой ячейки за отведенное время");
                 }
             }
@@ -219,9 +219,8 @@ namespace JALTEVIK.ViewModels.AlarmWindow.AlarmWindowStrategy.ProcessingEventStr
                 Thread.Sleep(100);
                 itimes--;
             }
-            // This check runs after the loop, so an add finishing on the last poll still raises
-            // the timeout.
-            if (itimes == 0)
+            // Only an add that gave no cell by the last poll raises the timeout.
+            if (survcvm == null)
                 throw new TimeoutException("DispatcherHelper не выполнил операцию по добавлению видеоячейки за отведенное время");
 
             return survcvm;

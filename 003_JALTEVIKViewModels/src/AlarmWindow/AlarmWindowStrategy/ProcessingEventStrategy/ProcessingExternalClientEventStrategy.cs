@@ -37,9 +37,9 @@ namespace JALTEVIK.ViewModels.AlarmWindow.AlarmWindowStrategy.ProcessingEventStr
 
         protected override IEnumerable<AlarmEvent> GetSameSourceEvents(AlarmEventArgs alarmEventArgs)
         {
-            // Every recorded event counts as same-source, so a new external alarm clears all
-            // events in the list and their matching cells.
-            return _alarmEvents;
+            ExternalClientAlarmEventArgs eventArgs = GetChannelAlarmEventArgs(alarmEventArgs);
+            // Only external events of the same source (their extra info) are replaced.
+            return _alarmEvents.Where(ev => ev.AlarmEventType == AlarmEventTypes.External && ev.AdditionalInfo == eventArgs.Source);
         }
 
         protected override AlarmEvent GetActiveEvent(AlarmEventArgs alarmEventArgs)
