@@ -112,11 +112,10 @@ namespace JALTEVIK.Controls.Filter
             var teTextSpinEdit = target as TextSpinEdit;
             if (teTextSpinEdit != null)
             {
-                var valueProp = e.NewValue;
                 // This pushes Value into the inner editor. Its EditValueChanged sets Value again
                 // with the same time, which a dependency property does not report as a change, so
                 // the round trip stops there.
-                teTextSpinEdit.teTime.EditValue = (TimeSpan) valueProp;
+                teTextSpinEdit.teTime.EditValue = e.NewValue;
             }
         }
 

@@ -56,7 +56,7 @@ namespace JALTEVIK.Controls.FilterControl
             _syncContextTaskScheduler = TaskScheduler.FromCurrentSynchronizationContext();
 
             var isFindFiles = calendarVideo.IsFindFiles != FindFileLocation.None;
-            // Due time and period of -1 create the timer stopped. The callback runs on a
+            // An infinite due time and period create the timer stopped. The callback runs on a
             // thread-pool thread.
             _timer = new Timer(state =>
             {
@@ -66,9 +66,9 @@ namespace JALTEVIK.Controls.FilterControl
                 {
                     // launches next timer tick only once the current tick completes, and only while the search is active
                     if (_isSearchActive)
-                        _timer.Change(TimerPeriod, -1);
+                        _timer.Change(TimerPeriod, Timeout.Infinite);
                 }
-            }, null, -1, -1);
+            }, null, Timeout.Infinite, Timeout.Infinite);
         }
 
         internal override void Initialization(DateTime date, bool isFindFiles, bool isFindByRing, bool isRefresh = false)
@@ -84,14 +84,14 @@ namespace JALTEVIK.Controls.FilterControl
                 _raiseOnCollectionPropertyChanged();
 
                 // A due time of 0 fires the callback immediately, once.
-                _timer.Change(0, -1);
+                _timer.Change(0, Timeout.Infinite);
             }
         }
 
         internal override void ActivateCalendarSearch()
         {
             _isSearchActive = true;
-            _timer.Change(0, -1);
+            _timer.Change(0, Timeout.Infinite);
         }
 
         internal override void DeactivateCalendarSearch()

@@ -243,9 +243,6 @@ namespace JALTEVIK.Controls.Tab
                     var npr = module.GetNodeProvider(_tabMetadata.Id);
                     //Добавление модуля - чтобы можно было добавить много модулей.
                     NodeViewData root = NodeViewData.GetRootFakeNode(new NodeProviderData(npr, tcp));
-#if DEBUG
-                    System.Diagnostics.Stopwatch s = System.Diagnostics.Stopwatch.StartNew();
-#endif
                     var currentDispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
 
                     Task.Factory.StartNew(() =>
@@ -296,10 +293,6 @@ namespace JALTEVIK.Controls.Tab
                             }));
                         }
                     });
-
-#if DEBUG
-                    s.Stop();
-#endif
                 }
             }
             catch (Exception ex)

@@ -84,9 +84,9 @@ namespace JALTEVIK.Controls.Tab
 
         private bool IsITreeControl(Type type)
         {
-            var iformType = typeof(ITreeControl);
+            var treeControlInterface = typeof(ITreeControl);
             var interfaces = type.GetInterfaces();
-            return interfaces.Any(t => t == iformType);
+            return interfaces.Any(t => t == treeControlInterface);
         }
     }
 }

@@ -7,7 +7,6 @@ using JALTEVIK.Controls.Resources;
 using JALTEVIK.Utils.Logger;
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
@@ -116,9 +115,9 @@ namespace JALTEVIK.Controls.TreeControl
                 {
                     // Each child is compared against every selected item, so the cost is children
                     // times selected items.
-                    foreach (var tenNode in tree.SelectedNodeViewDatas)
+                    foreach (var selectedNode in tree.SelectedNodeViewDatas)
                     {
-                        if (ItemData.CheckEquality(node.NodeData, tenNode.NodeData))
+                        if (ItemData.CheckEquality(node.NodeData, selectedNode.NodeData))
                         {
                             node.IsMultiSelect = true;
                         }
@@ -134,14 +133,11 @@ namespace JALTEVIK.Controls.TreeControl
 
         public virtual void RefreshTree(TreeCreateParameters tcp)
         {
-            INodeProvider provider;
-            Stopwatch sw;
             try
             {
                 // Guid.Empty is passed to ask the module for its node provider for the tree root.
-                provider = _module.GetNodeProvider(Guid.Empty);
+                var provider = _module.GetNodeProvider(Guid.Empty);
                 var root = NodeViewData.GetRootFakeNode(new NodeProviderData(provider, tcp));
-                sw = Stopwatch.StartNew();
                 var currentDispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
                 Task.Factory.StartNew(() =>
                 {
@@ -174,7 +170,6 @@ namespace JALTEVIK.Controls.TreeControl
                         _treeControl.EndUpdate();
                     }
                 });
-                sw.Stop();
             }
             catch (Exception ex)
             {
