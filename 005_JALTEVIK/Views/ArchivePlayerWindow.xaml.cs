@@ -20,7 +20,7 @@ using JALTEVIK.ViewModels.Controls.Utils;
 namespace JALTEVIK.Views
 {
     /// <summary>
-    /// The archive player: 001's tree panel (TreeTabsControl) puts records into the player cells
+    /// The archive player: the controls' tree panel (TreeTabsControl) puts records into the player cells
     /// through IMainWindowMediator; the export page exports fragments with the busy overlay.
     /// </summary>
     public partial class ArchivePlayerWindow : Window, IMainWindowMediator

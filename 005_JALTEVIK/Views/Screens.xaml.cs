@@ -131,7 +131,7 @@ namespace JALTEVIK.Views
             if (path == null)
                 return;
             long quota;
-            if (!long.TryParse(Dialogs.AskName("Квота папки, ГБ", "10"), out quota))
+            if (!long.TryParse(Dialogs.AskText("Квота папки, ГБ", "10"), out quota))
                 return;
             var archive = (VideoArchiveViewModel)ViewModel(sender);
             var drive = path.Substring(0, 1);

@@ -89,7 +89,7 @@ namespace JALTEVIK.BusinessLogic.Repository
             var cells = row.grid_channel_corespondance.OrderBy(c => c.grid_position)
                 .Select(c => new { c.grid_position, channel = systemPerimeter.GetChannelById(c.channel_id, false) })
                 .Where(c => c.channel != null)
-                .Select(c => (ISurveillanceCell)new SurveillanceCell((int)c.grid_position, c.channel));
+                .Select(c => new SurveillanceCell((int)c.grid_position, c.channel));
             return new SurveillanceGrid(row.id, scheme, row.name, cells);
         }
 

@@ -15,7 +15,7 @@ namespace JALTEVIK.BusinessLogic.SystemMaintenance
             using (var db = new JalteVikEntities())
             {
                 return db.window_properties.OrderBy(w => w.id).ToList()
-                    .Select(w => (IWindowProperties)new WindowProperties
+                    .Select(w => new WindowProperties
                     {
                         Left = w.left, Top = w.top, Width = w.width, Height = w.height,
                         WindowType = (WindowType)w.window_type_id, SurveillanceGridId = w.surv_grid_id,
