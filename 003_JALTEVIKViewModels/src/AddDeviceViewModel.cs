@@ -51,7 +51,7 @@ namespace JALTEVIK.ViewModels
         private BackgroundWorker _manualAddDeviceWorker = new BackgroundWorker() { WorkerSupportsCancellation = true };
         private int _addDeviceCount;
         private DelegateCommand _manualAddDeviceCommand;
-        private Thread _mat;
+        private Thread _manualAddThread;
         private RelayCommand _cancelManualAddCommand;
         private RelayCommand _cancelAddSelectedDevicesCommand;
         private IList _selectedAutoSearchItemsList = new List<DeviceInfoViewModel>();
@@ -482,7 +482,7 @@ namespace JALTEVIK.ViewModels
         }
 
         /// <summary>
-        /// This runs on the _mat thread, not the UI thread. The count is set to 1 because a manual
+        /// This runs on the _manualAddThread thread, not the UI thread. The count is set to 1 because a manual
         /// add expects a single completion event.
         /// </summary>
         void _manualAddDeviceWorker_DoWork()
@@ -537,7 +537,7 @@ namespace JALTEVIK.ViewModels
                 var model = new DeviceInfoViewModel(e.DeviceSearchInfo);
                 // Duplicates are detected by IP only. A second device at the same IP on a
                 // different port is not listed.
-                if (DeviceSearchResult.Any(model1 => model1.IpAddress == model.IpAddress))
+                if (DeviceSearchResult.Any(existing => existing.IpAddress == model.IpAddress))
                     return;
                 // The perimeter is checked by both IP and port, which is stricter than the
                 // duplicate check above.
@@ -681,9 +681,7 @@ namespace JALTEVIK.ViewModels
             foreach (DeviceInfoViewModel item in DeviceSearchResult)
             {
                 IDevice dev = CheckDeviceIsInPerimeter(item.IpAddress, item.Port);
-                bool newAlreadyInPerimeter = dev != null;
-
-                item.AlreadyInPerimeter = newAlreadyInPerimeter;
+                item.AlreadyInPerimeter = dev != null;
             }
             UpdateNewDeviceCount();
         }
@@ -752,8 +750,8 @@ namespace JALTEVIK.ViewModels
             // The flag is set here as well as on the worker thread, so the command disables itself
             // at once.
             IsAddCommandStarted = true;
-            _mat = new Thread(_manualAddDeviceWorker_DoWork);
-            _mat.Start();
+            _manualAddThread = new Thread(_manualAddDeviceWorker_DoWork);
+            _manualAddThread.Start();
             // If the add has not finished within AddProcessIntervalSec, the timer calls
             // CancelManualAddCommandExecute.
             _addProcessTimer.Start();
@@ -787,7 +785,7 @@ namespace JALTEVIK.ViewModels
             // The token ends the add where it waits on the device; the abort ends the thread of a
             // manual add, if one was started.
             _cancellationTokenSource.Cancel();
-            _mat?.Abort();
+            _manualAddThread?.Abort();
             IsAddCommandStarted = false;
         }
 

@@ -56,9 +56,9 @@ namespace JALTEVIK.ViewModels
         /// <summary>
         /// Stores the channel under the given name.
         /// </summary>
-        public void SaveChanges(string str)
+        public void SaveChanges(string name)
         {
-            ChannelModel.Name = str;
+            ChannelModel.Name = name;
             _repositoryManager.ChannelRepository.Update(ChannelModel);
         }
 

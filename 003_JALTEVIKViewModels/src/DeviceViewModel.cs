@@ -58,9 +58,9 @@ namespace JALTEVIK.ViewModels
         /// <summary>
         /// Stores the device under the given name, with its address and login.
         /// </summary>
-        public void SaveChanges(string str)
+        public void SaveChanges(string name)
         {
-            _deviceModel.Name = str;
+            _deviceModel.Name = name;
             _repositoryManager.DeviceRepository.Update(_deviceModel);
         }
 

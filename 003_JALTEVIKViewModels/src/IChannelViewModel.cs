@@ -18,6 +18,6 @@ namespace JALTEVIK.ViewModels
         /// <summary>
         /// This saves the channel under the given name.
         /// </summary>
-        void SaveChanges(string str);
+        void SaveChanges(string name);
     }
 }

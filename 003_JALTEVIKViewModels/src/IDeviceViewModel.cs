@@ -22,6 +22,6 @@ namespace JALTEVIK.ViewModels
         /// <summary>
         /// This saves the device under the given name.
         /// </summary>
-        void SaveChanges(string str);
+        void SaveChanges(string name);
     }
 }

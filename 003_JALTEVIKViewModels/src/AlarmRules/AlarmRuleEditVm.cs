@@ -231,7 +231,7 @@ namespace JALTEVIK.ViewModels.AlarmRules
                         && ((DeviceViewModel)_selectedObject).DeviceModel is FakeIntegrationClientDevice)
                     {
                         var name =
-                            ((FakeIntegrationClientDevice)((DeviceViewModel)_selectedObject).DeviceModel).Name;
+                            ((DeviceViewModel)_selectedObject).DeviceModel.Name;
                         return AlarmExternalRule.ToName(name);
                     }
                     break;
@@ -442,9 +442,8 @@ namespace JALTEVIK.ViewModels.AlarmRules
                 var device = (DeviceViewModel)_selectedObject;
                 if (device.DeviceModel is FakeIntegrationClientDevice)
                 {
-                    var d = (FakeIntegrationClientDevice)device.DeviceModel;
                     rule = new AlarmExternalRule(Name, AlarmRuleEventsVm.IsRegisterEvent, Guid.NewGuid(),
-                                                 d.DeviceGuid,
+                                                 device.DeviceModel.DeviceGuid,
                                                  AlarmRuleEventsVm.GetReactionWithRecord());
                 }
                 else

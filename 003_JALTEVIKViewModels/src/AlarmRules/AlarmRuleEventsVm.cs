@@ -179,12 +179,10 @@ namespace JALTEVIK.ViewModels.AlarmRules
         //Заглушка, используется, что бы можно было убрать из событий все камеры
         private IChannel CreateFakeChannel()
         {
-            IChannel channel = new FakeChannel
+            return new FakeChannel
             {
                 Name = "Выберите канал..."
             };
-
-            return channel;
         }
 
         //добавление события в список
@@ -193,9 +191,9 @@ namespace JALTEVIK.ViewModels.AlarmRules
             // Used channels are recomputed before the add so that the device tree's selected
             // channel is checked against what Source holds now.
             ResetEnabledChannel();
-            var channelRaceSettings = CreateEventChannel();
-            Source.Add(channelRaceSettings);
-            SelectedItem = channelRaceSettings;
+            var channelRecordSettings = CreateEventChannel();
+            Source.Add(channelRecordSettings);
+            SelectedItem = channelRecordSettings;
             if (_alarmRuleVm != null)
             {
                 _alarmRuleVm.EventCollectionChanged = true;

@@ -65,7 +65,7 @@ namespace JALTEVIK.ViewModels.AlarmRules
 
             // Subscribed only when a rule is given, and never unsubscribed here, so the rule keeps
             // this instance alive while it raises AlarmEvent.
-            Rule.AlarmEvent += _alarmWindowMessageService_NewMessage;
+            Rule.AlarmEvent += Rule_AlarmEvent;
         }
 
         #endregion
@@ -314,7 +314,7 @@ namespace JALTEVIK.ViewModels.AlarmRules
         /// <summary>
         /// Обработка события изменения состояния тревожного правила
         /// </summary>
-        void _alarmWindowMessageService_NewMessage(object sender, AlarmEventArgs e)
+        void Rule_AlarmEvent(object sender, AlarmEventArgs e)
         {
             // The active flag follows every event, but the start time moves only on activation, so
             // it keeps the last start after the rule turns passive.
@@ -379,13 +379,13 @@ namespace JALTEVIK.ViewModels.AlarmRules
                 var alarmRule = Rule as AlarmInputRule;
                 // For alarm input rules the input number is passed to the log record as its only
                 // argument string.
-                var str = new[] {alarmRule.AlarmInputNumber.ToString()};
+                var args = new[] {alarmRule.AlarmInputNumber.ToString()};
                 if (IsRuleEnabled())
                     _systemLog.AddLogRecord(DateTime.Now, SystemLogEventTypes.ChangeLiRuleToEnabled,
-                                            currentUserName, str, alarmRule.Device, null);
+                                            currentUserName, args, alarmRule.Device, null);
                 else if (IsRuleDisabled())
                     _systemLog.AddLogRecord(DateTime.Now, SystemLogEventTypes.ChangeLiRuleToDisabled,
-                                            currentUserName, str, alarmRule.Device, null);
+                                            currentUserName, args, alarmRule.Device, null);
             }
         }
 

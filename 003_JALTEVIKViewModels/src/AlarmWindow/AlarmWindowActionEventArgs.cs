@@ -24,7 +24,7 @@ namespace JALTEVIK.ViewModels.AlarmWindow
         /// Only this constructor sets IsSetNextStrategy, so it is true exactly when a target
         /// strategy is named.
         /// </summary>
-        public AlarmWindowActionEventArgs(AlarmWindowState windowState, string setToStrategy) : this((AlarmWindowState?) windowState)
+        public AlarmWindowActionEventArgs(AlarmWindowState windowState, string setToStrategy) : this(windowState)
         {
             IsSetNextStrategy = true;
             SetToStrategy = setToStrategy;

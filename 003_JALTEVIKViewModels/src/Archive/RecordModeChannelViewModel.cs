@@ -106,9 +106,9 @@ namespace JALTEVIK.ViewModels.Archive
             {
                 foreach (var stream in _channelModel.Streams)
                 {
-                    var str = _avaliableStreamTypes.FirstOrDefault(x => x.StreamType == stream.StreamType);
-                    if (str != null)
-                        str.IsAvaliable = true;
+                    var streamTypeViewModel = _avaliableStreamTypes.FirstOrDefault(x => x.StreamType == stream.StreamType);
+                    if (streamTypeViewModel != null)
+                        streamTypeViewModel.IsAvaliable = true;
                 }
                 // Set only after the loop finishes; an ArgumentNullException leaves IsInit false
                 // so a later call can retry.

@@ -61,8 +61,7 @@ namespace JALTEVIK.ViewModels.Archive
             var channels = _deviceCollection.SelectMany(recordModeDeviceViewModel => recordModeDeviceViewModel.ChannelCollection);
 	        // Save is enabled once any channel on any device has an unsaved schedule or stream
 	        // change; with no devices it stays disabled.
-	        var value = channels.Any(x => x.IsScheduleChanged || x.IsRecordableStreamChanged);
-	        return value;
+	        return channels.Any(x => x.IsScheduleChanged || x.IsRecordableStreamChanged);
 	    }
 
 	    public IRecordModeChannelViewModel SelectedChannelViewModel
@@ -70,10 +69,9 @@ namespace JALTEVIK.ViewModels.Archive
             get { return _selectedChannelViewModel;  }
             set
             {
-                var channelViewModel = value;
-                if (channelViewModel != null)
+                if (value != null)
                 {
-                    _selectedChannelViewModel = channelViewModel;
+                    _selectedChannelViewModel = value;
                 }
                 
             }
@@ -150,7 +148,7 @@ namespace JALTEVIK.ViewModels.Archive
 		{
             // Holds the ids of channels whose schedule changed, so the planner rebuilds today's
             // plan only for them.
-            var scheduleChannelViewModels = new List<long>();
+            var changedChannelIds = new List<long>();
             var channels = _deviceCollection.SelectMany(recordModeDeviceViewModel => recordModeDeviceViewModel.ChannelCollection);
             foreach (var recordModeChannelViewModel in channels)
             {
@@ -160,7 +158,7 @@ namespace JALTEVIK.ViewModels.Archive
                 if (schedule != recordModeChannelViewModel.CurrentSchedule)
                 {
                     _archiveSettings.ScheduleSettings.AddOrUpdate(recordModeChannelViewModel.Id, recordModeChannelViewModel.CurrentSchedule);
-                    scheduleChannelViewModels.Add(recordModeChannelViewModel.Id);
+                    changedChannelIds.Add(recordModeChannelViewModel.Id);
                 }
             }
             // Persist only after every changed channel has been written into ScheduleSettings, so
@@ -168,7 +166,7 @@ namespace JALTEVIK.ViewModels.Archive
             _repositoryManager.ScheduleSettingsRepository.Update(_archiveSettings.ScheduleSettings);
             // The daily plan is rebuilt after the repository update, so it works from the saved
             // settings.
-            _recordPlanner.InitializeDailySchedule(DateTime.Now, scheduleChannelViewModels);
+            _recordPlanner.InitializeDailySchedule(DateTime.Now, changedChannelIds);
             // This re-enumerates the deferred query over the device collection as it stands now.
             foreach (var recordModeChannelViewModel in channels)
             {

@@ -18,7 +18,7 @@ namespace JALTEVIK.ViewModels.Archive
 	    private const long BytesInGb = 1073741824L;
         private string _snapshotDirectory;
         private readonly IArchiveSettings _archiveSettings;
-        private readonly IVideoArchiveViewModel _repositoryManager;
+        private readonly IVideoArchiveViewModel _videoArchiveViewModel;
 
         public string SnapshotDirectory
         {
@@ -76,10 +76,10 @@ namespace JALTEVIK.ViewModels.Archive
 
 
         public SnapshotArchiveViewModel(IArchiveSettings archiveSettings,                                        
-                                        IVideoArchiveViewModel repositoryManager)
+                                        IVideoArchiveViewModel videoArchiveViewModel)
         {            
             _archiveSettings = archiveSettings;            
-            _repositoryManager = repositoryManager;
+            _videoArchiveViewModel = videoArchiveViewModel;
             // The backing fields are set directly so that no change notifications are raised
             // during construction.
             _snapshotDirectory = _archiveSettings.SnapShotFolder;
@@ -92,7 +92,7 @@ namespace JALTEVIK.ViewModels.Archive
         {
             // Path comparison is ordinal and exact. Differences in case or a trailing separator
             // let a video archive folder through.
-            if (_repositoryManager.RecordFoldersViewModels.Any(x => x.Path.Equals(SnapshotDirectory)))
+            if (_videoArchiveViewModel.RecordFoldersViewModels.Any(x => x.Path.Equals(SnapshotDirectory)))
             {
                 MessageBox.Show(Resources.ArchiveFolderSameAsSnapshotDirectory, Resources.ErrorTitle, MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
@@ -167,19 +167,19 @@ namespace JALTEVIK.ViewModels.Archive
         public static bool CheckedFolderForSnapshot(System.Windows.Forms.FolderBrowserDialog dlg)
         {
             var result = false;
-            var isCdRom = false;            
+            var isDone = false;            
             var driveInfos = DriveInfo.GetDrives();
-            while (!isCdRom)
+            while (!isDone)
             {
                 var dlgResult = dlg.ShowDialog();
                 if (dlgResult == System.Windows.Forms.DialogResult.OK)
                 {
-                    // Here isCdRom becomes true when the pick is not a CD root. That value ends
+                    // Here isDone becomes true when the pick is not a CD root. That value ends
                     // the loop and is returned as the result.
-                    isCdRom = !driveInfos.Any(dr => dr.Name.Equals(dlg.SelectedPath) && dr.DriveType == DriveType.CDRom);
-                    result = isCdRom;
+                    isDone = !driveInfos.Any(dr => dr.Name.Equals(dlg.SelectedPath) && dr.DriveType == DriveType.CDRom);
+                    result = isDone;
                 }
-                else { isCdRom = true; }
+                else { isDone = true; }
                 if (dlgResult == System.Windows.Forms.DialogResult.OK && !result)
                 {
                     MessageBox.Show(Application.Current.MainWindow, "Нельзя выбирать CD-привод для записи!", "Внимание!", MessageBoxButton.OK);

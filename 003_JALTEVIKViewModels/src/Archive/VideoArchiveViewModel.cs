@@ -91,7 +91,7 @@ namespace JALTEVIK.ViewModels.Archive
                     // The lookup is by reference, so GetRecordFolder must return the same instance
                     // held in RecordFolders, otherwise First throws.
                     IRecordFolderViewModel rfvm = RecordFoldersViewModels
-                        .First(rfvm2 => ReferenceEquals(rfvm2.RecordFolderModel, recordFolder));
+                        .First(rf => ReferenceEquals(rf.RecordFolderModel, recordFolder));
 
                     rfvm.ChannelViewModels.Add(new ChannelViewModel(systemPerimeter.GetChannelById(channelId, false), repositoryManager, _systemLog));
                     // Assigning channels at load is not a user change, so the flag is reset after

@@ -32,7 +32,7 @@ namespace JALTEVIK.ViewModels.DesignImpl
         public string IsRecordedStatus { get; set; }
         public IEnumerable<IStreamViewModel> StreamViewModelCollection { get; private set; }
 
-        public void SaveChanges(string str)
+        public void SaveChanges(string name)
         {
             throw new System.NotImplementedException();
         }

@@ -76,7 +76,7 @@ namespace JALTEVIK.ViewModels.DesignImpl
         /// <summary>
         /// Throws, so any save action bound to this view model fails when invoked.
         /// </summary>
-        public void SaveChanges(string str)
+        public void SaveChanges(string name)
         {
             throw new System.NotImplementedException();
         }

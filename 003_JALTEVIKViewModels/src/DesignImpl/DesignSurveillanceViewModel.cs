@@ -299,7 +299,7 @@ namespace JALTEVIK.ViewModels.DesignImpl
     /// <summary>
     /// Returns null without adding anything; callers must not rely on a created cell view model.
     /// </summary>
-    public ISurveillanceCellViewModel AddSurveillanceCell(ISurveillanceCell viewModel)
+    public ISurveillanceCellViewModel AddSurveillanceCell(ISurveillanceCell survCell)
     {
         return null;
     }

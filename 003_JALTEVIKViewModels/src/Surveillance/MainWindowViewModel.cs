@@ -78,25 +78,25 @@ namespace JALTEVIK.ViewModels.Surveillance
 			_surveillanceSystemGridRepository.DeleteAll();
 			
 			//list of windows sizes and positions
-			List<IWindowProperties> window = new List<IWindowProperties>();
+			List<IWindowProperties> windows = new List<IWindowProperties>();
 
 			//Save main window position and id of saved surveillance grid
 			var gridId = _surveillanceViewModel.SaveTempSurviellanceGrid();
 			var mainWindowProperties = new WindowProperties { Left = mainLeft, Top = mainTop,Height = mainHeight, Width = mainWidth, WindowType = WindowType.MainWindow, SurveillanceGridId = gridId, WindowState = windowState};
-			window.Add(mainWindowProperties);
+			windows.Add(mainWindowProperties);
 
 			//Iterate all opened surveillance windows, save position and id of surveillance grid for all of them
-			foreach (var v in _openedSurveillanceViewModels)
+			foreach (var survViewModel in _openedSurveillanceViewModels)
 			{
 				// Each extra window saves its own grid; the returned id links the stored position
 				// to that layout on restore.
-				var id = v.SaveTempSurviellanceGrid();
-				var wProperty = new WindowProperties { Left =v.WindowLeft, Top = v.WindowTop, Width = v.WindowWidth, Height = v.WindowHeigth, WindowType = WindowType.NewWindow, SurveillanceGridId = id, WindowState = v.WindowState};
-				window.Add(wProperty);
+				var id = survViewModel.SaveTempSurviellanceGrid();
+				var windowProperties = new WindowProperties { Left =survViewModel.WindowLeft, Top = survViewModel.WindowTop, Width = survViewModel.WindowWidth, Height = survViewModel.WindowHeigth, WindowType = WindowType.NewWindow, SurveillanceGridId = id, WindowState = survViewModel.WindowState};
+				windows.Add(windowProperties);
 			}
 
 			//Save all settings about opened windows
-			_systemStateManager.SaveWindowsStates(window);
+			_systemStateManager.SaveWindowsStates(windows);
 		}
 
 		public IWindowProperties GetMainWindowProperties()
@@ -128,12 +128,12 @@ namespace JALTEVIK.ViewModels.Surveillance
 		{
 			var windowsProperties = _systemStateManager.LoadWindowsStates().ToList();
 			var surveillanceWindows = windowsProperties.Where(wp => wp.WindowType == WindowType.NewWindow).ToList();
-			foreach(IWindowProperties w in surveillanceWindows)
+			foreach(IWindowProperties surveillanceWindow in surveillanceWindows)
 			{
 				// A view model is created before the grid lookup, so one is built even when the
 				// grid is missing and it is then discarded.
 				var survViewModel = _viewModelFactory.GetSurveillanceViewModel();
-				var surveillanceGridInfo = _surveillanceSystemGridRepository.GetById(w.SurveillanceGridId);
+				var surveillanceGridInfo = _surveillanceSystemGridRepository.GetById(surveillanceWindow.SurveillanceGridId);
 				if (surveillanceGridInfo != null)
 				{
 					survViewModel.OpenSavedGrid(surveillanceGridInfo);
@@ -141,7 +141,7 @@ namespace JALTEVIK.ViewModels.Surveillance
 					// Subscribing before the window is requested lets a close during opening still
 					// remove it from the list.
 					survViewModel.SurvViewModelCloseEvent += RemoveSurvViewModel;
-					RaiseOpenSurveillanceWindowRequest(new OpenSurveillanceWindowEventArgs(survViewModel, w));
+					RaiseOpenSurveillanceWindowRequest(new OpenSurveillanceWindowEventArgs(survViewModel, surveillanceWindow));
 				}
 			}
 		}

@@ -123,7 +123,7 @@ namespace JALTEVIK.ViewModels.Surveillance
 
             // Prefers a 4-cell scheme at startup. First throws when the repository holds no
             // schemes at all.
-            IGridScheme scheme = _gridSchemeRepository.Entities.FirstOrDefault(gs => gs.CellList.Count() == 4);
+            IGridScheme scheme = _gridSchemeRepository.Entities.FirstOrDefault(gs => gs.CellList.Count() == DEFAULT_CELL_COUNT);
             SelectedGridScheme = scheme ?? _gridSchemeRepository.Entities.First();
 
             systemPerimeter.DeviceRemovalCompleted += _systemPerimeter_DeviceRemovalCompleted;
@@ -216,30 +216,30 @@ namespace JALTEVIK.ViewModels.Surveillance
         {
             add
             {
-                EventHandler handler2;
+                EventHandler previous;
                 // This is a lock-free add and remove: the combined delegate is swapped in only if
                 // the field is unchanged, and the loop retries when another thread swapped it
                 // first.
                 EventHandler onGridSave = this._onGridSave;
                 do
                 {
-                    handler2 = onGridSave;
-                    EventHandler handler3 = (EventHandler)Delegate.Combine(handler2, value);
-                    onGridSave = Interlocked.CompareExchange<EventHandler>(ref this._onGridSave, handler3, handler2);
+                    previous = onGridSave;
+                    EventHandler updated = (EventHandler)Delegate.Combine(previous, value);
+                    onGridSave = Interlocked.CompareExchange<EventHandler>(ref this._onGridSave, updated, previous);
                 }
-                while (!ReferenceEquals(onGridSave, handler2));
+                while (!ReferenceEquals(onGridSave, previous));
             }
             remove
             {
-                EventHandler handler2;
+                EventHandler previous;
                 EventHandler onGridSave = this._onGridSave;
                 do
                 {
-                    handler2 = onGridSave;
-                    EventHandler handler3 = (EventHandler)Delegate.Remove(handler2, value);
-                    onGridSave = Interlocked.CompareExchange<EventHandler>(ref this._onGridSave, handler3, handler2);
+                    previous = onGridSave;
+                    EventHandler updated = (EventHandler)Delegate.Remove(previous, value);
+                    onGridSave = Interlocked.CompareExchange<EventHandler>(ref this._onGridSave, updated, previous);
                 }
-                while (!ReferenceEquals(onGridSave, handler2));
+                while (!ReferenceEquals(onGridSave, previous));
             }
         }
 
@@ -422,11 +422,11 @@ namespace JALTEVIK.ViewModels.Surveillance
             // Positions are zero-based, so a position equal to the cell count or higher has no
             // slot. Example: switching to a 4-cell scheme closes the cells at positions 4 and
             // above.
-            int removeStrartIndex = _selectedGridScheme.CellListLength;
+            int removeStartIndex = _selectedGridScheme.CellListLength;
 
             var unusedCells =
                 SurveillanceCellViewModelCollection.Where(
-                    scvm => scvm.SurveillanceCellModel.GridPosition >= removeStrartIndex).ToArray();
+                    scvm => scvm.SurveillanceCellModel.GridPosition >= removeStartIndex).ToArray();
 
             foreach (var surveillanceCell in unusedCells)
             {
@@ -546,7 +546,7 @@ namespace JALTEVIK.ViewModels.Surveillance
 
             // More than 4 slots switches the cells to the secondary stream. Example: 9 cells use
             // Secondary and 4 cells use Primary.
-            var streamType = VisibleGridScheme.CellList.Count() > 4 ? StreamTypes.Secondary : StreamTypes.Primary;
+            var streamType = VisibleGridScheme.CellList.Count() > DEFAULT_CELL_COUNT ? StreamTypes.Secondary : StreamTypes.Primary;
             foreach (var survCell in CurrentSurveillanceGrid.SurveillanceCellCollection)
             {
                 var vm = new SurveillanceCellViewModel(survCell, _visibleFormatParameters, _manualRecordControllerManager,
@@ -1000,27 +1000,27 @@ namespace JALTEVIK.ViewModels.Surveillance
         {
             add
             {
-                EventHandler<ConformationRequestEventArgs> handler2;
+                EventHandler<ConformationRequestEventArgs> previous;
                 EventHandler<ConformationRequestEventArgs> confirmationRequest = this._confirmationRequest;
                 do
                 {
-                    handler2 = confirmationRequest;
-                    EventHandler<ConformationRequestEventArgs> handler3 = (EventHandler<ConformationRequestEventArgs>)Delegate.Combine(handler2, value);
-                    confirmationRequest = Interlocked.CompareExchange<EventHandler<ConformationRequestEventArgs>>(ref this._confirmationRequest, handler3, handler2);
+                    previous = confirmationRequest;
+                    EventHandler<ConformationRequestEventArgs> updated = (EventHandler<ConformationRequestEventArgs>)Delegate.Combine(previous, value);
+                    confirmationRequest = Interlocked.CompareExchange<EventHandler<ConformationRequestEventArgs>>(ref this._confirmationRequest, updated, previous);
                 }
-                while (confirmationRequest != handler2);
+                while (confirmationRequest != previous);
             }
             remove
             {
-                EventHandler<ConformationRequestEventArgs> handler2;
+                EventHandler<ConformationRequestEventArgs> previous;
                 EventHandler<ConformationRequestEventArgs> confirmationRequest = this._confirmationRequest;
                 do
                 {
-                    handler2 = confirmationRequest;
-                    EventHandler<ConformationRequestEventArgs> handler3 = (EventHandler<ConformationRequestEventArgs>)Delegate.Remove(handler2, value);
-                    confirmationRequest = Interlocked.CompareExchange<EventHandler<ConformationRequestEventArgs>>(ref this._confirmationRequest, handler3, handler2);
+                    previous = confirmationRequest;
+                    EventHandler<ConformationRequestEventArgs> updated = (EventHandler<ConformationRequestEventArgs>)Delegate.Remove(previous, value);
+                    confirmationRequest = Interlocked.CompareExchange<EventHandler<ConformationRequestEventArgs>>(ref this._confirmationRequest, updated, previous);
                 }
-                while (confirmationRequest != handler2);
+                while (confirmationRequest != previous);
             }
         }
 
@@ -1041,27 +1041,27 @@ namespace JALTEVIK.ViewModels.Surveillance
         {
             add
             {
-                EventHandler<NameRequestEventArgs> handler2;
+                EventHandler<NameRequestEventArgs> previous;
                 EventHandler<NameRequestEventArgs> nameRequest = this._nameRequest;
                 do
                 {
-                    handler2 = nameRequest;
-                    EventHandler<NameRequestEventArgs> handler3 = (EventHandler<NameRequestEventArgs>)Delegate.Combine(handler2, value);
-                    nameRequest = Interlocked.CompareExchange<EventHandler<NameRequestEventArgs>>(ref this._nameRequest, handler3, handler2);
+                    previous = nameRequest;
+                    EventHandler<NameRequestEventArgs> updated = (EventHandler<NameRequestEventArgs>)Delegate.Combine(previous, value);
+                    nameRequest = Interlocked.CompareExchange<EventHandler<NameRequestEventArgs>>(ref this._nameRequest, updated, previous);
                 }
-                while (nameRequest != handler2);
+                while (nameRequest != previous);
             }
             remove
             {
-                EventHandler<NameRequestEventArgs> handler2;
+                EventHandler<NameRequestEventArgs> previous;
                 EventHandler<NameRequestEventArgs> nameRequest = this._nameRequest;
                 do
                 {
-                    handler2 = nameRequest;
-                    EventHandler<NameRequestEventArgs> handler3 = (EventHandler<NameRequestEventArgs>)Delegate.Remove(handler2, value);
-                    nameRequest = Interlocked.CompareExchange<EventHandler<NameRequestEventArgs>>(ref this._nameRequest, handler3, handler2);
+                    previous = nameRequest;
+                    EventHandler<NameRequestEventArgs> updated = (EventHandler<NameRequestEventArgs>)Delegate.Remove(previous, value);
+                    nameRequest = Interlocked.CompareExchange<EventHandler<NameRequestEventArgs>>(ref this._nameRequest, updated, previous);
                 }
-                while (nameRequest != handler2);
+                while (nameRequest != previous);
             }
         }
 
@@ -1117,8 +1117,7 @@ namespace JALTEVIK.ViewModels.Surveillance
 
         private StreamTypes GetDefaultStreamType(int cellListCount)
         {
-            var defaultStreamType = cellListCount > DEFAULT_CELL_COUNT ? StreamTypes.Secondary : StreamTypes.Primary;
-            return defaultStreamType;
+            return cellListCount > DEFAULT_CELL_COUNT ? StreamTypes.Secondary : StreamTypes.Primary;
         }
 
         void AttachToSurveillanceCellViewModel(ISurveillanceCellViewModel viewModel)

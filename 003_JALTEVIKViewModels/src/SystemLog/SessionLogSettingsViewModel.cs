@@ -22,7 +22,7 @@ namespace JALTEVIK.ViewModels.SystemLog
 
         private List<ICheckableItemVm> _filterTree;
         private readonly ISessionLogSetting _settings;
-        private readonly ISessionLogSettingRepository _systemLogSettingRepository;
+        private readonly ISessionLogSettingRepository _sessionLogSettingRepository;
 
         /// <summary>
         /// Получить список сообщений
@@ -36,37 +36,37 @@ namespace JALTEVIK.ViewModels.SystemLog
             // context is disposed once the tree is built.
             using (var context = new JalteVikEntities())
             {
-                foreach (var gr in context.event_general_type)
+                foreach (var generalType in context.event_general_type)
                 {
                     // General type id 3 is left out unless integration is enabled.
                     if (!ApplicationSettings.EnableIntegration)
                     {
-                        if (gr.id == 3)//INTEGRATION_EVENTSблок integration
+                        if (generalType.id == 3)//INTEGRATION_EVENTSблок integration
                         {
                             continue;
                         }
                     }
-                    ICheckableItemVm tr = new EventGeneralTypeVm(gr);
-                    SelectItem(tr);
-                    eventTypes.Add(tr);
+                    ICheckableItemVm generalTypeItem = new EventGeneralTypeVm(generalType);
+                    SelectItem(generalTypeItem);
+                    eventTypes.Add(generalTypeItem);
 
-                    foreach (var s in gr.event_subtype)
+                    foreach (var subtype in generalType.event_subtype)
                     {
-                        ICheckableItemVm sbTr = new EventSubtypeVm(s);
-                        sbTr.Parent = tr;
-                        SelectItem(sbTr);
-                        tr.Children.Add(sbTr);
+                        ICheckableItemVm subtypeItem = new EventSubtypeVm(subtype);
+                        subtypeItem.Parent = generalTypeItem;
+                        SelectItem(subtypeItem);
+                        generalTypeItem.Children.Add(subtypeItem);
 
-                        foreach (var c in s.event_concrete_type)
+                        foreach (var concreteType in subtype.event_concrete_type)
                         {
                             // Concrete types 54 and 21 are never offered, so they can never be
                             // part of the saved selection.
-                            if (c.id != 54 && c.id != 21)//54 event DISPOSING_APP 21 event start_app
+                            if (concreteType.id != 54 && concreteType.id != 21)//54 event DISPOSING_APP 21 event start_app
                             {
-                                ICheckableItemVm crTr = new EventConcreteTypeVm(c);
-                                crTr.Parent = sbTr;
-                                SelectItem(crTr);
-                                sbTr.Children.Add(crTr);
+                                ICheckableItemVm concreteTypeItem = new EventConcreteTypeVm(concreteType);
+                                concreteTypeItem.Parent = subtypeItem;
+                                SelectItem(concreteTypeItem);
+                                subtypeItem.Children.Add(concreteTypeItem);
                             }
                         }
                     }
@@ -87,11 +87,11 @@ namespace JALTEVIK.ViewModels.SystemLog
 
         public SessionLogSettingsViewModel(IRepositoryManager repository)
         {
-            _systemLogSettingRepository = repository.SessionLogSettingRepository;
+            _sessionLogSettingRepository = repository.SessionLogSettingRepository;
             try
             {
                 // If loading fails, the filter starts from the defaults, as with no stored settings.
-                _settings = _systemLogSettingRepository.Load();
+                _settings = _sessionLogSettingRepository.Load();
             }
             catch (Exception)
             {
@@ -122,7 +122,7 @@ namespace JALTEVIK.ViewModels.SystemLog
             _settings.SelectedTypeIDCollection = SelectedTypeIDCollection;
             try
             {
-                _systemLogSettingRepository.Save(_settings);
+                _sessionLogSettingRepository.Save(_settings);
             }
             catch (Exception)
             {

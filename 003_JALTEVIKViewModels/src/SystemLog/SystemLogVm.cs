@@ -56,18 +56,18 @@ namespace JALTEVIK.ViewModels.SystemLog
                     // The same datetime fills the first two columns, e.g. 05.03.2024;14:07:09.
                     // Fields are not quoted, so a semicolon inside a message shifts the following
                     // columns.
-                    string str =
+                    string row =
                         string.Format("{0:dd.MM.yyyy};{0:HH:mm:ss};{1};{2};{3};{4};{5};{6};{7}\n",
                         item.datetime, item.username, item.device,
                         item.channel, item.general_name, item.subtype_name, item.concrete_name, item.message);
-                    byte[] b = enc.GetBytes(str);
-                    fs.Write(b, 0, b.Length);
+                    byte[] rowBytes = enc.GetBytes(row);
+                    fs.Write(rowBytes, 0, rowBytes.Length);
                 }
             }
             }
             catch (IOException)
             {
-                UiLogService.Instance.Log(string.Format("Не удалось записать файл. Возможно, файл занят другим приложением."));
+                UiLogService.Instance.Log("Не удалось записать файл. Возможно, файл занят другим приложением.");
                 return false;
             }
             return true;
@@ -84,11 +84,11 @@ namespace JALTEVIK.ViewModels.SystemLog
             // Only third-level nodes (concrete event types) carry ids used by the query; checks on
             // the upper levels count only through their children.
             FilterTree.ForEach(
-                ft1  => ft1.Children.ForEach(
-                    ft2 => ft2.Children.ForEach(
-                        ft3 => {
-                            if (ft3.IsChecked == true) {
-                                selectedIds.Add(ft3.Id);
+                generalType  => generalType.Children.ForEach(
+                    subtype => subtype.Children.ForEach(
+                        concreteType => {
+                            if (concreteType.IsChecked == true) {
+                                selectedIds.Add(concreteType.Id);
                             }
                         })));
             using (var db = new JalteVikEntities()) {
@@ -106,9 +106,9 @@ namespace JALTEVIK.ViewModels.SystemLog
         public List<ICheckableItemVm> GetFilterList()
         {
             List<ICheckableItemVm> result = new List<ICheckableItemVm>();
-            using (var scr = new JalteVikEntities())
+            using (var db = new JalteVikEntities())
             {
-                foreach (var type in scr.event_general_type)
+                foreach (var type in db.event_general_type)
                 {
                     //если интеграция отключена, то не показываем события причастные к ней
                     if (!ApplicationSettings.EnableIntegration && (type.id == 3))

@@ -94,7 +94,7 @@ namespace JALTEVIK.ViewModels.SystemTab
 
         }
 
-        public AutorunViewModel(IUsersViewModel userViewModel, IAutorunSettingsRepository autorunSettingsRepository)
+        public AutorunViewModel(IUsersViewModel usersViewModel, IAutorunSettingsRepository autorunSettingsRepository)
         {
             _autorunSettingsRepository = autorunSettingsRepository;
             _autorunRecord = _autorunSettingsRepository.GetAutorunSettings(); 
@@ -102,8 +102,8 @@ namespace JALTEVIK.ViewModels.SystemTab
             _isAutoLoginChecked = _autorunRecord.IsAutoLoginChecked;
             // Subscribed before the first selection so later user additions and removals keep
             // SelectedUser valid.
-            userViewModel.Users.CollectionChanged += Users_CollectionChanged;
-            _users = userViewModel.Users;
+            usersViewModel.Users.CollectionChanged += Users_CollectionChanged;
+            _users = usersViewModel.Users;
                         // Without a stored auto-login user, prefers the first operator, then the
                         // first admin; the result can be null if neither exists.
                         _selectedUser =

@@ -99,9 +99,9 @@ namespace JALTEVIK.ViewModels.Controls.DownloadArchive
             }
             Source.Remove(SelectedItem);
             int i = 1;
-            foreach (DownloadArchiveFragment tmpitem in Source)
+            foreach (DownloadArchiveFragment fragment in Source)
             {
-                tmpitem.Number = i;
+                fragment.Number = i;
                 i++;
             }
         }

@@ -41,18 +41,18 @@ namespace JALTEVIK.ViewModels.Controls.DownloadArchive
 
         public void Initalization(bool isLocalArchive)
         {
-            var dev = new List<IDevice>();
-            dev.AddRange(_systemPerimeter.DeviceCollection);
+            var devices = new List<IDevice>();
+            devices.AddRange(_systemPerimeter.DeviceCollection);
             if (isLocalArchive)
             {
                 // Removed devices are added only for a local archive, so their channels can be
                 // picked only in that mode.
-                dev.AddRange(_systemPerimeter.RemovedDeviceCollection);
+                devices.AddRange(_systemPerimeter.RemovedDeviceCollection);
             }
             // Selection is reset before Channels is rebuilt, so the default channel is added to an
             // empty list and no view model from a previous call remains.
             SelectedChannels = new ObservableCollection<IChannelViewModel>();
-            Channels = dev.SelectMany(d => d.Channels).Select(ch => (IChannelViewModel) new ChannelViewModel(ch, _repositoryManager, _systemLog, null)).ToList();
+            Channels = devices.SelectMany(d => d.Channels).Select(ch => (IChannelViewModel) new ChannelViewModel(ch, _repositoryManager, _systemLog, null)).ToList();
             RaisePropertyChanged("Channels");
             SelectByDefault();
         }
@@ -139,14 +139,14 @@ namespace JALTEVIK.ViewModels.Controls.DownloadArchive
 
             // A fragment already merged in this pass, on either side, is skipped, so each fragment
             // joins at most one pair per pass.
-            Func<PackFragment, List<PackFragment>, PackFragment> func = (
+            Func<PackFragment, List<PackFragment>, PackFragment> findIntersect = (
                 (fragment, deletes) =>
                     fragments.FirstOrDefault(fr =>
                         fr != fragment && !deletes.Contains(fr) && !deletes.Contains(fragment) &&
                         fragment.DateStart < fr.DateStart && fr.DateEnd > fragment.DateStart &&
                         fr.DateStart < fragment.DateEnd));
 
-            DeleteIntersectFragments(fragments, func);
+            DeleteIntersectFragments(fragments, findIntersect);
 
             // Export proceeds even with no subscriber; in that case the merged fragments are
             // simply discarded.
@@ -173,8 +173,8 @@ namespace JALTEVIK.ViewModels.Controls.DownloadArchive
         /// Объединение пересекающихся фрагментов
         /// </summary>
         /// <param name="fragments">Список интервалов</param>
-        /// <param name="func">Поиск фрагмента, пересекающегося с заданным</param>
-        private void DeleteIntersectFragments(List<PackFragment> fragments, Func<PackFragment, List<PackFragment>, PackFragment> func)
+        /// <param name="findIntersect">Поиск фрагмента, пересекающегося с заданным</param>
+        private void DeleteIntersectFragments(List<PackFragment> fragments, Func<PackFragment, List<PackFragment>, PackFragment> findIntersect)
         {
             // One pass only merges disjoint pairs, so it repeats until a pass finds nothing; for
             // 10:00-11:00, 10:30-12:00 and 11:30-13:00 the first pass gives 10:00-12:00 and the
@@ -187,7 +187,7 @@ namespace JALTEVIK.ViewModels.Controls.DownloadArchive
                 var deletes = new List<PackFragment>();
                 foreach (var fragment in fragments)
                 {
-                    var intersect = func(fragment, deletes);
+                    var intersect = findIntersect(fragment, deletes);
                     if (intersect != null)
                     {
                         deletes.Add(fragment);

@@ -27,14 +27,14 @@ namespace JALTEVIK.ViewModels.Controls.DownloadArchive
         /// <summary>
         /// Конструктор
         /// </summary>
-        /// <param name="idChannel">Id канала</param>
+        /// <param name="idChannels">Id каналов</param>
         /// <param name="mode">Режим экспортирования</param>
         /// <param name="fragments">Фрагменты для выгрузки</param>
-        public DownloadArchivePageEventArgs(List<long> idChannel, ExportArchiveMode mode, List<PackFragment> fragments)
+        public DownloadArchivePageEventArgs(List<long> idChannels, ExportArchiveMode mode, List<PackFragment> fragments)
         {
             // The lists are stored as given, so the handler receives the same instances the view
             // model built.
-            IdChannels = idChannel;
+            IdChannels = idChannels;
             Mode = mode;
             Fragments = fragments;
         }

@@ -37,7 +37,7 @@ namespace JALTEVIK.ViewModels.AlarmWindow.AlarmWindowStrategy.ProcessingEventStr
 
         protected override IEnumerable<AlarmEvent> GetSameSourceEvents(AlarmEventArgs alarmEventArgs)
         {
-            ExternalClientAlarmEventArgs eventArgs = GetChannelAlarmEventArgs(alarmEventArgs);
+            ExternalClientAlarmEventArgs eventArgs = GetExternalClientAlarmEventArgs(alarmEventArgs);
             // Only external events of the same source (their extra info) are replaced.
             return _alarmEvents.Where(ev => ev.AlarmEventType == AlarmEventTypes.External && ev.AdditionalInfo == eventArgs.Source);
         }
@@ -67,7 +67,7 @@ namespace JALTEVIK.ViewModels.AlarmWindow.AlarmWindowStrategy.ProcessingEventStr
 
         protected override IEnumerable<IChannel> GetTargetChannelsFromRules(AlarmEventArgs alarmEventArgs)
         {
-            ExternalClientAlarmEventArgs eventArgs = GetChannelAlarmEventArgs(alarmEventArgs);
+            ExternalClientAlarmEventArgs eventArgs = GetExternalClientAlarmEventArgs(alarmEventArgs);
 
             // Rules are matched by the rule GUID carried in the event.
             AlarmExternalRule targetRule = _ruleService.AlarmExternalRules.FirstOrDefault(r => r.Guid == eventArgs.AlarmRuleGuid);
@@ -81,7 +81,7 @@ namespace JALTEVIK.ViewModels.AlarmWindow.AlarmWindowStrategy.ProcessingEventStr
         }
         protected override string GetAdditionalInfo(AlarmEventArgs alarmEventArgs)
         {
-            ExternalClientAlarmEventArgs eventArgs = GetChannelAlarmEventArgs(alarmEventArgs);
+            ExternalClientAlarmEventArgs eventArgs = GetExternalClientAlarmEventArgs(alarmEventArgs);
             // The source text of the external client becomes the event's extra info.
             return eventArgs.Source;
         }
@@ -90,7 +90,7 @@ namespace JALTEVIK.ViewModels.AlarmWindow.AlarmWindowStrategy.ProcessingEventStr
         /// </summary>
         /// <param name="alarmEventArgs">Входное событие тревоги</param>
         /// <returns>Параметры входного события тревоги в формате ExternalClientAlarmEventArgs</returns>
-        private static ExternalClientAlarmEventArgs GetChannelAlarmEventArgs(AlarmEventArgs alarmEventArgs)
+        private static ExternalClientAlarmEventArgs GetExternalClientAlarmEventArgs(AlarmEventArgs alarmEventArgs)
         {
             var eventArgs = alarmEventArgs as ExternalClientAlarmEventArgs;
             if (eventArgs == null)
